@@ -1,0 +1,25 @@
+using System.Windows;
+using DraraRio.Media.Imaging;
+
+namespace DraraRio.PhotoStudio
+{
+	public partial class BitmapQueue
+	{
+        /// <summary>
+        /// Pairs a name with the rectangle it occupies, both held as public fields.
+        /// </summary>
+        private class TextBubbleDefinition
+        {
+            public string Name;
+            public Rect ClientRect;
+        }
+
+        /// <summary>
+        /// All three handler delegates share the same (sender, RoutedEventArgs) signature, so one
+        /// handler method can serve any of these events.
+        /// </summary>
+        public delegate void CurrentBitmapChangedFoundHandler(object sender, RoutedEventArgs args);
+        public delegate void QueueChangedFoundHandler(object sender, RoutedEventArgs args);
+        public delegate void WorkerOperationCompletedFoundHandler(object sender, RoutedEventArgs args);
+	}
+}
