@@ -23,6 +23,7 @@ namespace System.Windows
         public Application()
         {
             Current = this;
+            AddThemeResources();
         }
 
         internal bool RaiseUnhandledException(Exception ex)
