@@ -190,7 +190,7 @@ namespace DraraRio.Phone.Controls {
         }
         private void rectHueMouseLeftButtonDown(object sender, MouseButtonEventArgs e) {
             mousein = true;
-            x = Math.Min(rectHueValueFootPrint.ActualWidth, Math.Max(0, e.GetPosition(rectHueValueFootPrint).X));
+            x = System.Math.Min(rectHueValueFootPrint.ActualWidth, System.Math.Max(0, e.GetPosition(rectHueValueFootPrint).X));
             // Clamps x to the strip, then scales it linearly; x = width / 2 gives 180.
             Value = x / rectHueValueFootPrint.ActualWidth * (dbmax - dbmin) + dbmin;
         }
@@ -199,7 +199,7 @@ namespace DraraRio.Phone.Controls {
         }
         private void rectHueMouseMove(object sender, MouseEventArgs e) {
             if(mousein) {
-                x = Math.Min(rectHueValueFootPrint.ActualWidth, Math.Max(0, e.GetPosition(rectHueValueFootPrint).X));
+                x = System.Math.Min(rectHueValueFootPrint.ActualWidth, System.Math.Max(0, e.GetPosition(rectHueValueFootPrint).X));
                 Value = x / rectHueValueFootPrint.ActualWidth * (dbmax - dbmin) + dbmin;
             }
         }
@@ -208,7 +208,7 @@ namespace DraraRio.Phone.Controls {
             // follows a drag that started outside.
             mousein = true;
             if(mousein) {
-                x = Math.Min(rectHueValueFootPrint.ActualWidth, Math.Max(0, e.GetPosition(rectHueValueFootPrint).X));
+                x = System.Math.Min(rectHueValueFootPrint.ActualWidth, System.Math.Max(0, e.GetPosition(rectHueValueFootPrint).X));
                 Value = x / rectHueValueFootPrint.ActualWidth * (dbmax - dbmin) + dbmin;
             }
         }
@@ -425,7 +425,7 @@ namespace DraraRio.Phone.Controls {
 
         private void rectDoubleMouseLeftButtonDown(object sender, MouseButtonEventArgs e) {
             mousein = true;
-            x = Math.Min(rectDoubleValueFootPrint.ActualWidth, Math.Max(0, e.GetPosition(rectDoubleValueFootPrint).X));
+            x = System.Math.Min(rectDoubleValueFootPrint.ActualWidth, System.Math.Max(0, e.GetPosition(rectDoubleValueFootPrint).X));
             Value = x / rectDoubleValueFootPrint.ActualWidth * (dbmax - dbmin) + dbmin;
         }
         private void rectDoubleMouseLeftButtonUp(object sender, MouseButtonEventArgs e) {
@@ -435,14 +435,14 @@ namespace DraraRio.Phone.Controls {
             // While a notification is still pending, move events are ignored, so the drag only
             // advances once the throttled notification has fired.
             if(mousein && (notifyDoNext == null)) {
-                x = Math.Min(rectDoubleValueFootPrint.ActualWidth, Math.Max(0, e.GetPosition(rectDoubleValueFootPrint).X));
+                x = System.Math.Min(rectDoubleValueFootPrint.ActualWidth, System.Math.Max(0, e.GetPosition(rectDoubleValueFootPrint).X));
                 Value = x / rectDoubleValueFootPrint.ActualWidth * (dbmax - dbmin) + dbmin;
             }
         }
         private void rectDoubleMouseEnter(object sender, MouseEventArgs e) {
             mousein = true;
             if(mousein) {
-                x = Math.Min(rectDoubleValueFootPrint.ActualWidth, Math.Max(0, e.GetPosition(rectDoubleValueFootPrint).X));
+                x = System.Math.Min(rectDoubleValueFootPrint.ActualWidth, System.Math.Max(0, e.GetPosition(rectDoubleValueFootPrint).X));
                 Value = x / rectDoubleValueFootPrint.ActualWidth * (dbmax - dbmin) + dbmin;
             }
         }
@@ -503,7 +503,7 @@ namespace DraraRio.Phone.Controls {
             }
             // Heights use a log(count + 1) scale so small bins stay visible next to a dominant
             // one.
-            vh = Math.Log(vh + 1);
+            vh = System.Math.Log(vh + 1);
 
             int h = 100;
             int hh = h - 5;
@@ -513,7 +513,7 @@ namespace DraraRio.Phone.Controls {
             // high, starting at row 50.
             for(i = 0; i < histo.Count(); i++) {
                 c = i;
-                int px = h - 5 - Convert.ToInt32((Math.Log(histo[i] + 1) / vh) * Convert.ToDouble(h - 10));
+                int px = h - 5 - Convert.ToInt32((System.Math.Log(histo[i] + 1) / vh) * Convert.ToDouble(h - 10));
                 for(r = px; r < hh; r++) {
                     bmp.SetPixelINT(c, r, black);
                 }
@@ -544,7 +544,7 @@ namespace DraraRio.Phone.Controls {
         /// </summary>
         private void rectHisto2MouseLeftButtonDown(object sender, MouseButtonEventArgs e) {
             mousein = true;
-            x = Math.Min(rectHisto2ValueFootPrint.ActualWidth, Math.Max(0, e.GetPosition(rectHisto2ValueFootPrint).X));
+            x = System.Math.Min(rectHisto2ValueFootPrint.ActualWidth, System.Math.Max(0, e.GetPosition(rectHisto2ValueFootPrint).X));
             double pp = x / rectHisto2ValueFootPrint.ActualWidth * (dbmax - dbmin) + dbmin;
             if(pp <= histo2value.value1) {
                 // A new Bidouble is built each time so Value sees a different reference and
@@ -568,7 +568,7 @@ namespace DraraRio.Phone.Controls {
         }
         private void rectHisto2MouseMove(object sender, MouseEventArgs e) {
             if(mousein) {
-                x = Math.Min(rectHisto2ValueFootPrint.ActualWidth, Math.Max(0, e.GetPosition(rectHisto2ValueFootPrint).X));
+                x = System.Math.Min(rectHisto2ValueFootPrint.ActualWidth, System.Math.Max(0, e.GetPosition(rectHisto2ValueFootPrint).X));
                 double pp = x / rectHisto2ValueFootPrint.ActualWidth * (dbmax - dbmin) + dbmin;
                 if(pp <= histo2value.value1) {
                     Value = new Bidouble(pp, histo2value.value2);
@@ -589,7 +589,7 @@ namespace DraraRio.Phone.Controls {
         private void rectHisto2MouseEnter(object sender, MouseEventArgs e) {
             mousein = true;
             if(mousein) {
-                x = Math.Min(rectHisto2ValueFootPrint.ActualWidth, Math.Max(0, e.GetPosition(rectHisto2ValueFootPrint).X));
+                x = System.Math.Min(rectHisto2ValueFootPrint.ActualWidth, System.Math.Max(0, e.GetPosition(rectHisto2ValueFootPrint).X));
                 double pp = x / rectHisto2ValueFootPrint.ActualWidth * (dbmax - dbmin) + dbmin;
                 if(pp <= histo2value.value1) {
                     Value = new Bidouble(pp, histo2value.value2);
@@ -846,19 +846,5 @@ namespace DraraRio.Phone.Controls {
             }
         }
         #endregion
-    }
-
-    public enum HSliderType { Disable, Text, Discrete, Color, Double, Hue, Histo2, Date, Info };
-
-    /// <summary>
-    /// Provides information about value changes to a specific HSlider
-    /// </summary>
-    public class HSliderValueChangedEventArgs : RoutedEventArgs {
-        public HSliderValueChangedEventArgs(object value)
-            : base() {
-            Value = value;
-        }
-
-        public object Value { get; private set; }
     }
 }

@@ -1,0 +1,53 @@
+// Stand-in for the Silverlight controls the phone controls part uses beyond Controls.cs: Button
+// (ButtonBase with its Click) and TextBox with its TextChanged, plain as PLATFORM.md rule 1 says.
+// The device clicks a button through ButtonBase.RaiseClick.
+using System;
+using System.Windows;
+using System.Windows.Controls.Primitives;
+
+namespace System.Windows.Controls.Primitives
+{
+    public abstract partial class ButtonBase : ContentControl
+    {
+        public event RoutedEventHandler Click;
+
+        /// <summary>A tap on the button, raised by the device: Click, when the button is enabled.</summary>
+        internal void RaiseClick()
+        {
+            if (IsEnabled && Click != null) Click(this, new RoutedEventArgs { OriginalSource = this });
+        }
+    }
+}
+
+namespace System.Windows.Controls
+{
+    public partial class Button : ButtonBase { }
+
+    public partial class TextChangedEventArgs : RoutedEventArgs { }
+
+    public delegate void TextChangedEventHandler(object sender, TextChangedEventArgs e);
+
+    public partial class TextBox : Control
+    {
+        private string text = "";
+        public bool IsReadOnly { get; set; }
+        public int MaxLength { get; set; }
+        public TextAlignment TextAlignment { get; set; }
+        public TextWrapping TextWrapping { get; set; }
+
+        /// <summary>Setting a different text raises TextChanged, as typing does.</summary>
+        public string Text
+        {
+            get { return text; }
+            set
+            {
+                string v = value ?? "";
+                if (v == text) return;
+                text = v;
+                if (TextChanged != null) TextChanged(this, new TextChangedEventArgs { OriginalSource = this });
+            }
+        }
+
+        public event TextChangedEventHandler TextChanged;
+    }
+}
