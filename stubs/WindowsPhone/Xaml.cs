@@ -614,28 +614,21 @@ namespace System.Windows
                 if (x != null)
                     return x;
             }
-            foreach (string full in candidates)
+            // The stand-in first, then the loaded assemblies, then those the XAML's assembly references.
+            List<Assembly> places = new List<Assembly> { typeof(UIElement).Assembly };
+            places.AddRange(AppDomain.CurrentDomain.GetAssemblies());
+            foreach (AssemblyName r in home.GetReferencedAssemblies())
             {
-                t = typeof(UIElement).Assembly.GetType(full);
-                if (t == null)
-                    foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
-                        if ((t = a.GetType(full)) != null)
-                            break;
-                if (t == null)
-                    foreach (AssemblyName r in home.GetReferencedAssemblies())
-                    {
-                        Assembly a;
-                        try { a = Assembly.Load(r); }
-                        catch (IOException) { continue; }
-                        if ((t = a.GetType(full)) != null)
-                            break;
-                    }
-                if (t != null)
-                {
-                    types[key] = t;
-                    return t;
-                }
+                try { places.Add(Assembly.Load(r)); }
+                catch (IOException) { }
             }
+            foreach (Assembly a in places)
+                foreach (string full in candidates)
+                    if ((t = a.GetType(full)) != null)
+                    {
+                        types[key] = t;
+                        return t;
+                    }
             throw Error(at, "unknown element type " + name.LocalName + " in " + ns);
         }
 
