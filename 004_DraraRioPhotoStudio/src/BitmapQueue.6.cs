@@ -201,7 +201,6 @@ namespace DraraRio.PhotoStudio
 		 
 
 
-		public delegate void WorkerOperationCompletedFoundHandler();
 
 	 
 		public event WorkerOperationCompletedFoundHandler WorkerOperationCompleted;

@@ -1,5 +1,6 @@
 using System;
 using System.Windows;
+using DraraRio.Media.Imaging;
 
 namespace DraraRio.PhotoStudio
 {
@@ -25,77 +26,6 @@ namespace DraraRio.PhotoStudio
         public OPDSlider3Def slider3Def;
         public bool xyAdjustable;
 
-    }
-
-    public enum OperationType
-    {
-        None,
-        Undo,
-        NoMode,
-        AddSize,
-        AddFrame,
-        AddTexts,
-        RGB,
-        BlackWhite,
-        PolaroidBW,
-        PolaroidWB,
-        Vintage,
-        Sepia,
-        VignetteOval,
-        Silent1918,
-        GreyScale,
-        Negative,
-        HSL,
-        Hyper,
-        Colorize,
-        Quantize,
-        Threshold,
-        Rotation90,
-        Rotation180,
-        Rotation270,
-        HMirror,
-        VMirror,
-        Symetries,
-        PColor,
-        Effet1,
-        Effet2,
-        Effet3,
-        Effet4,
-        Effet5,
-        Effet6,
-        Effet7,
-        Effet8,
-        Effet9,
-        Effet10,
-        Effet11,
-        Effet12,
-        Effet13,
-        Effet14,
-        Effet15,
-        ColorGradient,
-        ColorPop,
-        Borders,
-        Noise,
-        Blur,
-        Sharpen,
-        RedEyes,
-        AutoLevel,
-        Bulge,
-        Pinch,
-        Crop,
-        PenDrawing,
-        TextBubbles,
-        DepardonEffect,
-        Histo,
-        BoxBlur
-    }
-
-    public enum OperationMode
-    {
-        None,
-        Direct,
-        Preview,
-        Instant
     }
 
     /// <summary>
