@@ -193,8 +193,8 @@ namespace DraraRio.PhotoStudio
             // oldest index moves forward, so at most four images stay reachable.
             if (this.iwbmpb == this.iwbmpc)
                 this.iwbmp_increment(ref this.iwbmpb);
-            if (this.BitmapOperationsChanged != null)
-                this.BitmapOperationsChanged(this, new RoutedEventArgs());
+            if (this.QueueChanged != null)
+                this.QueueChanged(this, new RoutedEventArgs());
         }
 
         public Boolean CanUnstackBitmapInQueue()
@@ -205,7 +205,7 @@ namespace DraraRio.PhotoStudio
         }
 
         /// <summary>
-        /// Undo steps current and previous back together. BitmapOperationsChanged fires even when
+        /// Undo steps current and previous back together. QueueChanged fires even when
         /// there is nothing to undo.
         /// </summary>
         public void UnstackBitmapInQueue()
@@ -215,8 +215,8 @@ namespace DraraRio.PhotoStudio
                 this.iwbmp_decrement(ref this.iwbmpc);
                 this.iwbmp_decrement(ref this.iwbmpp);
             }
-            if (this.BitmapOperationsChanged != null)
-                this.BitmapOperationsChanged(this, new RoutedEventArgs());
+            if (this.QueueChanged != null)
+                this.QueueChanged(this, new RoutedEventArgs());
         }
 
         public Boolean CanRestackBitmapInQueue()
@@ -236,8 +236,8 @@ namespace DraraRio.PhotoStudio
                 this.iwbmp_increment(ref this.iwbmpc);
                 this.iwbmp_increment(ref this.iwbmpp);
             }
-            if (this.BitmapOperationsChanged != null)
-                this.BitmapOperationsChanged(this, new RoutedEventArgs());
+            if (this.QueueChanged != null)
+                this.QueueChanged(this, new RoutedEventArgs());
         }
 
         /// <summary>

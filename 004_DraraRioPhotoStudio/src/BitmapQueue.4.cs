@@ -501,7 +501,7 @@ namespace DraraRio.PhotoStudio
             }
             else
             {
-                // Finishing resets the mode and the operation before raising k, so a handler can
+                // Finishing resets the mode and the operation before raising WorkerOperationCompleted, so a handler can
                 // start a new operation right away.
                 StackBitmapInQueue();
                 CurrentBitmap = (e.Result as WorkerOperationsArgs).dstbmp;
@@ -512,10 +512,10 @@ namespace DraraRio.PhotoStudio
                 workerOperation = null;
                 BitmapModified = true;
 
-                if (k != null)
+                if (WorkerOperationCompleted != null)
                 {
                     RoutedEventArgs args = new RoutedEventArgs();
-                    k(this, args);
+                    WorkerOperationCompleted(this, args);
                 }
             }
         }

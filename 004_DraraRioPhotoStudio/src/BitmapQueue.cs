@@ -155,13 +155,13 @@ namespace DraraRio.PhotoStudio
                 case 2:
                     // The same shift is applied here before sepia, and a second, different shift
                     // after it in step 4. Reordering these steps changes the resulting look.
-                    dstbmp.PSOIAdvShiftRGB(srcbmp, r: 1, r2: 50d / 255d, r3: 205d / 255d, g: 0d, g3: 205d / 255d);
+                    dstbmp.PSOIAdvShiftRGB(srcbmp, 1, 50d / 255d, 205d / 255d, 0d, 205d / 255d);
                     return false;
                 case 3:
                     dstbmp.PSOISepia(srcbmp);
                     return false;
                 case 4:
-                    dstbmp.PSOIAdvShiftRGB(srcbmp, r: 0, r2: 30d / 255d, r3: 225d / 255d, g: 0d, g3: 200d / 255d);
+                    dstbmp.PSOIAdvShiftRGB(srcbmp, 0, 30d / 255d, 225d / 255d, 0d, 200d / 255d);
                     return true;
 
                 default:
@@ -182,13 +182,13 @@ namespace DraraRio.PhotoStudio
             switch (_step)
             {
                 case 1:
-                    dstbmp.PSOIAddRGB(srcbmp, r: -0.06, g: 0d, b: 0d);
+                    dstbmp.PSOIAddRGB(srcbmp, -0.06, 0d, 0d);
                     return false;
                 case 2:
-                    dstbmp.PSOIAdvShiftRGB(srcbmp, r: 2, r2: 0d, r3: 200d / 255d, g: 0d, g3: 255d / 255d);
+                    dstbmp.PSOIAdvShiftRGB(srcbmp, 2, 0d, 200d / 255d, 0d, 255d / 255d);
                     return false;
                 case 3:
-                    dstbmp.PSOIAdvShiftRGB(srcbmp, r: 0, r2: 40d / 255d, r3: 220d / 255d, g: 0d, g3: 245d / 255d);
+                    dstbmp.PSOIAdvShiftRGB(srcbmp, 0, 40d / 255d, 220d / 255d, 0d, 245d / 255d);
                     return false;
                 case 4:
                     // The reused box blur, vignetting and noise calls take fixed arguments, so
@@ -204,7 +204,7 @@ namespace DraraRio.PhotoStudio
                     OPIAddOvaleVignetting(dstbmp, srcbmp, engine, new OperationArgs(60d, 90d, Colors.Black));
                     return false;
                 case 7:
-                    dstbmp.PSOIAddRGB(srcbmp, r: 0.15, g: 0d, b: 0d);
+                    dstbmp.PSOIAddRGB(srcbmp, 0.15, 0d, 0d);
                     return true;
                 default:
                     OPIIdentity(dstbmp, srcbmp, null, null);
@@ -534,7 +534,7 @@ namespace DraraRio.PhotoStudio
                     return false;
 
                 case 3:
-                    dstbmp.PSOIAdvShiftRGB(srcbmp, r: 0, r2: 30d / 255d, r3: 225d / 255d, g: 0d, g3: 200d / 255d);
+                    dstbmp.PSOIAdvShiftRGB(srcbmp, 0, 30d / 255d, 225d / 255d, 0d, 200d / 255d);
                     return true;
 
                 default:
@@ -672,13 +672,13 @@ namespace DraraRio.PhotoStudio
             switch (_step)
             {
                 case 1:
-                    dstbmp.PSOIAddRGB(srcbmp, r: 0d, g: -0.06, b: 0d);
+                    dstbmp.PSOIAddRGB(srcbmp, 0d, -0.06, 0d);
                     return false;
                 case 2:
-                    dstbmp.PSOIAdvShiftRGB(srcbmp, r: 1, r2: 0d, r3: 200d / 255d, g: 0d, g3: 255d / 255d);
+                    dstbmp.PSOIAdvShiftRGB(srcbmp, 1, 0d, 200d / 255d, 0d, 255d / 255d);
                     return false;
                 case 3:
-                    dstbmp.PSOIAdvShiftRGB(srcbmp, r: 0, r2: 40d / 255d, r3: 220d / 255d, g: 0d, g3: 245d / 255d);
+                    dstbmp.PSOIAdvShiftRGB(srcbmp, 0, 40d / 255d, 220d / 255d, 0d, 245d / 255d);
                     return false;
                 case 4:
                     OPIBoxblur(dstbmp, srcbmp, engine, new OperationArgs(2d, null, null));
