@@ -130,7 +130,7 @@ namespace DraraRio.PhotoStudio
             IsolatedStorageFile isoStoreFile = IsolatedStorageFile.GetUserStoreForApplication();
             long isoAvailableBytes = isoStoreFile.Quota;
             long isoFreeBytesAvailable = isoStoreFile.AvailableFreeSpace;
-            IsolatedStorageActualSize = Math.Min(isoAvailableBytes, isoFreeBytesAvailable);
+            IsolatedStorageActualSize = System.Math.Min(isoAvailableBytes, isoFreeBytesAvailable);
             return (IsolatedStorageActualSize >= App.IsolatedStorageMinSize);
         }
         /// <summary>

@@ -21,7 +21,7 @@ namespace DraraRio.PhotoStudio
             int height = srcbmp.wbmp.PixelHeight;
             // The border width comes from the shorter side, so both borders are equal; for an 800
             // x 600 image with ratio 0.05 it is min(40, 30) = 30 pixels on every edge.
-            int borderX = Convert.ToInt32(Math.Min(Convert.ToDouble(width) * ratio, Convert.ToDouble(height) * ratio));
+            int borderX = Convert.ToInt32(System.Math.Min(Convert.ToDouble(width) * ratio, Convert.ToDouble(height) * ratio));
             int borderY = borderX;
             int pixel;
             ColorHSL hsl;
@@ -36,7 +36,7 @@ namespace DraraRio.PhotoStudio
                         // The distance to the nearest edge uses height - y and width - x, so the
                         // first row and column get distance 0 and go fully black, while the last
                         // row and column get distance 1.
-                        factor = Math.Sqrt(Math.Min(Math.Pow(y, 2d), Math.Min(Math.Pow(height - y, 2d), Math.Min(Math.Pow(x, 2d), Math.Pow(width - x, 2d)))));
+                        factor = System.Math.Sqrt(System.Math.Min(System.Math.Pow(y, 2d), System.Math.Min(System.Math.Pow(height - y, 2d), System.Math.Min(System.Math.Pow(x, 2d), System.Math.Pow(width - x, 2d)))));
                         factor /= Convert.ToDouble(borderY);
                         // Cubing the normalised distance makes the fade steep near the edge; with
                         // a 30-pixel border, a pixel 15 pixels in gets 0.5³ = 0.125 of its

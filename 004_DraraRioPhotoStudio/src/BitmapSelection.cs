@@ -42,11 +42,11 @@ namespace DraraRio.PhotoStudio
         /// Integer division truncates toward zero, so corners 0 and 5 give a centre of 2.
         /// </summary>
         public Point PC{ get { return new Point((X1 + X2) / 2, (Y1 + Y2) / 2); } }
-        public int Left { get { return (Math.Min(X1, X2)); } }
-        public int Top { get { return (Math.Min(Y1, Y2)); } }
-        public int Right{ get { return (Math.Max(X1, X2)); } }
-        public int Bottom { get { return (Math.Max(Y1, Y2)); } }
-        public int Width { get { return (Math.Abs(X2 - X1)); } }
-        public int Height { get { return (Math.Abs(Y2 - Y1)); } }
+        public int Left { get { return (System.Math.Min(X1, X2)); } }
+        public int Top { get { return (System.Math.Min(Y1, Y2)); } }
+        public int Right{ get { return (System.Math.Max(X1, X2)); } }
+        public int Bottom { get { return (System.Math.Max(Y1, Y2)); } }
+        public int Width { get { return (System.Math.Abs(X2 - X1)); } }
+        public int Height { get { return (System.Math.Abs(Y2 - Y1)); } }
     }
 }

@@ -81,7 +81,7 @@ namespace DraraRio.PhotoStudio
         {
             // Megapixels rounded to one decimal, for example 3264 x 2448 = 7.99 MP, shown as 8.
             double mp = (double)psbmp.wbmp.PixelWidth * (double)psbmp.wbmp.PixelHeight / 1000000.0;
-            mp = 0.1 * Math.Round(mp * 10.0);
+            mp = 0.1 * System.Math.Round(mp * 10.0);
             tbMegaPixels.Text = AppResources.InfoPageDimensionTitle + ": " + mp.ToString() + " MP"; 
             tbPixelWidth.Text = AppResources.InfoPageWidthTitle + ": " + psbmp.wbmp.PixelWidth.ToString() + " pixels";
             tbPixelHeight.Text = AppResources.InfoPageHeightTitle + ": " + psbmp.wbmp.PixelHeight.ToString() + " pixels";
@@ -169,7 +169,7 @@ namespace DraraRio.PhotoStudio
             }
             // Log scaling with +1 keeps empty bins at height 0 and makes the largest bin exactly
             // 128. If every value is 0, max becomes 0 and the division below gives NaN.
-            max = Math.Log(max + 1.0);
+            max = System.Math.Log(max + 1.0);
             // render histogram
             int maxheight = height - 2;
             for (i = 0; i < histo.Count(); i++)
@@ -177,7 +177,7 @@ namespace DraraRio.PhotoStudio
                 x = i + 2;
                 // Bar top row. For example, a bin equal to max gives limit = 130 - 128 = 2, just
                 // inside the top frame.
-                int limit = height - 2 - Convert.ToInt32(Math.Log(histo[i] + 1.0) / max * 128.0);
+                int limit = height - 2 - Convert.ToInt32(System.Math.Log(histo[i] + 1.0) / max * 128.0);
                 for (y = limit; y < maxheight; y++)
                 {
                     wbmp.SetPixelINT(x, y, color);

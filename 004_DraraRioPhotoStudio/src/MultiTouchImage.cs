@@ -135,7 +135,7 @@ namespace DraraRio.PhotoStudio
             {
                 _scale_x_normal = _bitmap_width / _control_width;
                 _scale_y_normal = _bitmap_height / _control_height;
-                _scale_normal = Math.Max(_scale_x_normal, _scale_y_normal);
+                _scale_normal = System.Math.Max(_scale_x_normal, _scale_y_normal);
 
                 // The minimum never exceeds 1, so a picture smaller than the control can still be
                 // shown at its pixel size.
@@ -220,10 +220,10 @@ namespace DraraRio.PhotoStudio
             Rect p;
             {
                     // Clipping q to the control gives the part of the picture that is on screen.
-                    double x1 = Math.Max(0, q.X);
-                    double y1 = Math.Max(0, q.Y);
-                    double x2 = Math.Min(c.Width, q.X + q.Width);
-                    double y2 = Math.Min(c.Height, q.Y + q.Height);
+                    double x1 = System.Math.Max(0, q.X);
+                    double y1 = System.Math.Max(0, q.Y);
+                    double x2 = System.Math.Min(c.Width, q.X + q.Width);
+                    double y2 = System.Math.Min(c.Height, q.Y + q.Height);
                     p = new Rect(x1, y1, x2 - x1, y2 - y1);
             }
 
