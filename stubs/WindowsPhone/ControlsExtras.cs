@@ -1,5 +1,6 @@
-// Stand-in for the Silverlight controls the phone controls part uses beyond Controls.cs: Button
-// (ButtonBase with its Click) and TextBox with its TextChanged, plain as PLATFORM.md rule 1 says.
+// Stand-in for the Silverlight controls the XAML uses beyond Controls.cs: Button (ButtonBase with
+// its Click), TextBox with its TextChanged, ScrollViewer (holds its content, does not scroll),
+// plain as PLATFORM.md rule 1 says.
 // The device clicks a button through ButtonBase.RaiseClick.
 using System;
 using System.Windows;
@@ -22,6 +23,8 @@ namespace System.Windows.Controls.Primitives
 namespace System.Windows.Controls
 {
     public partial class Button : ButtonBase { }
+
+    public partial class ScrollViewer : ContentControl { }
 
     public partial class TextChangedEventArgs : RoutedEventArgs { }
 
