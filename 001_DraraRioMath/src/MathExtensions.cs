@@ -8,12 +8,12 @@ namespace DraraRio.Math
     /// </summary>
     public static class MathExtensions
     {
-        public static byte Bound(byte x, byte a, byte b)
+        public static byte Bound(this byte x, byte a, byte b)
         {
             return System.Math.Max(a, System.Math.Min(b, x));
         }
 
-        public static decimal Bound(decimal x, decimal a, decimal b)
+        public static decimal Bound(this decimal x, decimal a, decimal b)
         {
             return System.Math.Max(a, System.Math.Min(b, x));
         }
@@ -21,47 +21,47 @@ namespace DraraRio.Math
         /// <summary>
         /// With a NaN x, Math.Min and Math.Max pass the NaN through rather than clamping it.
         /// </summary>
-        public static double Bound(double x, double a, double b)
+        public static double Bound(this double x, double a, double b)
         {
             return System.Math.Max(a, System.Math.Min(b, x));
         }
 
-        public static float Bound(float x, float a, float b)
+        public static float Bound(this float x, float a, float b)
         {
             return System.Math.Max(a, System.Math.Min(b, x));
         }
 
-        public static int Bound(int x, int a, int b)
+        public static int Bound(this int x, int a, int b)
         {
             return System.Math.Max(a, System.Math.Min(b, x));
         }
 
-        public static long Bound(long x, long a, long b)
+        public static long Bound(this long x, long a, long b)
         {
             return System.Math.Max(a, System.Math.Min(b, x));
         }
 
-        public static sbyte Bound(sbyte x, sbyte a, sbyte b)
+        public static sbyte Bound(this sbyte x, sbyte a, sbyte b)
         {
             return System.Math.Max(a, System.Math.Min(b, x));
         }
 
-        public static short Bound(short x, short a, short b)
+        public static short Bound(this short x, short a, short b)
         {
             return System.Math.Max(a, System.Math.Min(b, x));
         }
 
-        public static uint Bound(uint x, uint a, uint b)
+        public static uint Bound(this uint x, uint a, uint b)
         {
             return System.Math.Max(a, System.Math.Min(b, x));
         }
 
-        public static ulong Bound(ulong x, ulong a, ulong b)
+        public static ulong Bound(this ulong x, ulong a, ulong b)
         {
             return System.Math.Max(a, System.Math.Min(b, x));
         }
 
-        public static ushort Bound(ushort x, ushort a, ushort b)
+        public static ushort Bound(this ushort x, ushort a, ushort b)
         {
             return System.Math.Max(a, System.Math.Min(b, x));
         }
@@ -72,7 +72,8 @@ namespace DraraRio.Math
         static private Random random;
         public enum NoiseType
         {
-            Uniform = 0
+            Uniform = 0,
+            WhiteLinearNoise = 1
         }
         /// <summary>
         /// Calling this more than once keeps the first generator, so its sequence is not reseeded.
@@ -85,7 +86,7 @@ namespace DraraRio.Math
             }
         }
         /// <summary>
-        /// For Uniform, returns an integer in [0, sigma), so sigma 10 gives 0 to 9 and sigma 0
+        /// For Uniform and WhiteLinearNoise, returns an integer in [0, sigma), so sigma 10 gives 0 to 9 and sigma 0
         /// gives 0. A negative sigma makes Random.Next throw.
         /// </summary>
         static public int GetNoiseINT(NoiseType type, int sigma)
@@ -95,6 +96,7 @@ namespace DraraRio.Math
             switch (type)
             {
                 case NoiseType.Uniform:
+                case NoiseType.WhiteLinearNoise:
                     return random.Next(sigma);
             }
             return 0;
