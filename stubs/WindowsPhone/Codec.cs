@@ -27,7 +27,18 @@ namespace System.Windows.Media.Imaging
         /// <summary>Encodes premultiplied ARGB pixels as a JPEG of that quality (0-100).</summary>
         internal static void EncodeJpeg(int[] pixels, int w, int h, Stream s, int quality)
         {
-            // JPEG has no alpha: each pixel is un-premultiplied and written as its colour.
+            new StbImageWriteSharp.ImageWriter().WriteJpg(Colours(pixels, w, h), w, h, StbImageWriteSharp.ColorComponents.RedGreenBlue, s, quality);
+        }
+
+        /// <summary>Encodes premultiplied ARGB pixels as a PNG of their colours (the device's shots).</summary>
+        internal static void EncodePng(int[] pixels, int w, int h, Stream s)
+        {
+            new StbImageWriteSharp.ImageWriter().WritePng(Colours(pixels, w, h), w, h, StbImageWriteSharp.ColorComponents.RedGreenBlue, s);
+        }
+
+        private static byte[] Colours(int[] pixels, int w, int h)
+        {
+            // Alpha is not written: each pixel is un-premultiplied and written as its colour.
             byte[] d = new byte[w * h * 3];
             for (int i = 0, j = 0; i < w * h; i++, j += 3)
             {
@@ -39,7 +50,7 @@ namespace System.Windows.Media.Imaging
                     d[j + k] = (byte)(a == 0 ? 0 : System.Math.Min(255, (c * 255 + a / 2) / a));
                 }
             }
-            new StbImageWriteSharp.ImageWriter().WriteJpg(d, w, h, StbImageWriteSharp.ColorComponents.RedGreenBlue, s, quality);
+            return d;
         }
     }
 }

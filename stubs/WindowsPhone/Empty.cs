@@ -7,5 +7,4 @@ namespace System.Windows.Documents { internal static class ImportedNamespace { }
 namespace System.Windows.Markup { internal static class ImportedNamespace { } }
 namespace System.Windows.Interop { internal static class ImportedNamespace { } }
 namespace System.Windows.Graphics { internal static class ImportedNamespace { } }
-namespace System.Windows.Controls.Primitives { internal static class ImportedNamespace { } }
 namespace Microsoft.Phone.Info { internal static class ImportedNamespace { } }
