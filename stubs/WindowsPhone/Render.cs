@@ -1,7 +1,8 @@
 // Stand-in for Silverlight's WriteableBitmap.Render: composites the element handed to it onto the
 // bitmap's premultiplied ARGB pixels, source-over. What it draws: a panel's (or border's, or
 // content host's) children in order, over the panel's Background; Image (its source at its
-// Width/Height, else its pixel size, fitted by its Stretch); Rectangle and Ellipse filled with a
+// Width/Height; else, in a Grid, stretched into its cell and aligned there as the phone's layout
+// does; else its pixel size; fitted by its Stretch); Rectangle and Ellipse filled with a
 // SolidColorBrush, LinearGradientBrush or RadialGradientBrush (RelativeToBoundingBox or Absolute
 // mapping, brush Opacity). Each element is placed by its Margin, Canvas.Left/Top (and its Grid
 // cell), under its RenderTransform (about RenderTransformOrigin) and, for the element handed in,
@@ -76,6 +77,14 @@ namespace System.Windows.Media.Imaging
             if (bs != null)
             {
                 double w = fe.Width, h = fe.Height;
+                if (double.IsNaN(w) && double.IsNaN(h) && fe.VisualParent is Grid && img.Stretch != Stretch.None && fe.ActualWidth > 0 && fe.ActualHeight > 0)
+                {
+                    // In a Grid the phone's layout stretches it into its cell (Uniform: the largest
+                    // size of the picture's aspect that fits); RenderElement aligns it there.
+                    double s = System.Math.Min(fe.ActualWidth / bs.PixelWidth, fe.ActualHeight / bs.PixelHeight);
+                    bool uniform = img.Stretch == Stretch.Uniform;
+                    return new Size(uniform ? bs.PixelWidth * s : fe.ActualWidth, uniform ? bs.PixelHeight * s : fe.ActualHeight);
+                }
                 if (double.IsNaN(w) && double.IsNaN(h)) { w = bs.PixelWidth; h = bs.PixelHeight; }
                 else if (double.IsNaN(w)) w = img.Stretch == Stretch.Fill ? bs.PixelWidth : h * bs.PixelWidth / System.Math.Max(1, bs.PixelHeight);
                 else if (double.IsNaN(h)) h = img.Stretch == Stretch.Fill ? bs.PixelHeight : w * bs.PixelHeight / System.Math.Max(1, bs.PixelWidth);
@@ -83,6 +92,8 @@ namespace System.Windows.Media.Imaging
             }
             return new Size(fe.ActualWidth, fe.ActualHeight);
         }
+
+        private static double Align(double room, double part) { return room > 0 ? room * part : 0; }
 
         private void RenderElement(UIElement e, Affine parent, double opacity)
         {
@@ -97,6 +108,12 @@ namespace System.Windows.Media.Imaging
             if (fe != null) { x += fe.Margin.Left; y += fe.Margin.Top; }
             Grid g = e.VisualParent as Grid;
             if (g != null) { x += g.ColumnOffset(Grid.GetColumn(e)); y += g.RowOffset(Grid.GetRow(e)); }
+            if (g != null && e is Image)
+            {
+                // A picture smaller than its cell sits where its alignment puts it (Stretch centres).
+                x += Align(fe.ActualWidth - box.Width, fe.HorizontalAlignment == HorizontalAlignment.Left ? 0 : fe.HorizontalAlignment == HorizontalAlignment.Right ? 1 : 0.5);
+                y += Align(fe.ActualHeight - box.Height, fe.VerticalAlignment == VerticalAlignment.Top ? 0 : fe.VerticalAlignment == VerticalAlignment.Bottom ? 1 : 0.5);
+            }
             Affine m = Affine.Translate(x, y).Then(parent);
             if (e.RenderTransform != null)
             {
