@@ -17,7 +17,6 @@ public enum ExifOrientation
 
 public partial class JpegInfo
 {
-    public string FileName;
     public ExifOrientation Orientation;
 }
 
@@ -26,7 +25,7 @@ public static partial class ExifReader
     /// <summary>Reads the JPEG's EXIF orientation; UNDEFINED when it has none.</summary>
     public static JpegInfo ReadJpeg(Stream stream, string fileName)
     {
-        JpegInfo info = new JpegInfo { FileName = fileName, Orientation = ExifOrientation.UNDEFINED };
+        JpegInfo info = new JpegInfo { Orientation = ExifOrientation.UNDEFINED };
         ExifIfd0Directory ifd0 = ImageMetadataReader.ReadMetadata(stream).OfType<ExifIfd0Directory>().FirstOrDefault();
         int orientation;
         if (ifd0 != null && ifd0.TryGetInt32(ExifDirectoryBase.TagOrientation, out orientation))

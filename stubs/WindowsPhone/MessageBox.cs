@@ -11,11 +11,6 @@ namespace System.Windows
 
     public static partial class MessageBox
     {
-        public static MessageBoxResult Show(string messageBoxText)
-        {
-            return Show(messageBoxText, "", MessageBoxButton.OK);
-        }
-
         public static MessageBoxResult Show(string messageBoxText, string caption, MessageBoxButton button)
         {
             MessageBoxResult answer = Device.NextMessageBoxAnswer;

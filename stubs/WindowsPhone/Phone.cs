@@ -55,8 +55,6 @@ namespace System.Windows.Navigation
         private readonly Microsoft.Phone.Controls.PhoneApplicationFrame frame;
         internal NavigationService(Microsoft.Phone.Controls.PhoneApplicationFrame frame) { this.frame = frame; }
         public bool CanGoBack { get { return frame.CanGoBack; } }
-        public Uri Source { get { return frame.Source; } }
-        public Uri CurrentSource { get { return frame.CurrentSource; } }
         public bool Navigate(Uri source) { return frame.Navigate(source); }
         public void GoBack() { frame.GoBack(); }
     }

@@ -63,7 +63,8 @@ namespace System.IO.IsolatedStorage
                     if (!(kv.Value is IConvertible))
                         throw new InvalidOperationException("The setting " + kv.Key + " of type " + kv.Value.GetType() + " cannot be saved here.");
                     string text = Convert.ToString(kv.Value, CultureInfo.InvariantCulture);
-                    w.WriteLine(Uri.EscapeDataString(kv.Key) + "\t" + kv.Value.GetType().AssemblyQualifiedName + "\t" + Uri.EscapeDataString(text));
+                    Type t = kv.Value.GetType();
+                    w.WriteLine(Uri.EscapeDataString(kv.Key) + "\t" + (t.Assembly == typeof(object).Assembly ? t.FullName : t.AssemblyQualifiedName) + "\t" + Uri.EscapeDataString(text));
                 }
         }
 

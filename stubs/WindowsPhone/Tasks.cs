@@ -61,8 +61,6 @@ namespace Microsoft.Phone.Tasks
 
     public partial class PhotoChooserTask : ChooserBase<PhotoResult>
     {
-        public bool ShowCamera { get; set; }
-
         public override void Show()
         {
             string file = Device.NextChooserPhoto;
@@ -84,7 +82,6 @@ namespace Microsoft.Phone.Tasks
     public partial class EmailComposeTask
     {
         public string To { get; set; }
-        public string Cc { get; set; }
         public string Subject { get; set; }
         public string Body { get; set; }
 

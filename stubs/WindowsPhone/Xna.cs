@@ -21,11 +21,6 @@ namespace Microsoft.Xna.Framework.Media
             return new Picture(path);
         }
 
-        public Picture SavePicture(string name, byte[] imageBuffer)
-        {
-            return SavePicture(name, new MemoryStream(imageBuffer));
-        }
-
         /// <summary>The token the Pictures hub hands to the app is the picture's name here.</summary>
         public Picture GetPictureFromToken(string token)
         {
@@ -46,11 +41,7 @@ namespace Microsoft.Xna.Framework.Media
 
         public string Name { get { return Path.GetFileName(path); } }
 
-        public DateTime Date { get { return File.GetLastWriteTime(path); } }
-
         public Stream GetImage() { return new MemoryStream(File.ReadAllBytes(path)); }
-
-        public Stream GetThumbnail() { return GetImage(); }
 
         public void Dispose() { }
     }
