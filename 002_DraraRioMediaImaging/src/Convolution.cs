@@ -256,45 +256,45 @@ namespace DraraRio.Media.Imaging
                     byte xr = Convert.ToByte(MathExtensions.Bound((acr / this.norm), 0, 255));
                     byte xg = Convert.ToByte(MathExtensions.Bound((acg / this.norm), 0, 255));
                     byte xb = Convert.ToByte(MathExtensions.Bound((acb / this.norm), 0, 255));
-                    dst[(y + 1) * w + x] = (int)(0xff000000 | (((int)xr) << 16) | (((int)xg) << 8) | ((int)xb));
+                    dst[(y + 1) * w + x + 1] = (int)(0xff000000 | (((int)xr) << 16) | (((int)xg) << 8) | ((int)xb));
                     
                     // Slide the window: each row's values move one place left, and only the
-                    // right-hand sample is read from src.
+                    // new right-hand sample (column x + 3) is read from src.
                     c00r = c10r;
                     c10r = c20r;
-                    c20r = (src[y * w + x + 2] & 0x00ff0000) >> 16;
+                    c20r = (src[y * w + x + 3] & 0x00ff0000) >> 16;
                     c01r = c11r;
                     c11r = c21r;
-                    c21r = (src[(y + 1) * w + x + 2] & 0x00ff0000) >> 16;
+                    c21r = (src[(y + 1) * w + x + 3] & 0x00ff0000) >> 16;
                     c02r = c12r;
                     c12r = c22r;
-                    c22r = (src[(y + 2) * w + x + 2] & 0x00ff0000) >> 16;
+                    c22r = (src[(y + 2) * w + x + 3] & 0x00ff0000) >> 16;
 
                     c00g = c10g;
                     c10g = c20g;
-                    c20g = (src[y * w + x + 2] & 0x0000ff00) >> 8;
+                    c20g = (src[y * w + x + 3] & 0x0000ff00) >> 8;
                     c01g = c11g;
                     c11g = c21g;
-                    c21g = (src[(y + 1) * w + x + 2] & 0x0000ff00) >> 8;
+                    c21g = (src[(y + 1) * w + x + 3] & 0x0000ff00) >> 8;
                     c02g = c12g;
                     c12g = c22g;
-                    c22g = (src[(y + 2) * w + x + 2] & 0x0000ff00) >> 8;
+                    c22g = (src[(y + 2) * w + x + 3] & 0x0000ff00) >> 8;
 
                     c00b = c10b;
                     c10b = c20b;
-                    c20b = (src[y * w + x + 2] & 0x000000ff);
+                    c20b = (src[y * w + x + 3] & 0x000000ff);
                     c01b = c11b;
                     c11b = c21b;
-                    c21b = (src[(y + 1) * w + x + 2] & 0x000000ff);
+                    c21b = (src[(y + 1) * w + x + 3] & 0x000000ff);
                     c02b = c12b;
                     c12b = c22b;
-                    c22b = (src[(y + 2) * w + x + 2] & 0x000000ff);                    
+                    c22b = (src[(y + 2) * w + x + 3] & 0x000000ff);                    
                 }
             }
 
-            // The loop above writes only rows 1..h-3 and columns 0..w-4. Rows 0, h-2 and h-1 and
-            // the last three columns are copied from src, so afterwards every dst pixel has been
-            // set.
+            // The loop above writes only rows 1..h-3 and columns 1..w-3 (the window's centre).
+            // Rows 0, h-2 and h-1 and columns 0, w-2 and w-1 are copied from src, so afterwards
+            // every dst pixel has been set.
             for (var x = 0; x < w; x++)
             {
                 dst[0 * w + x] = src[0 * w + x];
@@ -304,7 +304,7 @@ namespace DraraRio.Media.Imaging
 
             for (var y = 0; y < h; y++)
             {
-                dst[y * w + (w - 3)] = src[y * w + (w - 3)];
+                dst[y * w + 0] = src[y * w + 0];
                 dst[y * w + (w - 2)] = src[y * w + (w - 2)];
                 dst[y * w + (w - 1)] = src[y * w + (w - 1)];
             }

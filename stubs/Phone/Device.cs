@@ -245,10 +245,17 @@ namespace Phone
         }
 
         /// <summary>The picture shown by the page's image element: the visible image with a picture,
-        /// the last in the tree (a preview stands over the image).</summary>
+        /// the last in the tree (a preview stands over the image), not a slider's histogram.</summary>
         public BitmapSource ShownPicture()
         {
-            return Tree(Page, true).OfType<Image>().Select(i => i.Source as BitmapSource).LastOrDefault(s => s != null && s.PixelWidth > 0);
+            return Tree(Page, true).OfType<Image>().Where(i => !InSlider(i)).Select(i => i.Source as BitmapSource).LastOrDefault(s => s != null && s.PixelWidth > 0);
+        }
+
+        private static bool InSlider(UIElement e)
+        {
+            for (; e != null; e = e.VisualParent)
+                if (e is DraraRio.Phone.Controls.HSlider) return true;
+            return false;
         }
 
         private void Shot(string file)
