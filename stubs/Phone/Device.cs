@@ -203,9 +203,8 @@ namespace Phone
         private void Pinch(FrameworkElement e, double factor)
         {
             MultiTouchBehavior b = MultiTouchBehavior.Find(e) ?? throw new ArgumentException("no multi-touch behaviour");
-            TimeSpan early = b.TouchEnableTime - DateTime.Now;
-            if (early > TimeSpan.Zero)
-                System.Threading.Thread.Sleep(early);
+            while (DateTime.Now < b.TouchEnableTime)
+                System.Threading.Thread.Sleep(1);
             if (!b.Pinch(factor, Center(e)))
                 output.WriteLine("pinch: not taken");
         }
