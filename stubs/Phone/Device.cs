@@ -154,7 +154,8 @@ namespace Phone
 
         private void Tap(FrameworkElement e)
         {
-            ButtonBase b = e as ButtonBase;
+            // A user control that is one button (a gallery thumbnail) takes the tap on that button.
+            ButtonBase b = e as ButtonBase ?? (e is UserControl ? ((UserControl)e).Content as ButtonBase : null);
             if (b != null)
                 b.RaiseClick();
             else
