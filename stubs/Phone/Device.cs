@@ -154,7 +154,8 @@ namespace Phone
 
         private void Tap(FrameworkElement e)
         {
-            ButtonBase b = e as ButtonBase;
+            // a user control that is a button inside (a gallery image) is clicked through it
+            ButtonBase b = e as ButtonBase ?? (e is UserControl ? ((UserControl)e).Content as ButtonBase : null);
             if (b != null)
                 b.RaiseClick();
             else
