@@ -154,7 +154,7 @@ namespace Phone
 
         private void Tap(FrameworkElement e)
         {
-            // A user control that is one button (a gallery thumbnail) takes the tap on that button.
+            // a user control that is a button inside (a gallery image) is clicked through it
             ButtonBase b = e as ButtonBase ?? (e is UserControl ? ((UserControl)e).Content as ButtonBase : null);
             if (b != null)
                 b.RaiseClick();
@@ -204,9 +204,8 @@ namespace Phone
         private void Pinch(FrameworkElement e, double factor)
         {
             MultiTouchBehavior b = MultiTouchBehavior.Find(e) ?? throw new ArgumentException("no multi-touch behaviour");
-            TimeSpan early = b.TouchEnableTime - DateTime.Now;
-            if (early > TimeSpan.Zero)
-                System.Threading.Thread.Sleep(early);
+            while (DateTime.Now < b.TouchEnableTime)
+                System.Threading.Thread.Sleep(1);
             if (!b.Pinch(factor, Center(e)))
                 output.WriteLine("pinch: not taken");
         }
