@@ -116,14 +116,11 @@ namespace DraraRio.Tests
         }
 
         [Fact]
-        public void InfoShowsSizeAspectAndTheRgbHistogramsAndNeedsAPicture()
+        public void InfoShowsSizeAspectAndTheRgbHistograms()
         {
             PhoneRun.NewPhone();
             string output;
-            global::Phone.Device device = PhoneRun.Run(out output, "rotate landscape", "menu info");
-            Assert.Equal("MainPage", PageName(device));
-
-            device = PhoneRun.Run(out output, Choose("red.jpg", (x, y) => 0xFF0000, 1600, 1000), "menu open", "rotate landscape", "menu info", "show");
+            global::Phone.Device device = PhoneRun.Run(out output, Choose("red.jpg", (x, y) => 0xFF0000, 1600, 1000), "menu open", "rotate landscape", "menu info", "show");
             Assert.Contains("text: size: 1.6 MP", output);
             Assert.Contains("text: width: 1600 pixels", output);
             Assert.Contains("text: height: 1000 pixels", output);

@@ -758,9 +758,6 @@ namespace DraraRio.PhotoStudio
 
         private void MenuInfo_Click(object sender, RoutedEventArgs e)
         {
-            // InfoPage reads the current picture in its constructor: no picture, no page.
-            if (!bitmapQueue.IsImageNonEmpty()) return;
-
             // Start navigation
             app.RootFrame.Navigate(new Uri("/InfoPage.xaml", UriKind.Relative));
         }
