@@ -19,21 +19,11 @@ namespace DraraRio.Tests
             return 0x808080;
         }
 
-        /// <summary>The app's settings object clears the settings singleton when it is finalized; on the
-        /// phone one lives per process, here the last run's is finalized now, not during the next run.</summary>
-        private static global::Phone.Device Run(out string output, params string[] script)
-        {
-            DraraRio.PhotoStudio.ApplicationSettings.S = null;
-            GC.Collect();
-            GC.WaitForPendingFinalizers();
-            return PhoneRun.Run(out output, script);
-        }
-
         private static global::Phone.Device Edit(out string output, int w, int h, params string[] script)
         {
             PhoneRun.NewPhone();
             string photo = PhoneRun.Picture("edit.jpg", w, h, Quadrants);
-            return Run(out output, new[] { "choose " + photo, "menu open" }.Concat(script).ToArray());
+            return PhoneRun.Run(out output, new[] { "choose " + photo, "menu open" }.Concat(script).ToArray());
         }
 
         private static WriteableBitmap Opened()
@@ -96,7 +86,7 @@ namespace DraraRio.Tests
         {
             string output;
             PhoneRun.NewPhone();
-            Run(out output, "menu undo", "menu redo");
+            PhoneRun.Run(out output, "menu undo", "menu redo");
             Assert.Contains("menu undo: disabled", output);
             Assert.Contains("menu redo: disabled", output);
 
@@ -158,16 +148,24 @@ namespace DraraRio.Tests
         }
 
         [Fact]
-        public void PinchZoomsWithinTheLimitsAndDoubleTapResets()
+        public void PinchZoomsAndDragPansWithinTheLimitsAndDoubleTapResets()
         {
-            // A crop's default selection is 70% of what is shown, so its size in picture pixels
-            // tells the zoom: 280 x 210 unzoomed, 168 x 126 (the part shown) at x2, about a tenth at the x10 limit.
+            // A crop's default selection is 70% of what is shown, so its size and place in picture
+            // pixels tell the zoom and pan: 280 x 210 unzoomed, 168 x 126 (of the part shown) at x2,
+            // about a tenth at the x10 limit.
             string output;
-            Edit(out output, 400, 300, "pinch multiTouchImage 2", "menu crop", "tap btbOk", Shot("z0"), "menu undo",
+            WriteableBitmap o = Opened();
+            global::Phone.Device d = Edit(out output, 400, 300, "pinch multiTouchImage 2", "menu crop", "tap btbOk", Shot("z0"), "menu undo",
                 "pinch multiTouchImage 100", "menu crop", "tap btbOk", Shot("z1"), "menu undo",
-                "pinch multiTouchImage 3", "doubletap multiTouchImageGrid", "menu crop", "tap btbOk", Shot("z2"));
+                "pinch multiTouchImage 3", "doubletap multiTouchImageGrid", "menu crop", "tap btbOk", Shot("z2"), "menu undo",
+                "pinch multiTouchImage 2", "drag multiTouchImage 0 0 1000 1000", "menu crop", "tap btbOk", Shot("z3"));
             Assert.DoesNotContain("not taken", output);
-            Assert.Equal(new[] { "168x126", "30x22", "280x210" }, Sizes(output));
+            Assert.Equal(new[] { "168x126", "30x22", "280x210", "168x126" }, Sizes(output));
+            // Panned as far as it goes: the picture's top-left corner at the screen's, the selection
+            // from picture (36, 45).
+            WriteableBitmap p = PhoneRun.Shown(d);
+            for (int x = 140; x < 168; x += 3)
+                Assert.Equal(Pixel(o, 36 + x, 45 + 100), Pixel(p, x, 100));
         }
     }
 }

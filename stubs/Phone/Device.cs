@@ -194,9 +194,17 @@ namespace Phone
             return GestureService.Find(e) ?? throw new ArgumentException("no gesture listener");
         }
 
+        /// <summary>One finger dragged: the gesture listener hears it, and the multi-touch behaviour
+        /// under the element, if any, pans with it when it listens.</summary>
         private void Drag(FrameworkElement e, double x1, double y1, double x2, double y2)
         {
             Listener(e).RaiseDrag(e, new Point(x1, y1), new Point(x2, y2));
+            MultiTouchBehavior b = MultiTouchBehavior.Find(e);
+            if (b == null)
+                return;
+            while (b.TouchEnable && DateTime.Now < b.TouchEnableTime)
+                System.Threading.Thread.Sleep(1);
+            b.Drag(x2 - x1, y2 - y1);
         }
 
         /// <summary>Two fingers on the element: the multi-touch behaviour under it zooms, as a user's
