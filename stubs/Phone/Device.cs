@@ -202,18 +202,23 @@ namespace Phone
             MultiTouchBehavior b = MultiTouchBehavior.Find(e);
             if (b == null)
                 return;
-            while (b.TouchEnable && DateTime.Now < b.TouchEnableTime)
-                System.Threading.Thread.Sleep(1);
+            if (b.TouchEnable)
+                WaitForTouch(b);
             b.Drag(x2 - x1, y2 - y1);
         }
 
-        /// <summary>Two fingers on the element: the multi-touch behaviour under it zooms, as a user's
-        /// fingers come after the behaviour's enable time.</summary>
+        /// <summary>A user's fingers come after the behaviour's enable time.</summary>
+        private static void WaitForTouch(MultiTouchBehavior b)
+        {
+            while (DateTime.Now < b.TouchEnableTime)
+                System.Threading.Thread.Sleep(1);
+        }
+
+        /// <summary>Two fingers on the element: the multi-touch behaviour under it zooms.</summary>
         private void Pinch(FrameworkElement e, double factor)
         {
             MultiTouchBehavior b = MultiTouchBehavior.Find(e) ?? throw new ArgumentException("no multi-touch behaviour");
-            while (DateTime.Now < b.TouchEnableTime)
-                System.Threading.Thread.Sleep(1);
+            WaitForTouch(b);
             if (!b.Pinch(factor, Center(e)))
                 output.WriteLine("pinch: not taken");
         }
