@@ -17,8 +17,6 @@ namespace System.Windows
         public SilverlightHost Host { get; private set; } = new SilverlightHost();
 
         public event EventHandler<ApplicationUnhandledExceptionEventArgs> UnhandledException;
-        public event EventHandler Startup;
-        public event EventHandler Exit;
 
         public Application()
         {
@@ -49,8 +47,6 @@ namespace System.Windows
     public partial class Settings
     {
         public bool EnableFrameRateCounter { get; set; }
-        public bool EnableRedrawRegions { get; set; }
-        public bool EnableCacheVisualization { get; set; }
     }
 }
 

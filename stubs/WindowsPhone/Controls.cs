@@ -32,13 +32,10 @@ namespace System.Windows.Controls
     {
         public static readonly DependencyProperty LeftProperty = DependencyProperty.RegisterAttached("Left", typeof(double), typeof(Canvas), new PropertyMetadata(0.0));
         public static readonly DependencyProperty TopProperty = DependencyProperty.RegisterAttached("Top", typeof(double), typeof(Canvas), new PropertyMetadata(0.0));
-        public static readonly DependencyProperty ZIndexProperty = DependencyProperty.RegisterAttached("ZIndex", typeof(int), typeof(Canvas), new PropertyMetadata(0));
         public static double GetLeft(UIElement element) { return (double)element.GetValue(LeftProperty); }
         public static void SetLeft(UIElement element, double length) { element.SetValue(LeftProperty, length); }
         public static double GetTop(UIElement element) { return (double)element.GetValue(TopProperty); }
         public static void SetTop(UIElement element, double length) { element.SetValue(TopProperty, length); }
-        public static int GetZIndex(UIElement element) { return (int)element.GetValue(ZIndexProperty); }
-        public static void SetZIndex(UIElement element, int value) { element.SetValue(ZIndexProperty, value); }
     }
 
     public enum Orientation { Vertical, Horizontal }
@@ -76,14 +73,11 @@ namespace System.Windows.Controls
     {
         public static readonly DependencyProperty RowProperty = DependencyProperty.RegisterAttached("Row", typeof(int), typeof(Grid), new PropertyMetadata(0));
         public static readonly DependencyProperty ColumnProperty = DependencyProperty.RegisterAttached("Column", typeof(int), typeof(Grid), new PropertyMetadata(0));
-        public static readonly DependencyProperty RowSpanProperty = DependencyProperty.RegisterAttached("RowSpan", typeof(int), typeof(Grid), new PropertyMetadata(1));
         public static readonly DependencyProperty ColumnSpanProperty = DependencyProperty.RegisterAttached("ColumnSpan", typeof(int), typeof(Grid), new PropertyMetadata(1));
         public static int GetRow(UIElement element) { return (int)element.GetValue(RowProperty); }
         public static void SetRow(UIElement element, int value) { element.SetValue(RowProperty, value); }
         public static int GetColumn(UIElement element) { return (int)element.GetValue(ColumnProperty); }
         public static void SetColumn(UIElement element, int value) { element.SetValue(ColumnProperty, value); }
-        public static int GetRowSpan(UIElement element) { return (int)element.GetValue(RowSpanProperty); }
-        public static void SetRowSpan(UIElement element, int value) { element.SetValue(RowSpanProperty, value); }
         public static int GetColumnSpan(UIElement element) { return (int)element.GetValue(ColumnSpanProperty); }
         public static void SetColumnSpan(UIElement element, int value) { element.SetValue(ColumnSpanProperty, value); }
 
@@ -181,7 +175,6 @@ namespace System.Windows.Controls
         public Brush BorderBrush { get; set; }
         public Thickness BorderThickness { get; set; }
         public Thickness Padding { get; set; }
-        public CornerRadius CornerRadius { get; set; }
         public UIElement Child
         {
             get { return child; }
@@ -201,10 +194,7 @@ namespace System.Windows.Controls
         public double FontSize { get; set; } = 20;
         public FontWeight FontWeight { get; set; }
         public bool IsEnabled { get; set; } = true;
-        public bool IsTabStop { get; set; } = true;
-        public HorizontalAlignment HorizontalContentAlignment { get; set; }
-        public VerticalAlignment VerticalContentAlignment { get; set; }
-        public bool Focus() { RaiseGotFocus(); return true; }
+        public bool Focus() { return true; }
     }
 
     public partial class ContentControl : Control
@@ -243,7 +233,6 @@ namespace System.Windows.Controls
         public FontFamily FontFamily { get; set; }
         public double FontSize { get; set; } = 20;
         public FontWeight FontWeight { get; set; }
-        public FontStyle FontStyle { get; set; }
         public TextWrapping TextWrapping { get; set; }
         public TextAlignment TextAlignment { get; set; }
         public Thickness Padding { get; set; }

@@ -99,7 +99,6 @@ namespace System.Windows
                 dp.Metadata.PropertyChangedCallback(this, new DependencyPropertyChangedEventArgs { Property = dp, OldValue = old, NewValue = value });
         }
 
-        public void ClearValue(DependencyProperty dp) { values.Remove(dp); }
     }
 
     public enum Visibility { Visible, Collapsed }
@@ -107,7 +106,6 @@ namespace System.Windows
     public enum VerticalAlignment { Top, Center, Bottom, Stretch }
     public enum TextAlignment { Center, Left, Right, Justify }
     public enum TextWrapping { Wrap, NoWrap }
-    public enum FontStyle { Normal, Italic }
 
     public partial struct Point
     {
@@ -122,8 +120,6 @@ namespace System.Windows
         public double Width { get; set; }
         public double Height { get; set; }
         public Size(double width, double height) : this() { Width = width; Height = height; }
-        public static Size Empty { get { return new Size(double.NegativeInfinity, double.NegativeInfinity); } }
-        public bool IsEmpty { get { return Width < 0; } }
     }
 
     public partial struct Rect
@@ -139,9 +135,6 @@ namespace System.Windows
         public double Top { get { return Y; } }
         public double Right { get { return X + Width; } }
         public double Bottom { get { return Y + Height; } }
-        public bool IsEmpty { get { return Width < 0; } }
-        public static Rect Empty { get { return new Rect { X = double.PositiveInfinity, Y = double.PositiveInfinity, Width = double.NegativeInfinity, Height = double.NegativeInfinity }; } }
-        public bool Contains(Point p) { return p.X >= X && p.X <= X + Width && p.Y >= Y && p.Y <= Y + Height; }
         public override string ToString() { return X + "," + Y + "," + Width + "," + Height; }
     }
 
@@ -153,21 +146,6 @@ namespace System.Windows
         public double Bottom { get; set; }
         public Thickness(double uniformLength) : this(uniformLength, uniformLength, uniformLength, uniformLength) { }
         public Thickness(double left, double top, double right, double bottom) : this() { Left = left; Top = top; Right = right; Bottom = bottom; }
-    }
-
-    public partial struct CornerRadius
-    {
-        public double TopLeft { get; set; }
-        public double TopRight { get; set; }
-        public double BottomRight { get; set; }
-        public double BottomLeft { get; set; }
-        public CornerRadius(double uniformRadius) : this() { TopLeft = TopRight = BottomRight = BottomLeft = uniformRadius; }
-    }
-
-    public partial struct Duration
-    {
-        public TimeSpan TimeSpan { get; private set; }
-        public Duration(TimeSpan timeSpan) : this() { TimeSpan = timeSpan; }
     }
 
     /// <summary>The UI thread's dispatcher, reached from any thread (Deployment.Current.Dispatcher).</summary>

@@ -16,7 +16,6 @@ namespace System.Windows
         public Visibility Visibility { get { return (Visibility)GetValue(VisibilityProperty); } set { SetValue(VisibilityProperty, value); } }
         public double Opacity { get { return (double)GetValue(OpacityProperty); } set { SetValue(OpacityProperty, value); } }
         public Transform RenderTransform { get; set; }
-        public Point RenderTransformOrigin { get; set; }
         public Geometry Clip { get; set; }
         public bool IsHitTestVisible { get; set; } = true;
 
@@ -30,11 +29,6 @@ namespace System.Windows
         public event MouseEventHandler MouseLeave;
         public event KeyEventHandler KeyDown;
         public event KeyEventHandler KeyUp;
-        public event RoutedEventHandler GotFocus;
-        public event RoutedEventHandler LostFocus;
-
-        public bool CaptureMouse() { return true; }
-        public void ReleaseMouseCapture() { }
 
         internal void RaiseMouseLeftButtonDown(MouseButtonEventArgs e) { if (MouseLeftButtonDown != null) MouseLeftButtonDown(this, e); }
         internal void RaiseMouseLeftButtonUp(MouseButtonEventArgs e) { if (MouseLeftButtonUp != null) MouseLeftButtonUp(this, e); }
@@ -43,8 +37,6 @@ namespace System.Windows
         internal void RaiseMouseLeave(MouseEventArgs e) { if (MouseLeave != null) MouseLeave(this, e); }
         internal void RaiseKeyDown(KeyEventArgs e) { if (KeyDown != null) KeyDown(this, e); }
         internal void RaiseKeyUp(KeyEventArgs e) { if (KeyUp != null) KeyUp(this, e); }
-        internal void RaiseGotFocus() { if (GotFocus != null) GotFocus(this, new RoutedEventArgs { OriginalSource = this }); }
-        internal void RaiseLostFocus() { if (LostFocus != null) LostFocus(this, new RoutedEventArgs { OriginalSource = this }); }
 
         /// <summary>The elements this one holds directly (panel children, content, child).</summary>
         internal virtual IEnumerable<UIElement> LogicalChildren { get { yield break; } }
@@ -67,6 +59,8 @@ namespace System.Windows
             return new Point(x, y);
         }
 
+        public void InvalidateMeasure() { }
+
         public GeneralTransform TransformToVisual(UIElement visual)
         {
             Point p = new Point(0, 0);
@@ -78,9 +72,6 @@ namespace System.Windows
             return new TranslateTransform { X = p.X, Y = p.Y };
         }
 
-        public void UpdateLayout() { }
-        public void InvalidateArrange() { }
-        public void InvalidateMeasure() { }
     }
 
     public partial class FrameworkElement : UIElement
@@ -92,10 +83,6 @@ namespace System.Windows
 
         public double Width { get { return (double)GetValue(WidthProperty); } set { SetValue(WidthProperty, value); } }
         public double Height { get { return (double)GetValue(HeightProperty); } set { SetValue(HeightProperty, value); } }
-        public double MinWidth { get; set; }
-        public double MinHeight { get; set; }
-        public double MaxWidth { get; set; } = double.PositiveInfinity;
-        public double MaxHeight { get; set; } = double.PositiveInfinity;
         public Thickness Margin { get { return (Thickness)GetValue(MarginProperty); } set { SetValue(MarginProperty, value); } }
         public HorizontalAlignment HorizontalAlignment { get; set; } = HorizontalAlignment.Stretch;
         public VerticalAlignment VerticalAlignment { get; set; } = VerticalAlignment.Stretch;
@@ -155,7 +142,6 @@ namespace System.Windows
         public event RoutedEventHandler Loaded;
         public event RoutedEventHandler Unloaded;
         public event SizeChangedEventHandler SizeChanged;
-        public event EventHandler LayoutUpdated;
 
         internal Size lastSize;
 

@@ -25,11 +25,8 @@ namespace System.Windows.Media.Imaging
         internal virtual void OnSourceSet() { }
     }
 
-    public enum BitmapCreateOptions { None, DelayCreation, IgnoreImageCache, BackgroundCreation }
-
     public partial class BitmapImage : BitmapSource
     {
-        public BitmapCreateOptions CreateOptions { get; set; }
         public Uri UriSource { get; set; }
         public BitmapImage() { }
         public BitmapImage(Uri uriSource) { UriSource = uriSource; }

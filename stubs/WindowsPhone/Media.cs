@@ -98,12 +98,6 @@ namespace System.Windows.Media
 
     public abstract partial class ImageSource : DependencyObject { }
 
-    public partial class ImageBrush : Brush
-    {
-        public ImageSource ImageSource { get; set; }
-        public Stretch Stretch { get; set; } = Stretch.Fill;
-    }
-
     public enum Stretch { None, Fill, Uniform, UniformToFill }
 
     public abstract partial class GeneralTransform : DependencyObject
@@ -139,17 +133,6 @@ namespace System.Windows.Media
         public double CenterY { get; set; }
         public double Rotation { get; set; }
         public override Point Transform(Point point) { return new Point(CenterX + (point.X - CenterX) * ScaleX + TranslateX, CenterY + (point.Y - CenterY) * ScaleY + TranslateY); }
-    }
-
-    public partial class TransformGroup : Transform
-    {
-        public Collection<Transform> Children { get; set; } = new Collection<Transform>();
-        public override Point Transform(Point point)
-        {
-            foreach (Transform t in Children)
-                point = t.Transform(point);
-            return point;
-        }
     }
 
     public abstract partial class Geometry : DependencyObject { }

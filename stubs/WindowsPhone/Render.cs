@@ -5,7 +5,7 @@
 // does; else its pixel size; fitted by its Stretch); Rectangle and Ellipse filled with a
 // SolidColorBrush, LinearGradientBrush or RadialGradientBrush (RelativeToBoundingBox or Absolute
 // mapping, brush Opacity). Each element is placed by its Margin, Canvas.Left/Top (and its Grid
-// cell), under its RenderTransform (about RenderTransformOrigin) and, for the element handed in,
+// cell), under its RenderTransform and, for the element handed in,
 // under the transform given. Element Opacity and Visibility are kept.
 // Text is NOT drawn: there is no font rasterizer here, so a TextBlock paints nothing. Shape
 // strokes, clips and rounded corners are not drawn either. Sampling is nearest pixel, no
@@ -116,10 +116,7 @@ namespace System.Windows.Media.Imaging
             }
             Affine m = Affine.Translate(x, y).Then(parent);
             if (e.RenderTransform != null)
-            {
-                double ox = e.RenderTransformOrigin.X * box.Width, oy = e.RenderTransformOrigin.Y * box.Height;
-                m = Affine.Translate(-ox, -oy).Then(Affine.Of(e.RenderTransform)).Then(Affine.Translate(ox, oy)).Then(m);
-            }
+                m = Affine.Of(e.RenderTransform).Then(m);
 
             if (e is TextBlock) return;
 

@@ -690,11 +690,6 @@ namespace System.Windows
                     double[] n = Numbers(s);
                     return n.Length == 1 ? new Thickness(n[0]) : n.Length == 2 ? new Thickness(n[0], n[1], n[0], n[1]) : new Thickness(n[0], n[1], n[2], n[3]);
                 }
-                if (t == typeof(CornerRadius))
-                {
-                    double[] n = Numbers(s);
-                    return n.Length == 1 ? new CornerRadius(n[0]) : new CornerRadius { TopLeft = n[0], TopRight = n[1], BottomRight = n[2], BottomLeft = n[3] };
-                }
                 if (t == typeof(GridLength))
                 {
                     if (s.Equals("Auto", StringComparison.OrdinalIgnoreCase))
@@ -728,12 +723,8 @@ namespace System.Windows
                     return typeof(FontWeights).GetProperty(s, BindingFlags.Public | BindingFlags.Static | BindingFlags.IgnoreCase).GetValue(null);
                 if (t == typeof(Uri))
                     return new Uri(s, UriKind.RelativeOrAbsolute);
-                if (t.IsAssignableFrom(typeof(BitmapImage)))
-                    return new BitmapImage(new Uri(s, UriKind.RelativeOrAbsolute));
                 if (t == typeof(TimeSpan))
                     return TimeSpan.Parse(s, CultureInfo.InvariantCulture);
-                if (t == typeof(Duration))
-                    return new Duration(TimeSpan.Parse(s, CultureInfo.InvariantCulture));
                 MethodInfo parse = t.GetMethod("Parse", BindingFlags.Public | BindingFlags.Static, null, new[] { typeof(string) }, null);
                 if (parse != null)
                     return parse.Invoke(null, new object[] { s });
