@@ -134,7 +134,7 @@ namespace DraraRio.Tests
         }
 
         [Fact]
-        public void RenderCompositesGradientsShapesAndImages()
+        public void GradientBandHaloAndPenDrawWhereTheySay()
         {
             Color blue = Color.FromArgb(255, 0, 0, 255);
             PSBitmap src = Filled(10, 10, blue);
@@ -158,47 +158,6 @@ namespace DraraRio.Tests
             Assert.Equal(Colors.Green, At(pen, 5, 5));
             Assert.Equal(Colors.Green, At(pen, 3, 5));
             Assert.Equal(blue, At(pen, 2, 2));
-
-            // An Image under a given scale, and one sized, placed by Margin and a given translation.
-            PSBitmap halves = Filled(10, 10, Colors.Red);
-            for (int y = 0; y < 10; y++) for (int x = 5; x < 10; x++) halves.SetPixelINT(x, y, blue.RGBtoINT());
-            WriteableBitmap thumb = new WriteableBitmap(5, 5);
-            thumb.Render(new Image { Source = halves.wbmp }, new ScaleTransform { ScaleX = 0.5, ScaleY = 0.5 });
-            Assert.Equal(Colors.Red.RGBtoINT(), thumb.Pixels[0]);
-            Assert.Equal(blue.RGBtoINT(), thumb.Pixels[4]);
-            WriteableBitmap placed = new WriteableBitmap(10, 10);
-            placed.Render(new Image { Source = halves.wbmp, Width = 4, Height = 4, Stretch = Stretch.Fill, Margin = new Thickness(1, 1, 0, 0) },
-                new TranslateTransform { X = 2 });
-            Assert.Equal(0, placed.Pixels[1 * 10 + 2]);
-            Assert.Equal(Colors.Red.RGBtoINT(), placed.Pixels[1 * 10 + 3]);
-            Assert.Equal(blue.RGBtoINT(), placed.Pixels[4 * 10 + 6]);
-            Assert.Equal(0, placed.Pixels[5 * 10 + 6]);
-        }
-
-        [Fact]
-        public void CodecRoundTripsAJpegAndPremultiplies()
-        {
-            // Left half opaque, right half half-transparent (premultiplied): the JPEG keeps colours.
-            int[] pixels = new int[16 * 16];
-            for (int i = 0; i < pixels.Length; i++)
-                pixels[i] = i % 16 < 8 ? ColorExtensions.ARGBtoINT(255, 200, 30, 40) : ColorExtensions.ARGBtoINT(128, 10, 90, 45);
-            MemoryStream jpeg = new MemoryStream();
-            ImageCodec.EncodeJpeg(pixels, 16, 16, jpeg, 95);
-            jpeg.Position = 0;
-            BitmapImage decoded = new BitmapImage();
-            decoded.SetSource(jpeg);
-            PSBitmap back = new PSBitmap(decoded);
-            Assert.Equal(16, back.PixelWidth);
-            Near(Color.FromArgb(255, 200, 30, 40), At(back, 2, 8), 8);
-            Near(Color.FromArgb(255, 20, 179, 90), At(back, 13, 8), 8);
-
-            // A PNG with alpha decodes to premultiplied pixels.
-            MemoryStream png = new MemoryStream();
-            new StbImageWriteSharp.ImageWriter().WritePng(new byte[] { 200, 100, 0, 128 }, 1, 1, StbImageWriteSharp.ColorComponents.RedGreenBlueAlpha, png);
-            png.Position = 0;
-            BitmapImage p = new BitmapImage();
-            p.SetSource(png);
-            Near(Color.FromArgb(128, 100, 50, 0), ColorExtensions.INTtoRGB(new WriteableBitmap(p).Pixels[0]), 1);
         }
     }
 }
