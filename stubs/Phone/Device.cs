@@ -98,7 +98,7 @@ namespace Phone
                 case "show": Show(); break;
                 case "shot": Shot(rest); break;
                 case "deactivate": PhoneApplicationService.Current.RaiseDeactivated(); break;
-                case "activate": PhoneApplicationService.Current.RaiseActivated(true); break;
+                case "activate": PhoneApplicationService.Current.RaiseActivated(); break;
                 case "close": Close(); return false;
                 default: throw new ArgumentException("unknown action");
             }
@@ -233,7 +233,6 @@ namespace Phone
         {
             TextBox t = (TextBox)e;
             t.Text = text;
-            t.RaiseKeyDown(new KeyEventArgs { Key = Key.Enter, OriginalSource = t });
             t.RaiseKeyUp(new KeyEventArgs { Key = Key.Enter, OriginalSource = t });
         }
 

@@ -23,21 +23,9 @@ namespace System.Windows
             Current = this;
             AddThemeResources();
         }
-
-        internal bool RaiseUnhandledException(Exception ex)
-        {
-            ApplicationUnhandledExceptionEventArgs e = new ApplicationUnhandledExceptionEventArgs(ex);
-            if (UnhandledException != null) UnhandledException(this, e);
-            return e.Handled;
-        }
     }
 
-    public partial class ApplicationUnhandledExceptionEventArgs : EventArgs
-    {
-        public Exception ExceptionObject { get; private set; }
-        public bool Handled { get; set; }
-        public ApplicationUnhandledExceptionEventArgs(Exception ex) { ExceptionObject = ex; }
-    }
+    public partial class ApplicationUnhandledExceptionEventArgs : EventArgs { }
 
     public partial class SilverlightHost
     {
@@ -55,7 +43,6 @@ namespace System.Windows.Resources
     public partial class StreamResourceInfo
     {
         public Stream Stream { get; private set; }
-        public string ContentType { get; private set; }
-        public StreamResourceInfo(Stream stream, string contentType) { Stream = stream; ContentType = contentType; }
+        public StreamResourceInfo(Stream stream) { Stream = stream; }
     }
 }

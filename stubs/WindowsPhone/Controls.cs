@@ -15,9 +15,6 @@ namespace System.Windows.Controls
         private readonly UIElement owner;
         internal UIElementCollection(UIElement owner) { this.owner = owner; }
         protected override void InsertItem(int index, UIElement item) { item.VisualParent = owner; base.InsertItem(index, item); }
-        protected override void SetItem(int index, UIElement item) { this[index].VisualParent = null; item.VisualParent = owner; base.SetItem(index, item); }
-        protected override void RemoveItem(int index) { this[index].VisualParent = null; base.RemoveItem(index); }
-        protected override void ClearItems() { foreach (UIElement e in this) e.VisualParent = null; base.ClearItems(); }
     }
 
     public partial class Panel : FrameworkElement
@@ -172,9 +169,6 @@ namespace System.Windows.Controls
     {
         private UIElement child;
         public Brush Background { get; set; }
-        public Brush BorderBrush { get; set; }
-        public Thickness BorderThickness { get; set; }
-        public Thickness Padding { get; set; }
         public UIElement Child
         {
             get { return child; }
@@ -185,15 +179,11 @@ namespace System.Windows.Controls
 
     public partial class Control : FrameworkElement
     {
-        public Brush Background { get; set; }
         public Brush Foreground { get; set; }
-        public Brush BorderBrush { get; set; }
         public Thickness BorderThickness { get; set; }
         public Thickness Padding { get; set; }
         public FontFamily FontFamily { get; set; }
         public double FontSize { get; set; } = 20;
-        public FontWeight FontWeight { get; set; }
-        public bool IsEnabled { get; set; } = true;
         public bool Focus() { return true; }
     }
 
@@ -235,7 +225,6 @@ namespace System.Windows.Controls
         public FontWeight FontWeight { get; set; }
         public TextWrapping TextWrapping { get; set; }
         public TextAlignment TextAlignment { get; set; }
-        public Thickness Padding { get; set; }
     }
 
     public partial class Image : FrameworkElement
@@ -247,9 +236,6 @@ namespace System.Windows.Controls
     public partial class ProgressBar : Control
     {
         public bool IsIndeterminate { get; set; }
-        public double Value { get; set; }
-        public double Minimum { get; set; }
-        public double Maximum { get; set; } = 100;
     }
 }
 
@@ -260,14 +246,9 @@ namespace System.Windows.Shapes
         public Brush Fill { get; set; }
         public Brush Stroke { get; set; }
         public double StrokeThickness { get; set; } = 1;
-        public Stretch Stretch { get; set; }
     }
 
-    public partial class Rectangle : Shape
-    {
-        public double RadiusX { get; set; }
-        public double RadiusY { get; set; }
-    }
+    public partial class Rectangle : Shape { }
 
     public partial class Ellipse : Shape { }
 }

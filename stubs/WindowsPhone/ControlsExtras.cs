@@ -12,10 +12,10 @@ namespace System.Windows.Controls.Primitives
     {
         public event RoutedEventHandler Click;
 
-        /// <summary>A tap on the button, raised by the device: Click, when the button is enabled.</summary>
+        /// <summary>A tap on the button, raised by the device: Click.</summary>
         internal void RaiseClick()
         {
-            if (IsEnabled && Click != null) Click(this, new RoutedEventArgs { OriginalSource = this });
+            if (Click != null) Click(this, new RoutedEventArgs { OriginalSource = this });
         }
     }
 }
@@ -34,9 +34,6 @@ namespace System.Windows.Controls
     {
         private string text = "";
         public bool IsReadOnly { get; set; }
-        public int MaxLength { get; set; }
-        public TextAlignment TextAlignment { get; set; }
-        public TextWrapping TextWrapping { get; set; }
 
         /// <summary>Setting a different text raises TextChanged, as typing does.</summary>
         public string Text

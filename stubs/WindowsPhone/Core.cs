@@ -14,14 +14,11 @@ namespace System.Windows
         public object DefaultValue { get; private set; }
         public PropertyChangedCallback PropertyChangedCallback { get; private set; }
         public PropertyMetadata(object defaultValue) { DefaultValue = defaultValue; }
-        public PropertyMetadata(PropertyChangedCallback propertyChangedCallback) { PropertyChangedCallback = propertyChangedCallback; }
         public PropertyMetadata(object defaultValue, PropertyChangedCallback propertyChangedCallback) { DefaultValue = defaultValue; PropertyChangedCallback = propertyChangedCallback; }
     }
 
     public partial struct DependencyPropertyChangedEventArgs
     {
-        public DependencyProperty Property { get; internal set; }
-        public object OldValue { get; internal set; }
         public object NewValue { get; internal set; }
     }
 
@@ -33,7 +30,6 @@ namespace System.Windows
         public Type PropertyType { get; private set; }
         public Type OwnerType { get; private set; }
         public PropertyMetadata Metadata { get; private set; }
-        public bool IsAttached { get; private set; }
 
         public static DependencyProperty Register(string name, Type propertyType, Type ownerType, PropertyMetadata typeMetadata)
         {
@@ -44,9 +40,7 @@ namespace System.Windows
 
         public static DependencyProperty RegisterAttached(string name, Type propertyType, Type ownerType, PropertyMetadata defaultMetadata)
         {
-            DependencyProperty dp = Register(name, propertyType, ownerType, defaultMetadata);
-            dp.IsAttached = true;
-            return dp;
+            return Register(name, propertyType, ownerType, defaultMetadata);
         }
 
         internal object GetDefault()
@@ -75,8 +69,6 @@ namespace System.Windows
 
         public Dispatcher Dispatcher { get { return Deployment.Current.Dispatcher; } }
 
-        public bool CheckAccess() { return Dispatcher.CheckAccess(); }
-
         public object GetValue(DependencyProperty dp)
         {
             object v;
@@ -96,7 +88,7 @@ namespace System.Windows
             object old = GetValue(dp);
             values[dp] = value;
             if (dp.Metadata != null && dp.Metadata.PropertyChangedCallback != null && !Equals(old, value))
-                dp.Metadata.PropertyChangedCallback(this, new DependencyPropertyChangedEventArgs { Property = dp, OldValue = old, NewValue = value });
+                dp.Metadata.PropertyChangedCallback(this, new DependencyPropertyChangedEventArgs { NewValue = value });
         }
 
     }
@@ -104,8 +96,8 @@ namespace System.Windows
     public enum Visibility { Visible, Collapsed }
     public enum HorizontalAlignment { Left, Center, Right, Stretch }
     public enum VerticalAlignment { Top, Center, Bottom, Stretch }
-    public enum TextAlignment { Center, Left, Right, Justify }
-    public enum TextWrapping { Wrap, NoWrap }
+    public enum TextAlignment { Center }
+    public enum TextWrapping { Wrap }
 
     public partial struct Point
     {
@@ -130,7 +122,6 @@ namespace System.Windows
         public double Height { get; set; }
         public Rect(double x, double y, double width, double height) : this() { X = x; Y = y; Width = width; Height = height; }
         public Rect(Point p1, Point p2) : this(Math.Min(p1.X, p2.X), Math.Min(p1.Y, p2.Y), Math.Abs(p2.X - p1.X), Math.Abs(p2.Y - p1.Y)) { }
-        public Rect(Point location, Size size) : this(location.X, location.Y, size.Width, size.Height) { }
         public double Left { get { return X; } }
         public double Top { get { return Y; } }
         public double Right { get { return X + Width; } }
@@ -166,7 +157,6 @@ namespace System.Windows
 
     public partial class SizeChangedEventArgs : RoutedEventArgs
     {
-        public Size PreviousSize { get; internal set; }
         public Size NewSize { get; internal set; }
     }
 
@@ -188,10 +178,6 @@ namespace System.Windows.Threading
     {
         private readonly Queue<Action> queue = new Queue<Action>();
         private readonly object gate = new object();
-        internal System.Threading.Thread Thread;
-
-        public bool CheckAccess() { return Thread == null || Thread == System.Threading.Thread.CurrentThread; }
-
         public void BeginInvoke(Action a) { lock (gate) { queue.Enqueue(a); System.Threading.Monitor.PulseAll(gate); } }
 
         public void BeginInvoke(Delegate d, params object[] args) { BeginInvoke(() => d.DynamicInvoke(args)); }

@@ -11,10 +11,8 @@ namespace System.Windows
     public partial class UIElement : DependencyObject
     {
         public static readonly DependencyProperty VisibilityProperty = DependencyProperty.Register("Visibility", typeof(Visibility), typeof(UIElement), new PropertyMetadata(Visibility.Visible));
-        public static readonly DependencyProperty OpacityProperty = DependencyProperty.Register("Opacity", typeof(double), typeof(UIElement), new PropertyMetadata(1.0));
 
         public Visibility Visibility { get { return (Visibility)GetValue(VisibilityProperty); } set { SetValue(VisibilityProperty, value); } }
-        public double Opacity { get { return (double)GetValue(OpacityProperty); } set { SetValue(OpacityProperty, value); } }
         public Transform RenderTransform { get; set; }
         public Geometry Clip { get; set; }
         public bool IsHitTestVisible { get; set; } = true;
@@ -27,7 +25,6 @@ namespace System.Windows
         public event MouseEventHandler MouseMove;
         public event MouseEventHandler MouseEnter;
         public event MouseEventHandler MouseLeave;
-        public event KeyEventHandler KeyDown;
         public event KeyEventHandler KeyUp;
 
         internal void RaiseMouseLeftButtonDown(MouseButtonEventArgs e) { if (MouseLeftButtonDown != null) MouseLeftButtonDown(this, e); }
@@ -35,7 +32,6 @@ namespace System.Windows
         internal void RaiseMouseMove(MouseEventArgs e) { if (MouseMove != null) MouseMove(this, e); }
         internal void RaiseMouseEnter(MouseEventArgs e) { if (MouseEnter != null) MouseEnter(this, e); }
         internal void RaiseMouseLeave(MouseEventArgs e) { if (MouseLeave != null) MouseLeave(this, e); }
-        internal void RaiseKeyDown(KeyEventArgs e) { if (KeyDown != null) KeyDown(this, e); }
         internal void RaiseKeyUp(KeyEventArgs e) { if (KeyUp != null) KeyUp(this, e); }
 
         /// <summary>The elements this one holds directly (panel children, content, child).</summary>
@@ -87,15 +83,11 @@ namespace System.Windows
         public HorizontalAlignment HorizontalAlignment { get; set; } = HorizontalAlignment.Stretch;
         public VerticalAlignment VerticalAlignment { get; set; } = VerticalAlignment.Stretch;
         public string Name { get; set; }
-        public object Tag { get; set; }
         public Style Style { get; set; }
-        public Cursor Cursor { get; set; }
         public ResourceDictionary Resources { get; set; } = new ResourceDictionary();
 
         /// <summary>The size the device gives a page (its screen); none for other elements.</summary>
         internal Size? HostSize;
-
-        public DependencyObject Parent { get { return VisualParent; } }
 
         /// <summary>Inherited down the tree, as on the phone.</summary>
         public object DataContext
@@ -150,10 +142,8 @@ namespace System.Windows
 
         internal void RaiseSizeChanged()
         {
-            Size now = new Size(ActualWidth, ActualHeight);
-            Size before = lastSize;
-            lastSize = now;
-            if (SizeChanged != null) SizeChanged(this, new SizeChangedEventArgs { OriginalSource = this, PreviousSize = before, NewSize = now });
+            lastSize = new Size(ActualWidth, ActualHeight);
+            if (SizeChanged != null) SizeChanged(this, new SizeChangedEventArgs { OriginalSource = this, NewSize = lastSize });
         }
 
         /// <summary>Names of the XAML this element was loaded from (its namescope), when it is a component's root.</summary>

@@ -26,16 +26,12 @@ namespace System.Windows.Input
     public delegate void MouseEventHandler(object sender, MouseEventArgs e);
     public delegate void MouseButtonEventHandler(object sender, MouseButtonEventArgs e);
 
-    public enum Key { None, Back, Tab, Enter, Shift, Ctrl, Alt, Escape, Space, Unknown }
+    public enum Key { None, Enter }
 
     public partial class KeyEventArgs : RoutedEventArgs
     {
         public Key Key { get; set; }
-        public int PlatformKeyCode { get; set; }
-        public bool Handled { get; set; }
     }
 
     public delegate void KeyEventHandler(object sender, KeyEventArgs e);
-
-    public partial class Cursor { }
 }

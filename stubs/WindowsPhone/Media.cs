@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.Reflection;
 using System.Windows;
 
 namespace System.Windows.Media
@@ -29,33 +28,15 @@ namespace System.Windows.Media
     {
         public static Color Black { get { return Color.FromArgb(255, 0, 0, 0); } }
         public static Color Blue { get { return Color.FromArgb(255, 0, 0, 255); } }
-        public static Color Brown { get { return Color.FromArgb(255, 165, 42, 42); } }
-        public static Color Cyan { get { return Color.FromArgb(255, 0, 255, 255); } }
-        public static Color DarkGray { get { return Color.FromArgb(255, 169, 169, 169); } }
         public static Color Gray { get { return Color.FromArgb(255, 128, 128, 128); } }
         public static Color Green { get { return Color.FromArgb(255, 0, 128, 0); } }
-        public static Color LightGray { get { return Color.FromArgb(255, 211, 211, 211); } }
-        public static Color Magenta { get { return Color.FromArgb(255, 255, 0, 255); } }
-        public static Color Orange { get { return Color.FromArgb(255, 255, 165, 0); } }
-        public static Color Purple { get { return Color.FromArgb(255, 128, 0, 128); } }
         public static Color Red { get { return Color.FromArgb(255, 255, 0, 0); } }
         public static Color Transparent { get { return Color.FromArgb(0, 255, 255, 255); } }
         public static Color White { get { return Color.FromArgb(255, 255, 255, 255); } }
         public static Color Yellow { get { return Color.FromArgb(255, 255, 255, 0); } }
-
-        /// <summary>A named colour, as XAML attribute strings name them; null when unknown.</summary>
-        internal static Color? FromName(string name)
-        {
-            PropertyInfo p = typeof(Colors).GetProperty(name, BindingFlags.Public | BindingFlags.Static | BindingFlags.IgnoreCase);
-            return p != null ? (Color?)p.GetValue(null) : null;
-        }
     }
 
-    public abstract partial class Brush : DependencyObject
-    {
-        public double Opacity { get; set; } = 1.0;
-        public Transform Transform { get; set; }
-    }
+    public abstract partial class Brush : DependencyObject { }
 
     public partial class SolidColorBrush : Brush
     {
@@ -72,14 +53,9 @@ namespace System.Windows.Media
 
     public partial class GradientStopCollection : Collection<GradientStop> { }
 
-    public enum BrushMappingMode { Absolute, RelativeToBoundingBox }
-    public enum GradientSpreadMethod { Pad, Reflect, Repeat }
-
     public abstract partial class GradientBrush : Brush
     {
         public GradientStopCollection GradientStops { get; set; } = new GradientStopCollection();
-        public BrushMappingMode MappingMode { get; set; } = BrushMappingMode.RelativeToBoundingBox;
-        public GradientSpreadMethod SpreadMethod { get; set; }
     }
 
     public partial class LinearGradientBrush : GradientBrush
@@ -118,9 +94,7 @@ namespace System.Windows.Media
     {
         public double ScaleX { get; set; } = 1.0;
         public double ScaleY { get; set; } = 1.0;
-        public double CenterX { get; set; }
-        public double CenterY { get; set; }
-        public override Point Transform(Point point) { return new Point(CenterX + (point.X - CenterX) * ScaleX, CenterY + (point.Y - CenterY) * ScaleY); }
+        public override Point Transform(Point point) { return new Point(point.X * ScaleX, point.Y * ScaleY); }
     }
 
     public partial class CompositeTransform : Transform
@@ -129,10 +103,8 @@ namespace System.Windows.Media
         public double ScaleY { get; set; } = 1.0;
         public double TranslateX { get; set; }
         public double TranslateY { get; set; }
-        public double CenterX { get; set; }
-        public double CenterY { get; set; }
         public double Rotation { get; set; }
-        public override Point Transform(Point point) { return new Point(CenterX + (point.X - CenterX) * ScaleX + TranslateX, CenterY + (point.Y - CenterY) * ScaleY + TranslateY); }
+        public override Point Transform(Point point) { return new Point(point.X * ScaleX + TranslateX, point.Y * ScaleY + TranslateY); }
     }
 
     public abstract partial class Geometry : DependencyObject { }
@@ -162,9 +134,6 @@ namespace System.Windows
 
     public static partial class FontWeights
     {
-        public static FontWeight Normal { get { return new FontWeight { Weight = 400 }; } }
-        public static FontWeight Bold { get { return new FontWeight { Weight = 700 }; } }
         public static FontWeight SemiBold { get { return new FontWeight { Weight = 600 }; } }
-        public static FontWeight Light { get { return new FontWeight { Weight = 300 }; } }
     }
 }

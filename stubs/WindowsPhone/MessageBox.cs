@@ -7,7 +7,7 @@ namespace System.Windows
 {
     public enum MessageBoxButton { OK = 0, OKCancel = 1 }
 
-    public enum MessageBoxResult { None = 0, OK = 1, Cancel = 2, Yes = 6, No = 7 }
+    public enum MessageBoxResult { OK = 1, Cancel = 2 }
 
     public static partial class MessageBox
     {

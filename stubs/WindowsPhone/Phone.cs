@@ -14,33 +14,11 @@ using System.Windows.Navigation;
 
 namespace System.Windows.Navigation
 {
-    public enum NavigationMode { New, Back, Forward, Refresh }
+    public partial class NavigationEventArgs : EventArgs { }
 
-    public partial class NavigationEventArgs : EventArgs
-    {
-        public object Content { get; private set; }
-        public Uri Uri { get; private set; }
-        public NavigationMode NavigationMode { get; private set; }
-        internal NavigationEventArgs(object content, Uri uri, NavigationMode mode) { Content = content; Uri = uri; NavigationMode = mode; }
-    }
-
-    public partial class NavigatingCancelEventArgs : CancelEventArgs
-    {
-        public Uri Uri { get; private set; }
-        public NavigationMode NavigationMode { get; private set; }
-        internal NavigatingCancelEventArgs(Uri uri, NavigationMode mode) { Uri = uri; NavigationMode = mode; }
-    }
-
-    public partial class NavigationFailedEventArgs : EventArgs
-    {
-        public Exception Exception { get; private set; }
-        public Uri Uri { get; private set; }
-        public bool Handled { get; set; }
-        internal NavigationFailedEventArgs(Uri uri, Exception exception) { Uri = uri; Exception = exception; }
-    }
+    public partial class NavigationFailedEventArgs : EventArgs { }
 
     public delegate void NavigatedEventHandler(object sender, NavigationEventArgs e);
-    public delegate void NavigatingCancelEventHandler(object sender, NavigatingCancelEventArgs e);
     public delegate void NavigationFailedEventHandler(object sender, NavigationFailedEventArgs e);
 
     public sealed partial class NavigationContext
@@ -54,17 +32,15 @@ namespace System.Windows.Navigation
     {
         private readonly Microsoft.Phone.Controls.PhoneApplicationFrame frame;
         internal NavigationService(Microsoft.Phone.Controls.PhoneApplicationFrame frame) { this.frame = frame; }
-        public bool CanGoBack { get { return frame.CanGoBack; } }
-        public bool Navigate(Uri source) { return frame.Navigate(source); }
         public void GoBack() { frame.GoBack(); }
     }
 }
 
 namespace Microsoft.Phone.Controls
 {
-    public enum PageOrientation { None = 0, Portrait = 1, Landscape = 2, PortraitUp = 5, PortraitDown = 9, LandscapeLeft = 18, LandscapeRight = 34 }
+    public enum PageOrientation { Portrait = 1, Landscape = 2, PortraitUp = 5, PortraitDown = 9, LandscapeLeft = 18, LandscapeRight = 34 }
 
-    public enum SupportedPageOrientation { Portrait = 1, Landscape = 2, PortraitOrLandscape = 3 }
+    public enum SupportedPageOrientation { PortraitOrLandscape = 3 }
 
     public partial class OrientationChangedEventArgs : EventArgs
     {
@@ -75,43 +51,34 @@ namespace Microsoft.Phone.Controls
     public partial class PhoneApplicationPage : UserControl
     {
         public PageOrientation Orientation { get; set; } = PageOrientation.Portrait;
-        public SupportedPageOrientation SupportedOrientations { get; set; } = SupportedPageOrientation.Portrait;
+        public SupportedPageOrientation SupportedOrientations { get; set; }
         public NavigationService NavigationService { get; internal set; }
         public NavigationContext NavigationContext { get; internal set; }
-        /// <summary>The address this page was navigated to.</summary>
-        internal Uri Source;
 
         public event EventHandler<OrientationChangedEventArgs> OrientationChanged;
         public event EventHandler<CancelEventArgs> BackKeyPress;
 
         protected virtual void OnNavigatedTo(NavigationEventArgs e) { }
-        protected virtual void OnNavigatedFrom(NavigationEventArgs e) { }
-        protected virtual void OnNavigatingFrom(NavigatingCancelEventArgs e) { }
         protected virtual void OnBackKeyPress(CancelEventArgs e) { if (BackKeyPress != null) BackKeyPress(this, e); }
         protected virtual void OnOrientationChanged(OrientationChangedEventArgs e) { if (OrientationChanged != null) OrientationChanged(this, e); }
 
         internal void RaiseNavigatedTo(NavigationEventArgs e) { OnNavigatedTo(e); }
-        internal void RaiseNavigatedFrom(NavigationEventArgs e) { OnNavigatedFrom(e); }
-        internal void RaiseNavigatingFrom(NavigatingCancelEventArgs e) { OnNavigatingFrom(e); }
         internal void RaiseBackKeyPress(CancelEventArgs e) { OnBackKeyPress(e); }
 
         internal static bool IsPortrait(PageOrientation o) { return (o & PageOrientation.Portrait) != 0; }
 
         /// <summary>
-        /// The phone turned to o: a page that supports it takes it, gets the screen's size for it and
-        /// raises OrientationChanged. Returns whether the page's orientation changed.
+        /// The phone turned to o: the page (all of the project's support both) takes it, gets the
+        /// screen's size for it and raises OrientationChanged when it changed.
         /// </summary>
-        internal bool TakeOrientation(PageOrientation o)
+        internal void TakeOrientation(PageOrientation o)
         {
             bool portrait = IsPortrait(o);
-            if (portrait && SupportedOrientations == SupportedPageOrientation.Landscape) return false;
-            if (!portrait && SupportedOrientations == SupportedPageOrientation.Portrait) return false;
             bool changed = IsPortrait(Orientation) != portrait;
             Orientation = o;
             HostSize = portrait ? new Size(480, 800) : new Size(800, 480);
             if (changed)
                 OnOrientationChanged(new OrientationChangedEventArgs(o));
-            return changed;
         }
     }
 
@@ -123,12 +90,9 @@ namespace Microsoft.Phone.Controls
 
         /// <summary>The phone's orientation, set by the device (Rotate).</summary>
         public PageOrientation Orientation { get; private set; } = PageOrientation.PortraitUp;
-        public Uri Source { get; private set; }
-        public Uri CurrentSource { get; private set; }
         public bool CanGoBack { get { return backStack.Count > 0; } }
 
         public event NavigatedEventHandler Navigated;
-        public event NavigatingCancelEventHandler Navigating;
         public event NavigationFailedEventHandler NavigationFailed;
 
         public PhoneApplicationFrame()
@@ -153,9 +117,6 @@ namespace Microsoft.Phone.Controls
                     query[Uri.UnescapeDataString(k)] = eq < 0 ? "" : Uri.UnescapeDataString(pair.Substring(eq + 1).Replace('+', ' '));
                 }
 
-            if (!Leave(source, NavigationMode.New))
-                return false;
-
             PhoneApplicationPage page;
             try
             {
@@ -169,15 +130,13 @@ namespace Microsoft.Phone.Controls
             catch (Exception ex)
             {
                 if (ex is TargetInvocationException && ex.InnerException != null) ex = ex.InnerException;
-                NavigationFailedEventArgs f = new NavigationFailedEventArgs(source, ex);
-                if (NavigationFailed != null) NavigationFailed(this, f);
-                if (!f.Handled) throw ex;
-                return false;
+                if (NavigationFailed != null) NavigationFailed(this, new NavigationFailedEventArgs());
+                throw ex;
             }
             page.NavigationContext = new NavigationContext(query);
             PhoneApplicationPage old = Content as PhoneApplicationPage;
             if (old != null) backStack.Push(old);
-            Show(page, source, NavigationMode.New);
+            Show(page);
             return true;
         }
 
@@ -186,33 +145,16 @@ namespace Microsoft.Phone.Controls
         {
             if (backStack.Count == 0)
                 throw new InvalidOperationException("There is no page to go back to.");
-            if (!Leave(null, NavigationMode.Back))
-                return;
-            PhoneApplicationPage page = backStack.Pop();
-            Show(page, page.Source, NavigationMode.Back);
+            Show(backStack.Pop());
         }
 
-        private bool Leave(Uri to, NavigationMode mode)
-        {
-            NavigatingCancelEventArgs e = new NavigatingCancelEventArgs(to, mode);
-            if (Navigating != null) Navigating(this, e);
-            PhoneApplicationPage old = Content as PhoneApplicationPage;
-            if (!e.Cancel && old != null) old.RaiseNavigatingFrom(e);
-            return !e.Cancel;
-        }
-
-        private void Show(PhoneApplicationPage page, Uri source, NavigationMode mode)
+        private void Show(PhoneApplicationPage page)
         {
             PhoneApplicationPage old = Content as PhoneApplicationPage;
-            NavigationEventArgs e = new NavigationEventArgs(page, source, mode);
+            NavigationEventArgs e = new NavigationEventArgs();
             if (old != null)
-            {
-                old.RaiseNavigatedFrom(e);
                 RaiseUnloaded(old);
-            }
-            if (page.Source == null) page.Source = source;
             page.NavigationService = navigationService;
-            Source = CurrentSource = source;
             Content = page;
             page.TakeOrientation(Orientation);
             if (Navigated != null) Navigated(this, e);

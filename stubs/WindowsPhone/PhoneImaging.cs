@@ -38,30 +38,14 @@ namespace System.Windows
 {
     public partial class Application
     {
-        /// <summary>
-        /// "AssemblyName;component/path" (with or without a leading '/'): the resource that
-        /// assembly embeds under the logical name path; null when there is none.
-        /// </summary>
+        /// <summary>"AssemblyName;component/path": the resource that assembly embeds under the logical name path; null when there is none.</summary>
         public static StreamResourceInfo GetResourceStream(Uri uriResource)
         {
-            string s = uriResource.OriginalString.TrimStart('/');
-            int sep = s.IndexOf(";component/", StringComparison.OrdinalIgnoreCase);
-            if (sep < 0) return null;
-            string assemblyName = s.Substring(0, sep);
-            string path = s.Substring(sep + ";component/".Length);
-            Assembly assembly = null;
-            foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
-                if (string.Equals(a.GetName().Name, assemblyName, StringComparison.OrdinalIgnoreCase)) { assembly = a; break; }
-            if (assembly == null)
-            {
-                try { assembly = Assembly.Load(new AssemblyName(assemblyName)); }
-                catch (Exception) { return null; }
-            }
-            Stream stream = assembly.GetManifestResourceStream(path) ?? assembly.GetManifestResourceStream(path.Replace('\\', '/'));
-            if (stream == null) return null;
-            string ext = Path.GetExtension(path).ToLowerInvariant();
-            string type = ext == ".png" ? "image/png" : ext == ".jpg" || ext == ".jpeg" ? "image/jpeg" : ext == ".xaml" ? "application/xaml+xml" : "application/octet-stream";
-            return new StreamResourceInfo(stream, type);
+            string s = uriResource.OriginalString;
+            int sep = s.IndexOf(";component/", StringComparison.Ordinal);
+            Assembly assembly = Assembly.Load(new AssemblyName(s.Substring(0, sep)));
+            Stream stream = assembly.GetManifestResourceStream(s.Substring(sep + ";component/".Length));
+            return stream == null ? null : new StreamResourceInfo(stream);
         }
     }
 }

@@ -3,10 +3,9 @@
 // content host's) children in order, over the panel's Background; Image (its source at its
 // Width/Height; else, in a Grid, stretched into its cell and aligned there as the phone's layout
 // does; else its pixel size; fitted by its Stretch); Rectangle and Ellipse filled with a
-// SolidColorBrush, LinearGradientBrush or RadialGradientBrush (RelativeToBoundingBox or Absolute
-// mapping, brush Opacity). Each element is placed by its Margin, Canvas.Left/Top (and its Grid
-// cell), under its RenderTransform and, for the element handed in,
-// under the transform given. Element Opacity and Visibility are kept.
+// SolidColorBrush, LinearGradientBrush or RadialGradientBrush (relative to the bounding box).
+// Each element is placed by its Margin, Canvas.Left/Top (and its Grid cell), under its
+// RenderTransform and, for the element handed in, under the transform given. Visibility is kept.
 // Text is NOT drawn: there is no font rasterizer here, so a TextBlock paints nothing. Shape
 // strokes, clips and rounded corners are not drawn either. Sampling is nearest pixel, no
 // anti-aliasing.
@@ -25,7 +24,7 @@ namespace System.Windows.Media.Imaging
         {
             if (element == null) return;
             Affine m = transform != null ? Affine.Of(transform) : Affine.Identity;
-            RenderElement(element, m, 1.0);
+            RenderElement(element, m);
         }
 
         /// <summary>A 2-D affine map: x' = M11 x + M21 y + DX, y' = M12 x + M22 y + DY.</summary>
@@ -95,10 +94,9 @@ namespace System.Windows.Media.Imaging
 
         private static double Align(double room, double part) { return room > 0 ? room * part : 0; }
 
-        private void RenderElement(UIElement e, Affine parent, double opacity)
+        private void RenderElement(UIElement e, Affine parent)
         {
             if (e.Visibility != Visibility.Visible) return;
-            opacity *= e.Opacity;
             FrameworkElement fe = e as FrameworkElement;
             Size box = fe != null ? BoxOf(fe) : new Size(0, 0);
 
@@ -124,7 +122,7 @@ namespace System.Windows.Media.Imaging
             if (shape != null)
             {
                 if (shape.Fill != null)
-                    Fill(m, box, shape.Fill, opacity, e is Ellipse);
+                    Fill(m, box, shape.Fill, e is Ellipse);
                 return;
             }
 
@@ -133,15 +131,15 @@ namespace System.Windows.Media.Imaging
             {
                 BitmapSource bs = img.Source as BitmapSource;
                 if (bs != null && bs.PixelWidth > 0 && bs.PixelHeight > 0)
-                    DrawImage(m, box, bs, img.Stretch, opacity);
+                    DrawImage(m, box, bs, img.Stretch);
                 return;
             }
 
             Brush background = e is Panel ? ((Panel)e).Background : e is Border ? ((Border)e).Background : null;
             if (background != null)
-                Fill(m, box, background, opacity, false);
+                Fill(m, box, background, false);
             foreach (UIElement c in e.LogicalChildren.ToList())
-                RenderElement(c, m, opacity);
+                RenderElement(c, m);
         }
 
         /// <summary>
@@ -169,14 +167,10 @@ namespace System.Windows.Media.Imaging
                 }
         }
 
-        /// <summary>Source-over of a premultiplied ARGB pixel scaled by opacity.</summary>
-        private void Over(int index, int src, double opacity)
+        /// <summary>Source-over of a premultiplied ARGB pixel.</summary>
+        private void Over(int index, int src)
         {
             int sa = (src >> 24) & 255, sr = (src >> 16) & 255, sg = (src >> 8) & 255, sb = src & 255;
-            if (opacity < 1)
-            {
-                sa = (int)(sa * opacity + 0.5); sr = (int)(sr * opacity + 0.5); sg = (int)(sg * opacity + 0.5); sb = (int)(sb * opacity + 0.5);
-            }
             if (sa == 0 && sr == 0 && sg == 0 && sb == 0) return;
             int d = pixels[index], k = 255 - sa;
             int a = sa + (((d >> 24) & 255) * k + 127) / 255;
@@ -186,14 +180,13 @@ namespace System.Windows.Media.Imaging
             pixels[index] = (System.Math.Min(255, a) << 24) | (System.Math.Min(255, r) << 16) | (System.Math.Min(255, gg) << 8) | System.Math.Min(255, b);
         }
 
-        private static int Premultiply(Color c, double opacity)
+        private static int Premultiply(Color c)
         {
-            double a = c.A * opacity;
-            int ia = (int)(a + 0.5);
-            return (ia << 24) | ((int)(c.R * a / 255 + 0.5) << 16) | ((int)(c.G * a / 255 + 0.5) << 8) | (int)(c.B * a / 255 + 0.5);
+            double a = c.A;
+            return (c.A << 24) | ((int)(c.R * a / 255 + 0.5) << 16) | ((int)(c.G * a / 255 + 0.5) << 8) | (int)(c.B * a / 255 + 0.5);
         }
 
-        private void DrawImage(Affine m, Size box, BitmapSource bs, Stretch stretch, double opacity)
+        private void DrawImage(Affine m, Size box, BitmapSource bs, Stretch stretch)
         {
             int pw = bs.PixelWidth, ph = bs.PixelHeight;
             int[] src = bs.pixels == pixels ? (int[])pixels.Clone() : bs.pixels;
@@ -207,44 +200,36 @@ namespace System.Windows.Media.Imaging
             {
                 int u = (int)System.Math.Floor((lx - dx) / sx), v = (int)System.Math.Floor((ly - dy) / sy);
                 if (u >= 0 && u < pw && v >= 0 && v < ph)
-                    Over(i, src[v * pw + u], opacity);
+                    Over(i, src[v * pw + u]);
             });
         }
 
-        private void Fill(Affine m, Size box, Brush brush, double opacity, bool ellipse)
+        private void Fill(Affine m, Size box, Brush brush, bool ellipse)
         {
-            opacity *= brush.Opacity;
             double rx = box.Width / 2, ry = box.Height / 2;
-            Func<double, double, int> colour = BrushColour(brush, box, opacity);
+            Func<double, double, int> colour = BrushColour(brush, box);
             if (colour == null) return;
             Scan(m, box, (lx, ly, i) =>
             {
                 if (ellipse && System.Math.Pow((lx - rx) / rx, 2) + System.Math.Pow((ly - ry) / ry, 2) > 1) return;
-                Over(i, colour(lx, ly), 1.0);
+                Over(i, colour(lx, ly));
             });
         }
 
         /// <summary>The premultiplied colour of the brush at a point of the element's box.</summary>
-        private static Func<double, double, int> BrushColour(Brush brush, Size box, double opacity)
+        private static Func<double, double, int> BrushColour(Brush brush, Size box)
         {
             SolidColorBrush solid = brush as SolidColorBrush;
             if (solid != null)
             {
-                int c = Premultiply(solid.Color, opacity);
+                int c = Premultiply(solid.Color);
                 return (x, y) => c;
             }
             GradientBrush gb = brush as GradientBrush;
             if (gb == null || gb.GradientStops.Count == 0) return null;
             GradientStop[] stops = gb.GradientStops.OrderBy(s => s.Offset).ToArray();
-            bool relative = gb.MappingMode == BrushMappingMode.RelativeToBoundingBox;
-            // Brush points are in box fractions (relative) or in the element's own pixels (absolute).
-            Func<double, double, Point> toBrush = (x, y) => relative ? new Point(x / box.Width, y / box.Height) : new Point(x, y);
-            Func<double, double> spread = t =>
-            {
-                if (gb.SpreadMethod == GradientSpreadMethod.Repeat) return t - System.Math.Floor(t);
-                if (gb.SpreadMethod == GradientSpreadMethod.Reflect) { double f = System.Math.Abs(t) % 2; return f > 1 ? 2 - f : f; }
-                return t;
-            };
+            // Brush points are in box fractions.
+            Func<double, double, Point> toBrush = (x, y) => new Point(x / box.Width, y / box.Height);
 
             LinearGradientBrush lin = brush as LinearGradientBrush;
             if (lin != null)
@@ -254,7 +239,7 @@ namespace System.Windows.Media.Imaging
                 {
                     Point p = toBrush(x, y);
                     double t = len2 > 0 ? ((p.X - lin.StartPoint.X) * vx + (p.Y - lin.StartPoint.Y) * vy) / len2 : 0;
-                    return Premultiply(StopColour(stops, spread(t)), opacity);
+                    return Premultiply(StopColour(stops, t));
                 };
             }
 
@@ -268,7 +253,7 @@ namespace System.Windows.Media.Imaging
                 double cx = (rad.Center.X - rad.GradientOrigin.X) / rad.RadiusX, cy = (rad.Center.Y - rad.GradientOrigin.Y) / rad.RadiusY;
                 double a = cx * cx + cy * cy - 1, pc = px * cx + py * cy, pp = px * px + py * py;
                 double t = System.Math.Abs(a) < 1e-9 ? (pc != 0 ? pp / (2 * pc) : 0) : (pc - System.Math.Sqrt(System.Math.Max(0, pc * pc - a * pp))) / a;
-                return Premultiply(StopColour(stops, spread(t)), opacity);
+                return Premultiply(StopColour(stops, t));
             };
         }
 

@@ -11,18 +11,11 @@ namespace Microsoft.Phone.Shell
     public sealed partial class ClosingEventArgs : EventArgs { }
     public sealed partial class DeactivatedEventArgs : EventArgs { }
 
-    public sealed partial class ActivatedEventArgs : EventArgs
-    {
-        public bool IsApplicationInstancePreserved { get; private set; }
-        internal ActivatedEventArgs(bool preserved) { IsApplicationInstancePreserved = preserved; }
-    }
+    public sealed partial class ActivatedEventArgs : EventArgs { }
 
     public partial class PhoneApplicationService
     {
         public static PhoneApplicationService Current { get; private set; }
-
-        /// <summary>Kept while the app is deactivated, as on the phone.</summary>
-        public IDictionary<string, object> State { get; private set; } = new Dictionary<string, object>();
 
         public event EventHandler<LaunchingEventArgs> Launching;
         public event EventHandler<ClosingEventArgs> Closing;
@@ -34,13 +27,12 @@ namespace Microsoft.Phone.Shell
         internal void RaiseLaunching() { if (Launching != null) Launching(this, new LaunchingEventArgs()); }
         internal void RaiseClosing() { if (Closing != null) Closing(this, new ClosingEventArgs()); }
         internal void RaiseDeactivated() { if (Deactivated != null) Deactivated(this, new DeactivatedEventArgs()); }
-        internal void RaiseActivated(bool instancePreserved) { if (Activated != null) Activated(this, new ActivatedEventArgs(instancePreserved)); }
+        internal void RaiseActivated() { if (Activated != null) Activated(this, new ActivatedEventArgs()); }
     }
 
     public static partial class SystemTray
     {
         public static readonly DependencyProperty IsVisibleProperty = DependencyProperty.RegisterAttached("IsVisible", typeof(bool), typeof(SystemTray), new PropertyMetadata(true));
-        public static bool GetIsVisible(DependencyObject element) { return (bool)element.GetValue(IsVisibleProperty); }
         public static void SetIsVisible(DependencyObject element, bool isVisible) { element.SetValue(IsVisibleProperty, isVisible); }
     }
 }

@@ -1,15 +1,14 @@
 // Stand-in for the phone's IsolatedStorageSettings: the application's settings dictionary, saved
 // to a file in .NET's own isolated store (IsolatedStorageFile.GetUserStoreForApplication()).
-// Values are kept as text with their type name; the app stores bool, int and the like.
+// Values are kept as text with their type name; the app stores bool and int.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 
 namespace System.IO.IsolatedStorage
 {
-    public sealed partial class IsolatedStorageSettings : IDictionary<string, object>
+    public sealed partial class IsolatedStorageSettings
     {
         private const string FileName = "__ApplicationSettings";
         private static IsolatedStorageSettings applicationSettings;
@@ -45,10 +44,9 @@ namespace System.IO.IsolatedStorage
                 while ((line = r.ReadLine()) != null)
                 {
                     string[] p = line.Split(new[] { '\t' }, 3);
-                    if (p.Length < 3) continue;
                     Type t = Type.GetType(p[1]);
                     string text = Uri.UnescapeDataString(p[2]);
-                    values[Uri.UnescapeDataString(p[0])] = t.IsEnum ? Enum.Parse(t, text) : Convert.ChangeType(text, t, CultureInfo.InvariantCulture);
+                    values[Uri.UnescapeDataString(p[0])] = Convert.ChangeType(text, t, CultureInfo.InvariantCulture);
                 }
             }
         }
@@ -58,26 +56,7 @@ namespace System.IO.IsolatedStorage
             IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication();
             using (StreamWriter w = new StreamWriter(store.OpenFile(FileName, FileMode.Create, FileAccess.Write)))
                 foreach (KeyValuePair<string, object> kv in values)
-                {
-                    if (kv.Value == null) continue;
-                    if (!(kv.Value is IConvertible))
-                        throw new InvalidOperationException("The setting " + kv.Key + " of type " + kv.Value.GetType() + " cannot be saved here.");
-                    string text = Convert.ToString(kv.Value, CultureInfo.InvariantCulture);
-                    Type t = kv.Value.GetType();
-                    w.WriteLine(Uri.EscapeDataString(kv.Key) + "\t" + (t.Assembly == typeof(object).Assembly ? t.FullName : t.AssemblyQualifiedName) + "\t" + Uri.EscapeDataString(text));
-                }
-        }
-
-        public bool TryGetValue<T>(string key, out T value)
-        {
-            object o;
-            if (values.TryGetValue(key, out o) && o is T)
-            {
-                value = (T)o;
-                return true;
-            }
-            value = default(T);
-            return false;
+                    w.WriteLine(Uri.EscapeDataString(kv.Key) + "\t" + kv.Value.GetType().FullName + "\t" + Uri.EscapeDataString(Convert.ToString(kv.Value, CultureInfo.InvariantCulture)));
         }
 
         public bool Contains(string key) { return values.ContainsKey(key); }
@@ -87,22 +66,5 @@ namespace System.IO.IsolatedStorage
             get { return values[key]; }
             set { values[key] = value; }
         }
-
-        public void Add(string key, object value) { values.Add(key, value); }
-        public bool Remove(string key) { return values.Remove(key); }
-        public void Clear() { values.Clear(); }
-        public int Count { get { return values.Count; } }
-        public ICollection<string> Keys { get { return values.Keys; } }
-        public ICollection<object> Values { get { return values.Values; } }
-
-        bool IDictionary<string, object>.ContainsKey(string key) { return values.ContainsKey(key); }
-        bool IDictionary<string, object>.TryGetValue(string key, out object value) { return values.TryGetValue(key, out value); }
-        bool ICollection<KeyValuePair<string, object>>.IsReadOnly { get { return false; } }
-        void ICollection<KeyValuePair<string, object>>.Add(KeyValuePair<string, object> item) { values.Add(item.Key, item.Value); }
-        bool ICollection<KeyValuePair<string, object>>.Contains(KeyValuePair<string, object> item) { return ((ICollection<KeyValuePair<string, object>>)values).Contains(item); }
-        void ICollection<KeyValuePair<string, object>>.CopyTo(KeyValuePair<string, object>[] array, int arrayIndex) { ((ICollection<KeyValuePair<string, object>>)values).CopyTo(array, arrayIndex); }
-        bool ICollection<KeyValuePair<string, object>>.Remove(KeyValuePair<string, object> item) { return ((ICollection<KeyValuePair<string, object>>)values).Remove(item); }
-        IEnumerator<KeyValuePair<string, object>> IEnumerable<KeyValuePair<string, object>>.GetEnumerator() { return values.GetEnumerator(); }
-        IEnumerator IEnumerable.GetEnumerator() { return values.GetEnumerator(); }
     }
 }

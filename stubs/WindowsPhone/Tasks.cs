@@ -9,22 +9,17 @@ using Microsoft.Phone;
 
 namespace Microsoft.Phone.Tasks
 {
-    public enum TaskResult { None = 0, OK = 1, Cancel = 2 }
+    public enum TaskResult { OK = 1, Cancel = 2 }
 
     public partial class TaskEventArgs : EventArgs
     {
-        public TaskResult TaskResult { get; set; }
-        public Exception Error { get; set; }
-        public TaskEventArgs() { }
-        public TaskEventArgs(TaskResult taskResult) { TaskResult = taskResult; }
+        public TaskResult TaskResult { get; internal set; }
     }
 
     public partial class PhotoResult : TaskEventArgs
     {
         public Stream ChosenPhoto { get; internal set; }
         public string OriginalFileName { get; internal set; }
-        public PhotoResult() { }
-        public PhotoResult(TaskResult taskResult) : base(taskResult) { }
     }
 
     public abstract partial class ChooserBase<TTaskEventArgs> where TTaskEventArgs : TaskEventArgs
@@ -51,11 +46,11 @@ namespace Microsoft.Phone.Tasks
             if (file == null)
             {
                 Device.Output.WriteLine("[" + what + "] cancelled");
-                return new PhotoResult(TaskResult.Cancel);
+                return new PhotoResult { TaskResult = TaskResult.Cancel };
             }
             string path = Path.GetFullPath(file);
             Device.Output.WriteLine("[" + what + "] hands over " + path);
-            return new PhotoResult(TaskResult.OK) { ChosenPhoto = new MemoryStream(File.ReadAllBytes(path)), OriginalFileName = path };
+            return new PhotoResult { TaskResult = TaskResult.OK, ChosenPhoto = new MemoryStream(File.ReadAllBytes(path)), OriginalFileName = path };
         }
     }
 

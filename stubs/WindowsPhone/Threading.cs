@@ -2,8 +2,8 @@
 // SynchronizationContext (BackgroundWorker and await complete on it) and the pump the device runs.
 //
 // UIThread, for the device and the tests (internal, visible to "Phone" and the tests):
-//   UIThread.Install()      makes the calling thread the UI thread: Deployment.Current.Dispatcher
-//                           belongs to it, and SynchronizationContext.Current is UIThread.Context.
+//   UIThread.Install()      makes the calling thread the UI thread: SynchronizationContext.Current
+//                           is UIThread.Context.
 //   UIThread.Pump()         runs what is queued on the dispatcher and the timers that are due, and
 //                           waits for background work (operations counted by the context, as a
 //                           BackgroundWorker starts and completes them) until nothing is queued and
@@ -34,10 +34,10 @@ namespace System.Windows.Threading
         public TimeSpan Interval
         {
             get { return interval; }
-            set { interval = value; if (IsEnabled) due = UIThread.Now + Period; }
+            set { interval = value; if (enabled) due = UIThread.Now + Period; }
         }
 
-        public bool IsEnabled { get; private set; }
+        private bool enabled;
 
         public event EventHandler Tick;
 
@@ -46,19 +46,10 @@ namespace System.Windows.Threading
         public void Start()
         {
             due = UIThread.Now + Period;
-            if (!IsEnabled)
+            if (!enabled)
             {
-                IsEnabled = true;
+                enabled = true;
                 UIThread.AddTimer(this);
-            }
-        }
-
-        public void Stop()
-        {
-            if (IsEnabled)
-            {
-                IsEnabled = false;
-                UIThread.RemoveTimer(this);
             }
         }
 
@@ -84,22 +75,6 @@ namespace System.Windows
             Deployment.Current.Dispatcher.BeginInvoke(() => d(state));
         }
 
-        public override void Send(SendOrPostCallback d, object state)
-        {
-            if (Deployment.Current.Dispatcher.CheckAccess())
-            {
-                d(state);
-                return;
-            }
-            using (ManualResetEventSlim done = new ManualResetEventSlim())
-            {
-                Exception error = null;
-                Deployment.Current.Dispatcher.BeginInvoke(() => { try { d(state); } catch (Exception ex) { error = ex; } finally { done.Set(); } });
-                done.Wait();
-                if (error != null) throw error;
-            }
-        }
-
         public override void OperationStarted() { Interlocked.Increment(ref outstanding); }
 
         public override void OperationCompleted() { Interlocked.Decrement(ref outstanding); }
@@ -123,13 +98,10 @@ namespace System.Windows
 
         internal static void Install()
         {
-            Deployment.Current.Dispatcher.Thread = Thread.CurrentThread;
             SynchronizationContext.SetSynchronizationContext(Context);
         }
 
         internal static void AddTimer(Threading.DispatcherTimer t) { lock (timers) timers.Add(t); }
-
-        internal static void RemoveTimer(Threading.DispatcherTimer t) { lock (timers) timers.Remove(t); }
 
         /// <summary>Raises the ticks of the timers due at the clock's time; returns whether any ticked.</summary>
         private static bool RunDueTimers()

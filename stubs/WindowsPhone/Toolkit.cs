@@ -12,7 +12,7 @@ namespace Microsoft.Phone.Controls
 {
     public static partial class ContextMenuService
     {
-        /// <summary>Setting a menu on an element makes the element its owner: the menu's DataContext is the element's.</summary>
+        /// <summary>Setting a menu on an element makes the element its parent: the menu's DataContext is the element's.</summary>
         public static readonly DependencyProperty ContextMenuProperty = DependencyProperty.RegisterAttached("ContextMenu", typeof(ContextMenu), typeof(ContextMenuService), new PropertyMetadata(null, OnContextMenuChanged));
 
         public static ContextMenu GetContextMenu(DependencyObject element) { return (ContextMenu)element.GetValue(ContextMenuProperty); }
@@ -20,8 +20,6 @@ namespace Microsoft.Phone.Controls
 
         private static void OnContextMenuChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            ContextMenu old = e.OldValue as ContextMenu;
-            if (old != null) old.VisualParent = null;
             ContextMenu menu = e.NewValue as ContextMenu;
             if (menu != null) menu.VisualParent = d as UIElement;
         }
@@ -33,7 +31,6 @@ namespace Microsoft.Phone.Controls
         private readonly ContextMenu owner;
         internal MenuItemCollection(ContextMenu owner) { this.owner = owner; }
         protected override void InsertItem(int index, object item) { UIElement e = item as UIElement; if (e != null) e.VisualParent = owner; base.InsertItem(index, item); }
-        protected override void RemoveItem(int index) { UIElement e = this[index] as UIElement; if (e != null) e.VisualParent = null; base.RemoveItem(index); }
     }
 
     public partial class ContextMenu : Control
@@ -46,10 +43,7 @@ namespace Microsoft.Phone.Controls
 
         public ContextMenu() { Items = new MenuItemCollection(this); }
 
-        /// <summary>The element that holds the menu.</summary>
-        public DependencyObject Owner { get { return VisualParent; } }
-
-        /// <summary>Opening refreshes each item's IsEnabled from its Command; Opened and Closed follow.</summary>
+        /// <summary>Opening raises Opened, closing Closed.</summary>
         public bool IsOpen
         {
             get { return isOpen; }
@@ -59,11 +53,6 @@ namespace Microsoft.Phone.Controls
                 isOpen = value;
                 if (value)
                 {
-                    foreach (object o in Items)
-                    {
-                        MenuItem mi = o as MenuItem;
-                        if (mi != null) mi.IsEnabled = mi.CanRun();
-                    }
                     if (Opened != null) Opened(this, new RoutedEventArgs { OriginalSource = this });
                 }
                 else if (Closed != null) Closed(this, new RoutedEventArgs { OriginalSource = this });
@@ -95,8 +84,7 @@ namespace Microsoft.Phone.Controls
         /// </summary>
         internal bool Tap()
         {
-            IsEnabled = CanRun();
-            if (!IsEnabled) return false;
+            if (!CanRun()) return false;
             ContextMenu menu = VisualParent as ContextMenu;
             if (menu != null) menu.IsOpen = false;
             if (Click != null) Click(this, new RoutedEventArgs { OriginalSource = this });
@@ -109,18 +97,6 @@ namespace Microsoft.Phone.Controls
     public static partial class GestureService
     {
         public static readonly DependencyProperty GestureListenerProperty = DependencyProperty.RegisterAttached("GestureListener", typeof(GestureListener), typeof(GestureService), new PropertyMetadata(null));
-
-        /// <summary>The element's listener, made on first asking.</summary>
-        public static GestureListener GetGestureListener(DependencyObject obj)
-        {
-            GestureListener l = (GestureListener)obj.GetValue(GestureListenerProperty);
-            if (l == null)
-            {
-                l = new GestureListener();
-                obj.SetValue(GestureListenerProperty, l);
-            }
-            return l;
-        }
 
         public static void SetGestureListener(DependencyObject obj, GestureListener value) { obj.SetValue(GestureListenerProperty, value); }
 
@@ -164,30 +140,18 @@ namespace Microsoft.Phone.Controls
         }
     }
 
-    public partial class DragStartedGestureEventArgs : GestureEventArgs
-    {
-        public System.Windows.Controls.Orientation Direction { get; internal set; }
-    }
+    public partial class DragStartedGestureEventArgs : GestureEventArgs { }
 
     public partial class DragDeltaGestureEventArgs : GestureEventArgs
     {
         public double HorizontalChange { get; internal set; }
         public double VerticalChange { get; internal set; }
-        public System.Windows.Controls.Orientation Direction { get; internal set; }
     }
 
     public partial class DragCompletedGestureEventArgs : GestureEventArgs
     {
         public double HorizontalChange { get; internal set; }
         public double VerticalChange { get; internal set; }
-        public System.Windows.Controls.Orientation Direction { get; internal set; }
-    }
-
-    public partial class PinchStartedGestureEventArgs : GestureEventArgs { }
-
-    public partial class PinchGestureEventArgs : GestureEventArgs
-    {
-        public double DistanceRatio { get; internal set; }
     }
 
     public partial class GestureListener : DependencyObject
@@ -198,30 +162,16 @@ namespace Microsoft.Phone.Controls
         public event EventHandler<DragStartedGestureEventArgs> DragStarted;
         public event EventHandler<DragDeltaGestureEventArgs> DragDelta;
         public event EventHandler<DragCompletedGestureEventArgs> DragCompleted;
-        public event EventHandler<PinchStartedGestureEventArgs> PinchStarted;
-        public event EventHandler<PinchGestureEventArgs> PinchDelta;
-        public event EventHandler<PinchGestureEventArgs> PinchCompleted;
 
-        internal void RaiseTap(UIElement e, Point p) { if (Tap != null) Tap(e, new GestureEventArgs().At<GestureEventArgs>(e, p)); }
         internal void RaiseDoubleTap(UIElement e, Point p) { if (DoubleTap != null) DoubleTap(e, new GestureEventArgs().At<GestureEventArgs>(e, p)); }
-        internal void RaiseHold(UIElement e, Point p) { if (Hold != null) Hold(e, new GestureEventArgs().At<GestureEventArgs>(e, p)); }
 
         /// <summary>A drag on e from one point to another (relative to e): started, one delta, completed.</summary>
         internal void RaiseDrag(UIElement e, Point from, Point to)
         {
             double dx = to.X - from.X, dy = to.Y - from.Y;
-            System.Windows.Controls.Orientation dir = Math.Abs(dx) >= Math.Abs(dy) ? System.Windows.Controls.Orientation.Horizontal : System.Windows.Controls.Orientation.Vertical;
-            if (DragStarted != null) DragStarted(e, new DragStartedGestureEventArgs { Direction = dir }.At<DragStartedGestureEventArgs>(e, from));
-            if (DragDelta != null) DragDelta(e, new DragDeltaGestureEventArgs { HorizontalChange = dx, VerticalChange = dy, Direction = dir }.At<DragDeltaGestureEventArgs>(e, to));
-            if (DragCompleted != null) DragCompleted(e, new DragCompletedGestureEventArgs { HorizontalChange = dx, VerticalChange = dy, Direction = dir }.At<DragCompletedGestureEventArgs>(e, to));
-        }
-
-        /// <summary>A pinch on e around point p whose finger distance ends at factor times the start.</summary>
-        internal void RaisePinch(UIElement e, Point p, double factor)
-        {
-            if (PinchStarted != null) PinchStarted(e, new PinchStartedGestureEventArgs().At<PinchStartedGestureEventArgs>(e, p));
-            if (PinchDelta != null) PinchDelta(e, new PinchGestureEventArgs { DistanceRatio = factor }.At<PinchGestureEventArgs>(e, p));
-            if (PinchCompleted != null) PinchCompleted(e, new PinchGestureEventArgs { DistanceRatio = factor }.At<PinchGestureEventArgs>(e, p));
+            if (DragStarted != null) DragStarted(e, new DragStartedGestureEventArgs().At<DragStartedGestureEventArgs>(e, from));
+            if (DragDelta != null) DragDelta(e, new DragDeltaGestureEventArgs { HorizontalChange = dx, VerticalChange = dy }.At<DragDeltaGestureEventArgs>(e, to));
+            if (DragCompleted != null) DragCompleted(e, new DragCompletedGestureEventArgs { HorizontalChange = dx, VerticalChange = dy }.At<DragCompletedGestureEventArgs>(e, to));
         }
     }
 }
