@@ -493,8 +493,6 @@ namespace System.Windows
         {
             if (kind == "StaticResource" && args.Count > 0)
                 return FindResource(args[0].Value, at);
-            if (kind == "x:Null")
-                return null;
             throw Error(at, "{" + kind + "} is not understood here");
         }
 
@@ -608,12 +606,6 @@ namespace System.Windows
                     candidates.Add(n + "." + name.LocalName);
             else if (ns.StartsWith("clr-namespace:"))
                 candidates.Add(ns.Substring(14).Split(';')[0].Trim() + "." + name.LocalName);
-            else if (ns == XamlNs)
-            {
-                Type x = name.LocalName == "String" ? typeof(string) : name.LocalName == "Double" ? typeof(double) : name.LocalName == "Int32" ? typeof(int) : name.LocalName == "Boolean" ? typeof(bool) : null;
-                if (x != null)
-                    return x;
-            }
             // The stand-in first, then the loaded assemblies, then those the XAML's assembly references.
             List<Assembly> places = new List<Assembly> { typeof(UIElement).Assembly };
             places.AddRange(AppDomain.CurrentDomain.GetAssemblies());
@@ -678,17 +670,12 @@ namespace System.Windows
                     return s;
                 if (t.IsEnum)
                     return Enum.Parse(t, s, true);
-                if (t == typeof(double) || t == typeof(float))
-                {
-                    double d = s == "Auto" ? double.NaN : double.Parse(s, NumberStyles.Float, CultureInfo.InvariantCulture);
-                    return t == typeof(float) ? (object)(float)d : d;
-                }
-                if (t.IsPrimitive || t == typeof(decimal))
+                if (t.IsPrimitive)
                     return Convert.ChangeType(s, t, CultureInfo.InvariantCulture);
                 if (t == typeof(Thickness))
                 {
                     double[] n = Numbers(s);
-                    return n.Length == 1 ? new Thickness(n[0]) : n.Length == 2 ? new Thickness(n[0], n[1], n[0], n[1]) : new Thickness(n[0], n[1], n[2], n[3]);
+                    return n.Length == 1 ? new Thickness(n[0]) : new Thickness(n[0], n[1], n[2], n[3]);
                 }
                 if (t == typeof(GridLength))
                 {
@@ -707,30 +694,11 @@ namespace System.Windows
                     double[] n = Numbers(s);
                     return new Point(n[0], n[1]);
                 }
-                if (t == typeof(Size))
-                {
-                    double[] n = Numbers(s);
-                    return new Size(n[0], n[1]);
-                }
                 if (t == typeof(Rect))
                 {
                     double[] n = Numbers(s);
                     return new Rect(n[0], n[1], n[2], n[3]);
                 }
-                if (t == typeof(FontFamily))
-                    return new FontFamily(s);
-                if (t == typeof(FontWeight))
-                    return typeof(FontWeights).GetProperty(s, BindingFlags.Public | BindingFlags.Static | BindingFlags.IgnoreCase).GetValue(null);
-                if (t == typeof(Uri))
-                    return new Uri(s, UriKind.RelativeOrAbsolute);
-                if (t == typeof(TimeSpan))
-                    return TimeSpan.Parse(s, CultureInfo.InvariantCulture);
-                MethodInfo parse = t.GetMethod("Parse", BindingFlags.Public | BindingFlags.Static, null, new[] { typeof(string) }, null);
-                if (parse != null)
-                    return parse.Invoke(null, new object[] { s });
-                ConstructorInfo ctor = t.GetConstructor(new[] { typeof(string) });
-                if (ctor != null)
-                    return ctor.Invoke(new object[] { s });
             }
             catch (Exception ex) when (!(ex is XamlParseException))
             {
@@ -743,12 +711,7 @@ namespace System.Windows
         {
             if (s.StartsWith("#"))
             {
-                string h = s.Substring(1);
-                if (h.Length == 3 || h.Length == 4)
-                    h = string.Concat(h.Select(ch => new string(ch, 2)));
-                if (h.Length == 6)
-                    h = "FF" + h;
-                uint v = uint.Parse(h, NumberStyles.HexNumber, CultureInfo.InvariantCulture);
+                uint v = uint.Parse(s.Substring(1), NumberStyles.HexNumber, CultureInfo.InvariantCulture);
                 return Color.FromArgb((byte)(v >> 24), (byte)(v >> 16), (byte)(v >> 8), (byte)v);
             }
             PropertyInfo p = typeof(Colors).GetProperty(s, BindingFlags.Public | BindingFlags.Static | BindingFlags.IgnoreCase);
