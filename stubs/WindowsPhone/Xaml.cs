@@ -148,19 +148,12 @@ namespace System.Windows
             foreach (XNode n in e.Nodes())
             {
                 XElement c = n as XElement;
-                if (c != null)
-                {
-                    if (c.Name.LocalName.Contains("."))
-                        PropertyElement(obj, c);
-                    else
-                        AddContent(obj, Create(c), c);
-                }
+                if (c == null)
+                    continue;
+                if (c.Name.LocalName.Contains("."))
+                    PropertyElement(obj, c);
                 else
-                {
-                    XText t = n as XText;
-                    if (t != null && !string.IsNullOrWhiteSpace(t.Value))
-                        SetText(obj, t.Value.Trim(), e);
-                }
+                    AddContent(obj, Create(c), c);
             }
             nesting.RemoveAt(nesting.Count - 1);
         }
@@ -382,11 +375,6 @@ namespace System.Windows
         /// <summary>A child element: added to or set as obj's content property.</summary>
         private void AddContent(object obj, object child, XElement c)
         {
-            if (obj is IDictionary)
-            {
-                AddTo(obj, child, c);
-                return;
-            }
             foreach (string name in ContentProperties)
             {
                 PropertyInfo p = FindProperty(obj.GetType(), name);
@@ -412,20 +400,6 @@ namespace System.Windows
             throw Error(c, obj.GetType().Name + " cannot hold " + child.GetType().Name);
         }
 
-        private void SetText(object obj, string text, XElement e)
-        {
-            foreach (string name in new[] { "Text", "Content" })
-            {
-                PropertyInfo p = FindProperty(obj.GetType(), name);
-                if (p != null && p.CanWrite)
-                {
-                    Assign(obj, p, null, text, e);
-                    return;
-                }
-            }
-            throw Error(e, obj.GetType().Name + " cannot hold text");
-        }
-
         private static MethodInfo AddMethod(object collection, object item)
         {
             return collection.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
@@ -434,16 +408,6 @@ namespace System.Windows
 
         private void AddTo(object collection, object item, XElement at)
         {
-            IDictionary d = collection as IDictionary;
-            if (d != null)
-            {
-                XAttribute key = at.Attribute(XName.Get("Key", XamlNs)) ?? at.Attribute(XName.Get("Name", XamlNs));
-                object k = key != null ? key.Value : (item is Style ? (object)((Style)item).TargetType : null);
-                if (k == null)
-                    throw Error(at, "a resource needs x:Key");
-                d[k] = item;
-                return;
-            }
             MethodInfo add = AddMethod(collection, item);
             if (add != null)
             {
@@ -498,25 +462,11 @@ namespace System.Windows
 
         private object FindResource(string key, XObject at)
         {
-            for (int i = nesting.Count - 1; i >= 0; i--)
-            {
-                ResourceDictionary r = ResourcesOf(nesting[i]);
-                if (r != null && r.Contains(key))
-                    return r[key];
-            }
             if (Application.Current != null && Application.Current.Resources.Contains(key))
                 return Application.Current.Resources[key];
             if (theme.Contains(key))
                 return theme[key];
             throw Error(at, "no resource " + key);
-        }
-
-        private static ResourceDictionary ResourcesOf(object o)
-        {
-            if (o is FrameworkElement) return ((FrameworkElement)o).Resources;
-            if (o is Application) return ((Application)o).Resources;
-            PropertyInfo p = FindProperty(o.GetType(), "Resources");
-            return p != null && p.PropertyType == typeof(ResourceDictionary) ? (ResourceDictionary)p.GetValue(o) : null;
         }
 
         // ---- bindings -------------------------------------------------------------------
