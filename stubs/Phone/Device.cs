@@ -86,8 +86,8 @@ namespace Phone
                 case "choose": Microsoft.Phone.Device.NextChooserPhoto = rest == "cancel" ? null : rest; break;
                 case "answer": Microsoft.Phone.Device.NextMessageBoxAnswer = rest == "ok" ? MessageBoxResult.OK : MessageBoxResult.Cancel; break;
                 case "menu": Menu(rest); break;
-                case "tap": Tap(Find(w[1])); break;
-                case "touch": Touch(Find(w[1]), D(w[2]), D(w[3])); break;
+                case "tap": Tap(Shown(w[1])); break;
+                case "touch": Touch(Shown(w[1]), D(w[2]), D(w[3])); break;
                 case "drag": Drag(Find(w[1]), D(w[2]), D(w[3]), D(w[4]), D(w[5])); break;
                 case "pinch": Pinch(Find(w[1]), D(w[2])); break;
                 case "doubletap": Listener(Find(w[1])).RaiseDoubleTap(Find(w[1]), Center(Find(w[1]))); break;
@@ -119,6 +119,16 @@ namespace Phone
                     next = ((FrameworkElement)((UserControl)e).Content).FindName(part) as FrameworkElement;
                 e = next ?? throw new ArgumentException("no element " + name);
             }
+            return e;
+        }
+
+        /// <summary>An element the user can reach: it and its parents are visible.</summary>
+        private FrameworkElement Shown(string name)
+        {
+            FrameworkElement e = Find(name);
+            for (UIElement u = e; u != null; u = u.VisualParent)
+                if (u.Visibility == Visibility.Collapsed)
+                    throw new ArgumentException(name + " is not shown");
             return e;
         }
 
