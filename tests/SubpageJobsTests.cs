@@ -120,11 +120,11 @@ namespace DraraRio.Tests
         {
             PhoneRun.NewPhone();
             string output;
-            global::Phone.Device device = PhoneRun.Run(out output, Choose("red.jpg", (x, y) => 0xFF0000, 1600, 1000), "menu open", "rotate landscape", "menu info", "show");
-            Assert.Contains("text: size: 1.6 MP", output);
-            Assert.Contains("text: width: 1600 pixels", output);
-            Assert.Contains("text: height: 1000 pixels", output);
-            Assert.Contains("text: aspect ratio: 1.60", output);
+            global::Phone.Device device = PhoneRun.Run(out output, Choose("red.jpg", (x, y) => 0xFF0000, 640, 480), "menu open", "rotate landscape", "menu info", "show");
+            Assert.Contains("text: size: 0.3 MP" + Environment.NewLine, output);
+            Assert.Contains("text: width: 640 pixels", output);
+            Assert.Contains("text: height: 480 pixels", output);
+            Assert.Contains("text: aspect ratio: 1.33", output);
             // Pure red: the R histogram is one full bar near 255, the G and B ones one full bar near 0.
             foreach (string h in new[] { "imageHistoR", "imageHistoG", "imageHistoB" })
             {

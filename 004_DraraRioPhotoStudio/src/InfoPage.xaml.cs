@@ -81,7 +81,7 @@ namespace DraraRio.PhotoStudio
         {
             // Megapixels rounded to one decimal, for example 3264 x 2448 = 7.99 MP, shown as 8.
             double mp = (double)psbmp.wbmp.PixelWidth * (double)psbmp.wbmp.PixelHeight / 1000000.0;
-            mp = 0.1 * System.Math.Round(mp * 10.0);
+            mp = System.Math.Round(mp * 10.0) / 10.0;
             tbMegaPixels.Text = AppResources.InfoPageDimensionTitle + ": " + mp.ToString() + " MP"; 
             tbPixelWidth.Text = AppResources.InfoPageWidthTitle + ": " + psbmp.wbmp.PixelWidth.ToString() + " pixels";
             tbPixelHeight.Text = AppResources.InfoPageHeightTitle + ": " + psbmp.wbmp.PixelHeight.ToString() + " pixels";
