@@ -119,8 +119,9 @@ namespace DraraRio.Tests
                 (Func<int[], int[], int, bool>)((a, b, w) => b.Count(Yellow) > a.Count(Yellow) * 3 / 2) },
             new object[] { "pinch", "pinch", new[] { "touch multiTouchImage.previewImage 200 160", "touch " + Track1 + " 400 10", "touch " + Track2 + " 400 10" },
                 (Func<int[], int[], int, bool>)((a, b, w) => b.Count(Yellow) < a.Count(Yellow) * 2 / 3) },
-            new object[] { "symmetries", "symmetries", new[] { "tap hSlider1.btDiscreteValuePlus" },
-                (Func<int[], int[], int, bool>)((a, b, w) => Enumerable.Range(0, a.Length).All(i => b[i] == a[i / w * w + w - 1 - i % w])) },
+            new object[] { "symmetries", "symmetries", Enumerable.Repeat("tap hSlider1.btDiscreteValuePlus", 5).ToArray(),
+                // Rotate right, a clockwise turn: the result's top row is the picture's left column, read upwards.
+                (Func<int[], int[], int, bool>)((a, b, w) => w == H && Enumerable.Range(0, a.Length).All(i => b[i] == a[(H - 1 - i % w) * W + i / w])), "rotate right" },
         };
 
         [Fact]
@@ -141,6 +142,8 @@ namespace DraraRio.Tests
                 Assert.Equal(Visibility.Visible, d.Find("hSlider1").Visibility);
                 foreach (string move in (string[])e[2])
                     d.Act(move);
+                if (e.Length > 4)
+                    Assert.Equal((string)e[4], ((TextBlock)d.Find("hSlider1.tbDiscreteValue")).Text);
                 d.Act("wait 2100");
                 System.Windows.Media.Imaging.WriteableBitmap preview = PhoneRun.Shown(d);
                 Assert.True(changed(before, preview.Pixels, preview.PixelWidth), menu + ": preview");

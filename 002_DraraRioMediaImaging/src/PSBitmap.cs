@@ -2726,7 +2726,7 @@ public class PSBitmap
     }
 
     /// <summary>
-    /// Rotate the image at a 90° degree angle to the left.
+    /// Rotate the image at a 90° degree angle to the right.
     /// </summary>
     /// <param name="srcbmp">The source bitmap PSBitmap object</param>
     public void PSOIRotationMinus90(PSBitmap srcbmp)
@@ -3712,7 +3712,7 @@ public class PSBitmap
     }
 
     /// <summary>
-    /// Rotate the image at a 90° degree angle to the right.
+    /// Rotate the image at a 90° degree angle to the left.
     /// </summary>
     /// <param name="srcbmp">The source bitmap PSBitmap object</param>
     public void PSOIRotationPlus90(PSBitmap srcbmp)
