@@ -86,7 +86,8 @@ namespace DraraRio.Tests
                 // One hue (about 80, yellow-green) for every pixel, the blue side too.
                 (Func<int[], int[], int, bool>)((a, b, w) => b.All(p => G(p) + 3 >= R(p) && R(p) + 3 >= B(p))) },
             new object[] { "posterize", "posterize", new[] { "touch " + Track1 + " 228 10" },
-                (Func<int[], int[], int, bool>)((a, b, w) => b.Select(R).Distinct().Count() <= 4 && a.Select(R).Distinct().Count() > 20) },
+                // Few levels left, and the picture stays opaque.
+                (Func<int[], int[], int, bool>)((a, b, w) => b.Select(R).Distinct().Count() <= 4 && a.Select(R).Distinct().Count() > 20 && b.All(p => (uint)p >> 24 == 255)) },
             new object[] { "color effects", "color effects", new[] { "tap hSlider1.btDiscreteValuePlus" },
                 // Sepia: warm tones everywhere, the blue side too.
                 (Func<int[], int[], int, bool>)((a, b, w) => b.All(p => R(p) + 2 >= G(p) && G(p) + 2 >= B(p)) && Mean(b, R) > Mean(b, B) + 20) },

@@ -134,6 +134,64 @@ namespace DraraRio.Tests
         }
 
         [Fact]
+        public void FiveByFiveBlurSpreadsAPointEvenlyAroundIt()
+        {
+            // One white point at (6, 6): the blurred spot is centred on it, the same on each side.
+            PSBitmap src = Filled(13, 13, Colors.Black);
+            src.SetPixelINT(6, 6, Colors.White.RGBtoINT());
+            PSBitmap dst = new PSBitmap(13, 13);
+            dst.PSOIBlur(src);
+            int c = At(dst, 6, 6).R, side = At(dst, 4, 6).R;
+            Assert.True(c > side && side > 0, c + " " + side);
+            Assert.Equal(new[] { side, side, side }, new int[] { At(dst, 8, 6).R, At(dst, 6, 4).R, At(dst, 6, 8).R });
+            Assert.Equal(0, At(dst, 9, 6).R + At(dst, 6, 9).R + At(dst, 6, 3).R);
+        }
+
+        [Fact]
+        public void LevelCurvesAndHslShiftKeepOrdinaryPixels()
+        {
+            Color c = Color.FromArgb(255, 100, 100, 150);
+            PSBitmap dst = new PSBitmap(1, 1);
+            // A saturation shift of 10 on the 0-100 scale adds 0.05.
+            dst.PSOIAddHSL(Filled(1, 1, c), 0, 10, 0);
+            Near(Color.FromArgb(255, 94, 94, 156), At(dst, 0, 0), 1);
+
+            // Posterizing keeps an opaque pixel opaque.
+            dst.PSOIPosterizeUniform(Filled(1, 1, c), 64);
+            Assert.Equal(Color.FromArgb(255, 96, 96, 160), At(dst, 0, 0));
+
+            // No contrast leaves the levels; some contrast darkens the darks and lightens the lights.
+            PSBitmap greys = new PSBitmap(3, 1);
+            greys.SetPixelINT(0, 0, ColorExtensions.ARGBtoINT(255, 64, 64, 64));
+            greys.SetPixelINT(1, 0, ColorExtensions.ARGBtoINT(255, 192, 192, 192));
+            greys.SetPixelINT(2, 0, Colors.White.RGBtoINT());
+            PSBitmap curved = new PSBitmap(3, 1);
+            curved.PSOISigmoidalContrast(greys, 0, 50);
+            Assert.Equal(new[] { 64, 192, 255 }, new int[] { At(curved, 0, 0).R, At(curved, 1, 0).R, At(curved, 2, 0).R });
+            curved.PSOISigmoidalContrast(greys, 50, 50);
+            Assert.True(At(curved, 0, 0).R < 40 && At(curved, 1, 0).R > 215 && At(curved, 2, 0).R == 255);
+        }
+
+        [Fact]
+        public void HslHistogramsAndSaturationNormalizationCountEveryPixelWhereItBelongs()
+        {
+            // A grey first, a white, a near white tinted yellow (full saturation) and a red.
+            PSBitmap src = new PSBitmap(4, 1);
+            src.SetPixelINT(0, 0, ColorExtensions.ARGBtoINT(255, 128, 128, 128));
+            src.SetPixelINT(1, 0, Colors.White.RGBtoINT());
+            src.SetPixelINT(2, 0, ColorExtensions.ARGBtoINT(255, 255, 255, 250));
+            src.SetPixelINT(3, 0, ColorExtensions.ARGBtoINT(255, 200, 100, 100));
+            Assert.Equal(1, src.HistoSHL[499]);
+            Assert.Equal(1, src.HistoSHS[511]);
+            Assert.Equal(512, src.HistoCHS.Length);
+
+            PSBitmap dst = new PSBitmap(4, 1);
+            dst.PSOINormSaturation(src, 0, 1);
+            Near(Color.FromArgb(255, 128, 128, 128), At(dst, 0, 0), 1);
+            Near(Colors.White, At(dst, 1, 0), 1);
+        }
+
+        [Fact]
         public void GradientBandHaloAndPenDrawWhereTheySay()
         {
             Color blue = Color.FromArgb(255, 0, 0, 255);

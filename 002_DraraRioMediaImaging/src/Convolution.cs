@@ -498,37 +498,38 @@ namespace DraraRio.Media.Imaging
                     byte xg = Convert.ToByte(MathExtensions.Bound((acg / this.norm), 0, 255));
                     byte xb = Convert.ToByte(MathExtensions.Bound((acb / this.norm), 0, 255));
 
-                    // Stored in row y at column x + 2, so this loop fills rows 0..h-6 and columns
-                    // 2..w-4.
-                    dst[y * w + x + 2] = (int)(0xff000000 | (((int)xr) << 16) | (((int)xg) << 8) | ((int)xb));
+                    // Stored at the window's centre, row y + 2 and column x + 2, so this loop fills
+                    // rows 2..h-4 and columns 2..w-4.
+                    dst[(y + 2) * w + x + 2] = (int)(0xff000000 | (((int)xr) << 16) | (((int)xg) << 8) | ((int)xb));
 
-                    // Four values per row move one place left; the fifth is read from src.
-                    c00r = c10r; c10r = c20r; c20r = c30r; c30r = c40r; c40r = (int)((src[(y + 0) * w + x + 4] & 0x00ff0000) >> 16);
-                    c01r = c11r; c11r = c21r; c21r = c31r; c31r = c41r; c41r = (int)((src[(y + 1) * w + x + 4] & 0x00ff0000) >> 16);
-                    c02r = c12r; c12r = c22r; c22r = c32r; c32r = c42r; c42r = (int)((src[(y + 2) * w + x + 4] & 0x00ff0000) >> 16);
-                    c03r = c13r; c13r = c23r; c23r = c33r; c33r = c43r; c43r = (int)((src[(y + 3) * w + x + 4] & 0x00ff0000) >> 16);
-                    c04r = c14r; c14r = c24r; c24r = c34r; c34r = c44r; c44r = (int)((src[(y + 4) * w + x + 4] & 0x00ff0000) >> 16);
+                    // Four values per row move one place left; the fifth, the new right-hand sample
+                    // (column x + 5), is read from src.
+                    c00r = c10r; c10r = c20r; c20r = c30r; c30r = c40r; c40r = (int)((src[(y + 0) * w + x + 5] & 0x00ff0000) >> 16);
+                    c01r = c11r; c11r = c21r; c21r = c31r; c31r = c41r; c41r = (int)((src[(y + 1) * w + x + 5] & 0x00ff0000) >> 16);
+                    c02r = c12r; c12r = c22r; c22r = c32r; c32r = c42r; c42r = (int)((src[(y + 2) * w + x + 5] & 0x00ff0000) >> 16);
+                    c03r = c13r; c13r = c23r; c23r = c33r; c33r = c43r; c43r = (int)((src[(y + 3) * w + x + 5] & 0x00ff0000) >> 16);
+                    c04r = c14r; c14r = c24r; c24r = c34r; c34r = c44r; c44r = (int)((src[(y + 4) * w + x + 5] & 0x00ff0000) >> 16);
 
-                    c00g = c10g; c10g = c20g; c20g = c30g; c30g = c40g; c40g = (int)((src[(y + 0) * w + x + 4] & 0x0000ff00) >> 8);
-                    c01g = c11g; c11g = c21g; c21g = c31g; c31g = c41g; c41g = (int)((src[(y + 1) * w + x + 4] & 0x0000ff00) >> 8);
-                    c02g = c12g; c12g = c22g; c22g = c32g; c32g = c42g; c42g = (int)((src[(y + 2) * w + x + 4] & 0x0000ff00) >> 8);
-                    c03g = c13g; c13g = c23g; c23g = c33g; c33g = c43g; c43g = (int)((src[(y + 3) * w + x + 4] & 0x0000ff00) >> 8);
-                    c04g = c14g; c14g = c24g; c24g = c34g; c34g = c44g; c44g = (int)((src[(y + 4) * w + x + 4] & 0x0000ff00) >> 8);
+                    c00g = c10g; c10g = c20g; c20g = c30g; c30g = c40g; c40g = (int)((src[(y + 0) * w + x + 5] & 0x0000ff00) >> 8);
+                    c01g = c11g; c11g = c21g; c21g = c31g; c31g = c41g; c41g = (int)((src[(y + 1) * w + x + 5] & 0x0000ff00) >> 8);
+                    c02g = c12g; c12g = c22g; c22g = c32g; c32g = c42g; c42g = (int)((src[(y + 2) * w + x + 5] & 0x0000ff00) >> 8);
+                    c03g = c13g; c13g = c23g; c23g = c33g; c33g = c43g; c43g = (int)((src[(y + 3) * w + x + 5] & 0x0000ff00) >> 8);
+                    c04g = c14g; c14g = c24g; c24g = c34g; c34g = c44g; c44g = (int)((src[(y + 4) * w + x + 5] & 0x0000ff00) >> 8);
 
-                    c00b = c10b; c10b = c20b; c20b = c30b; c30b = c40b; c40b = (int)((src[(y + 0) * w + x + 4] & 0x000000ff));
-                    c01b = c11b; c11b = c21b; c21b = c31b; c31b = c41b; c41b = (int)((src[(y + 1) * w + x + 4] & 0x000000ff));
-                    c02b = c12b; c12b = c22b; c22b = c32b; c32b = c42b; c42b = (int)((src[(y + 2) * w + x + 4] & 0x000000ff));
-                    c03b = c13b; c13b = c23b; c23b = c33b; c33b = c43b; c43b = (int)((src[(y + 3) * w + x + 4] & 0x000000ff));
-                    c04b = c14b; c14b = c24b; c24b = c34b; c34b = c44b; c44b = (int)((src[(y + 4) * w + x + 4] & 0x000000ff));
+                    c00b = c10b; c10b = c20b; c20b = c30b; c30b = c40b; c40b = (int)((src[(y + 0) * w + x + 5] & 0x000000ff));
+                    c01b = c11b; c11b = c21b; c21b = c31b; c31b = c41b; c41b = (int)((src[(y + 1) * w + x + 5] & 0x000000ff));
+                    c02b = c12b; c12b = c22b; c22b = c32b; c32b = c42b; c42b = (int)((src[(y + 2) * w + x + 5] & 0x000000ff));
+                    c03b = c13b; c13b = c23b; c23b = c33b; c33b = c43b; c43b = (int)((src[(y + 3) * w + x + 5] & 0x000000ff));
+                    c04b = c14b; c14b = c24b; c24b = c34b; c34b = c44b; c44b = (int)((src[(y + 4) * w + x + 5] & 0x000000ff));
                 }
             }
 
-            // Rows h-5..h-1 and columns 0, 1 and w-3..w-1 are not written by the loop, so they are
-            // copied from src and every dst pixel ends up set.
+            // Rows 0, 1 and h-3..h-1 and columns 0, 1 and w-3..w-1 are not written by the loop, so
+            // they are copied from src and every dst pixel ends up set.
             for (var x = 0; x < w; x++)
             {
-                dst[(h - 5) * w + x] = src[(h - 5) * w + x];
-                dst[(h - 4) * w + x] = src[(h - 4) * w + x];
+                dst[0 * w + x] = src[0 * w + x];
+                dst[1 * w + x] = src[1 * w + x];
                 dst[(h - 3) * w + x] = src[(h - 3) * w + x];
                 dst[(h - 2) * w + x] = src[(h - 2) * w + x];
                 dst[(h - 1) * w + x] = src[(h - 1) * w + x];

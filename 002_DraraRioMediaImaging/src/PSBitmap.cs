@@ -897,12 +897,12 @@ public class PSBitmap
                 else if (fR >= 6)
                     fR -= 6.0;
 
-                // The saturation and lightness shifts are halved before being added. A shift of
-                // 1.0 therefore adds 0.5, and the bound keeps the result in [0, 1].
-                fG += (saturationshift / 2.0);
+                // The saturation and lightness shifts, in [0; 100], are divided by 200 before being
+                // added. A shift of 100 therefore adds 0.5, and the bound keeps the result in [0, 1].
+                fG += (saturationshift / 200.0);
                 fG = fG.Bound(0, 1);
 
-                fB += (lightnessshift / 2.0);
+                fB += (lightnessshift / 200.0);
                 fB = fB.Bound(0, 1);
 
                 // convert the HSL space back to RGB
@@ -1826,7 +1826,7 @@ public class PSBitmap
         get
         {
             if (this.wbmp != null && this.shh == null)
-                this.GenerateSimpleHistogramHSL(out this.shh, out this.shs, out this.shl, this.wbmp);
+                this.GenerateSimpleHistogramHSL(out this.shh, out _, out this.shl, this.wbmp);
             return this.shh;
         }
     }
@@ -1854,7 +1854,7 @@ public class PSBitmap
         get
         {
             if (this.wbmp != null && this.shl == null)
-                this.GenerateSimpleHistogramHSL(out this.shh, out this.shs, out this.shl, this.wbmp);
+                this.GenerateSimpleHistogramHSL(out this.shh, out _, out this.shl, this.wbmp);
             return this.shl;
         }
     }
@@ -1867,7 +1867,7 @@ public class PSBitmap
         get
         {
             if (this.wbmp != null && this.chh == null && this.shh == null)
-                this.GenerateSimpleHistogramHSL(out this.shh, out this.shs, out this.shl, this.wbmp);
+                this.GenerateSimpleHistogramHSL(out this.shh, out _, out this.shl, this.wbmp);
             this.CumulateHistogram(ref this.chh, ref this.shh);
             return this.chh;
         }
@@ -1895,7 +1895,7 @@ public class PSBitmap
         get
         {
             if (this.wbmp != null && this.chl == null && this.shl == null)
-                this.GenerateSimpleHistogramHSL(out this.shh, out this.shs, out this.shl, this.wbmp);
+                this.GenerateSimpleHistogramHSL(out this.shh, out _, out this.shl, this.wbmp);
             this.CumulateHistogram(ref this.chl, ref this.shl);
             return this.chl;
         }
@@ -1996,11 +1996,11 @@ public class PSBitmap
                 ++hh[j];
 
                 j = (Convert.ToInt32(Math.Round(hsl.S * 500.0)));
-                if (j >= 500) j -= 499;
+                if (j >= 500) j = 499;
                 ++hs[j];
 
                 j = (Convert.ToInt32(Math.Round(hsl.L * 500.0)));
-                if (j >= 500) j -= 499;
+                if (j >= 500) j = 499;
                 ++hl[j];
             }
     }
@@ -2045,15 +2045,15 @@ public class PSBitmap
                 sum = max + min;
 
                 // This is the HSL saturation diff / (1 - |2L - 1|) computed on a 0-511 scale with
-                // integers only. For sum ≤ 256 the divisor is sum; above that it is 512 - sum.
-                // Example: RGB (200, 100, 100) has diff 100 and sum 300, so sat = 51200 / 212 =
-                // 241.
+                // integers only. For sum ≤ 256 the divisor is sum; above that it is 510 - sum.
+                // Example: RGB (200, 100, 100) has diff 100 and sum 300, so sat = 51200 / 210 =
+                // 243.
                 if (diff == 0)
                     sat = 0;
                 else if (sum <= 256)
                     sat = (512 * diff) / sum;
                 else
-                    sat = (512 * diff) / (512 - sum);
+                    sat = (512 * diff) / (510 - sum);
 
                 // A pixel with a zero minimum component (min = 0, diff = sum) gives 512 × diff /
                 // diff = 512, which would overflow the table. It is folded into the top bin 511.
@@ -3156,6 +3156,7 @@ public class PSBitmap
                 if (max == min)
                 {
                     S = 0d;
+                    L = 0.5 * Convert.ToDouble(max + min) / 255.0;
                     H = 0d;
                     H = norm[Convert.ToInt32(H * 512.0)];
 
@@ -3426,6 +3427,7 @@ public class PSBitmap
                 if (delta == 0.0)
                 {
                     S = 0.0;
+                    L = 0.5 * Convert.ToDouble(max + min) / 255.0;
                     H = 0.0;
                     H = norm[Convert.ToInt32(H * 512.0)];
 
@@ -3874,7 +3876,9 @@ public class PSBitmap
         for (i = 0; i < 256; ++i) 
         { 
             double j = Convert.ToDouble(i) / 255.0;
-            double k = (1.0 / (1.0 + Math.Exp(b * (a - j))) - 1.0 / (1.0 + Math.Exp(b))) / (1.0 / (1.0 + Math.Exp(b * (a - j)) / (1.0 + Math.Exp(b))));
+            // The sigmoid through a, scaled so that 0 and 1 map to 0 and 1; no steepness leaves the
+            // levels as they are.
+            double k = (b == 0.0) ? j : (1.0 / (1.0 + Math.Exp(b * (a - j))) - 1.0 / (1.0 + Math.Exp(b * a))) / (1.0 / (1.0 + Math.Exp(b * (a - 1.0))) - 1.0 / (1.0 + Math.Exp(b * a)));
             c[i] = Convert.ToByte(k * 255.0);
         }
         PSOITransformRGBLevels(srcbmp, c, c, c);
@@ -4256,9 +4260,8 @@ public class PSBitmap
             for (xi = 0; xi < width; ++xi)
             {
                 di = srcbmp.GetPixelRGB(xi, y);
-                // Alpha is posterized with the same table. An opaque pixel with level 64 gets
-                // alpha 224.
-                SetPixelARGB(i, t[di.A], t[di.R], t[di.G], t[di.B]);
+                // Alpha is kept: only the colour channels are posterized.
+                SetPixelARGB(i, di.A, t[di.R], t[di.G], t[di.B]);
                 ++i;
             }
     }
