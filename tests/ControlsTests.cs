@@ -4,6 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
+using System.Windows.Media.Imaging;
 using System.Windows.Shapes;
 using DraraRio.Phone.Controls;
 using Xunit;
@@ -35,8 +36,10 @@ namespace DraraRio.Tests
             slider.Type = HSliderType.Range;
             slider.Range = new HSliderRange(0d, 100d);
             slider.InitValue = new HSliderItem(50d);
-            object notified = null;
+            object notified = null, shared = null;
             slider.ValueChanged += (s, e) => notified = e.Value;
+            HSlider.ValueChangedHandler anySlider = (s, e) => shared = e.Value;
+            HSlider.SharedValueChanged += anySlider;
             Rectangle track = (Rectangle)slider.FindName("rectDoubleValueFootPrint");
             Assert.Equal(Visibility.Visible, ((UIElement)slider.FindName("gridDouble")).Visibility);
             Assert.Equal(424, track.ActualWidth);
@@ -46,10 +49,30 @@ namespace DraraRio.Tests
             Assert.Equal(25d, (double)slider.Value, 6);
             Assert.Equal("25", ((TextBlock)slider.FindName("tbDoubleValue")).Text);
             UIThread.PumpFor(2100);
+            HSlider.SharedValueChanged -= anySlider;
             Assert.Equal(25d, (double)notified, 6);
+            Assert.Equal(25d, (double)shared, 6);
 
             track.RaiseMouseLeftButtonDown(At(track, 500, 10));
             Assert.Equal(100d, (double)slider.Value, 6);
+        }
+
+        [Fact]
+        public void HistogramSliderDrawsItsBarsAndAnEmptyHistogram()
+        {
+            UIThread.Install();
+            HSlider slider = new HSlider { Width = 448 };
+            slider.Type = HSliderType.Histo2;
+            double[] histo = new double[256];
+            histo[10] = 99;
+            slider.SetHisto2Histo(histo);
+            int[] bars = new WriteableBitmap((BitmapSource)((Image)slider.FindName("rectHisto2ValueFootPrint")).Source).Pixels;
+            Assert.Equal(-1, bars[50 * 256 + 10]);
+            Assert.NotEqual(-1, bars[50 * 256 + 11]);
+
+            slider.SetHisto2Histo(new double[256]);
+            bars = new WriteableBitmap((BitmapSource)((Image)slider.FindName("rectHisto2ValueFootPrint")).Source).Pixels;
+            Assert.DoesNotContain(-1, bars);
         }
 
         [Fact]
@@ -130,6 +153,10 @@ namespace DraraRio.Tests
             setting.Value = true;
             Assert.Equal(new[] { "True yes", "False no", "True yes" }, changes);
             Assert.Equal("yes", label.Text);
+
+            setting.ItemsSource = new List<SettingControlItem>();
+            Assert.Equal("", label.Text);
+            Assert.Null(setting.Value);
         }
     }
 }

@@ -48,6 +48,7 @@ namespace DraraRio.Phone.Controls
 			initHue(selectedHue);
 			// Width is still 0 here, so this starts at saturation 0 and brightness 1;
 			// updateSatBrite keeps the earlier values while the height is 0.
+			selectedBrite = 1;
 			xSatBrite = (int)rectSBMonitor.ActualWidth;
 			ySatBrite = 0;
 			updateSatBrite(xSatBrite, ySatBrite);

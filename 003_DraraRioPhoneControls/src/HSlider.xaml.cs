@@ -127,7 +127,8 @@ namespace DraraRio.Phone.Controls {
         }
         private void SetInitValueText(HSliderItem value) {
             stringvalue = value.StringValue;
-            this.value = value;
+            this.value = stringvalue;
+            valueold = this.value;
             tbTextInput.Text = stringvalue;
         }
         private object GetValueText() {
@@ -481,7 +482,7 @@ namespace DraraRio.Phone.Controls {
         /// </summary>
         public void SetHisto2Histo(double[] histo) {
             var bmp = new WriteableBitmap(256, 100);
-            Color themeColor = Color.FromArgb(27, 161, 226, 255);
+            Color themeColor = Color.FromArgb(255, 27, 161, 226);
             try {
                 // Falls back to the fixed colour above if the accent resource cannot be read.
                 themeColor = (Color)Application.Current.Resources["PhoneAccentColor"];
@@ -504,6 +505,8 @@ namespace DraraRio.Phone.Controls {
             // Heights use a log(count + 1) scale so small bins stay visible next to a dominant
             // one.
             vh = System.Math.Log(vh + 1);
+            // An empty histogram draws no bars rather than dividing by zero.
+            if(vh == 0) vh = 1;
 
             int h = 100;
             int hh = h - 5;
@@ -793,6 +796,7 @@ namespace DraraRio.Phone.Controls {
 
             if(s.Visibility != Visibility.Visible) { return; }
 
+            if(s.valueChanged != null) { s.valueChanged(s, new HSliderValueChangedEventArgs(s.Value)); }
             if(sharedValueChanged != null) { sharedValueChanged(s, new HSliderValueChangedEventArgs(s.Value)); }
         }
 
@@ -821,7 +825,6 @@ namespace DraraRio.Phone.Controls {
         /// </summary>
         protected void NotifyValueChanged() {
             notifyDoNext = this;//, pour enregistrer la commande à faire
-            sharedValueChanged = valueChanged;
             // Discrete, Info and Text changes are not continuous drags, so they are released on
             // the next tick without waiting out the interval.
             if(Type == HSliderType.Discrete || Type == HSliderType.Info || Type == HSliderType.Text) {

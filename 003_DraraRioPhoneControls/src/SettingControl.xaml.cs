@@ -44,7 +44,7 @@ namespace DraraRio.Phone.Controls
 			}
 
 			// Setting a new list resets the selection to the first item without raising
-			// ValueChanged; an empty list gives valuemax -1.
+			// ValueChanged; an empty list gives valuemax -1, no value and an empty label.
 			set
 			{
 				itemssource = value;
@@ -99,7 +99,7 @@ namespace DraraRio.Phone.Controls
 		{
 			get
 			{
-				if (itemssource != null)
+				if (itemssource != null && itemssource.Count > 0)
 				{
 					return itemssource[valueindex].Value;
 				}
@@ -144,7 +144,7 @@ namespace DraraRio.Phone.Controls
 		{
 			get
 			{
-				if (itemssource != null)
+				if (itemssource != null && itemssource.Count > 0)
 				{
 					return itemssource[valueindex].Label;
 				}
