@@ -43,10 +43,6 @@ namespace DraraRio.Tests
         {
             IsolatedStorageSettings.Forget();
             DraraRio.PhotoStudio.ApplicationSettings.S = null;
-            // The last run's settings are now garbage, and their finalizer clears S: let it run
-            // before this run's App sets S, not in the middle of the run.
-            GC.Collect();
-            GC.WaitForPendingFinalizers();
             DraraRio.PhotoStudio.TrialMode.Reset();
             StringWriter w = new StringWriter();
             global::Phone.Device device = new global::Phone.Device(w);

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.IO.IsolatedStorage;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Windows.Media.Imaging;
 using Xunit;
 
@@ -89,7 +90,18 @@ namespace DraraRio.Tests
                 picture.SetSource(f);
             Assert.Equal(40, picture.PixelWidth);
             Assert.Equal(39, picture.PixelHeight);
+
+            // A save that fails leaves the picture modified: closing saves it once the library can be written.
+            Directory.Delete(PhoneRun.MediaFolder, true);
+            File.WriteAllText(PhoneRun.MediaFolder, "");
+            global::Phone.Device device = PhoneRun.Run(out output, "choose " + photo, "menu open", "menu save");
+            File.Delete(PhoneRun.MediaFolder);
+            device.Act("close");
+            Assert.Single(Directory.GetFiles(PhoneRun.MediaFolder));
         }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static void DropASecondSettingsObject() { new DraraRio.PhotoStudio.ApplicationSettings(); }
 
         [Fact]
         public void DeactivateAndCloseKeepTheSettingsAndThePictureForTheNextStart()
@@ -100,7 +112,12 @@ namespace DraraRio.Tests
             PhoneRun.Run(out output, "camera " + photo, "menu take photo", "deactivate", "close");
             using (IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication())
                 Assert.True(store.FileExists("current.jpg"));
-            global::Phone.Device device = PhoneRun.Run(out output, "camera " + photo, "menu take photo", "close");
+            global::Phone.Device device = PhoneRun.Run(out output, "camera " + photo, "menu take photo");
+            // A second settings object, dropped, leaves the app's settings to save on closing.
+            DropASecondSettingsObject();
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            device.Act("close");
             Assert.Equal(64, device.ShownPicture().PixelWidth);
             // the picture number went on from the stored one
             Assert.Equal(new[] { "PS_000001.jpg", "PS_000002.jpg" }, Directory.GetFiles(PhoneRun.MediaFolder).Select(Path.GetFileName).OrderBy(n => n));

@@ -127,7 +127,7 @@ namespace DraraRio.PhotoStudio
         /// </summary>
         bool CheckActualIsolatedStorageSpace()
         {
-            IsolatedStorageFile isoStoreFile = IsolatedStorageFile.GetUserStoreForApplication();
+            using IsolatedStorageFile isoStoreFile = IsolatedStorageFile.GetUserStoreForApplication();
             long isoAvailableBytes = isoStoreFile.Quota;
             long isoFreeBytesAvailable = isoStoreFile.AvailableFreeSpace;
             IsolatedStorageActualSize = System.Math.Min(isoAvailableBytes, isoFreeBytesAvailable);
@@ -145,7 +145,7 @@ namespace DraraRio.PhotoStudio
                 return true;
             bool retval = false;
             // Obtain the virtual store for the application.
-            IsolatedStorageFile isoStoreFile = IsolatedStorageFile.GetUserStoreForApplication();
+            using IsolatedStorageFile isoStoreFile = IsolatedStorageFile.GetUserStoreForApplication();
             long isoFreeBytesAvailable = isoStoreFile.AvailableFreeSpace;
             // Determine of the available space is large enough.
             if (((long)App.IsolatedStorageMinSize) > (long)(isoFreeBytesAvailable))

@@ -72,11 +72,12 @@ namespace DraraRio.PhotoStudio
             S = this;
         }
         /// <summary>
-        /// Clears S when any instance is finalized, including one that never became S.
+        /// Clears S only when the instance finalized is S itself, not one that never became S.
         /// </summary>
         ~ApplicationSettings()
         {
-            S = null;
+            if (S == this)
+                S = null;
         }
     }
 }

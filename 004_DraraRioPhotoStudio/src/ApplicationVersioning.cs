@@ -36,7 +36,7 @@ namespace DraraRio.PhotoStudio
             get
             {
                 if (!cached) getdata();
-			    return 0;
+			    return build;
 			}
 		}
 		

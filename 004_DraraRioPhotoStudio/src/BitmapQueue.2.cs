@@ -224,14 +224,14 @@ namespace DraraRio.PhotoStudio
         /// </summary>
         private bool LoadBitmapFromIsolatedStorageSync(string name)
         {
-            IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication();
+            using IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication();
             if (store == null)
             {
                 return false;
             }
             try
             {
-                IsolatedStorageFileStream stream = new IsolatedStorageFileStream(name, FileMode.Open, store);
+                using IsolatedStorageFileStream stream = new IsolatedStorageFileStream(name, FileMode.Open, store);
                 if (stream == null)
                 {
                     return false;
@@ -259,7 +259,7 @@ namespace DraraRio.PhotoStudio
 
         private bool SaveBitmapToIsolatedStorageSync(PSBitmap psbmp, string name, int quality)
         {
-            IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication();
+            using IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication();
             if (store == null)
             {
                 return false;
@@ -267,7 +267,7 @@ namespace DraraRio.PhotoStudio
             try
             {
                 // FileMode.Create overwrites any earlier file with this name.
-                IsolatedStorageFileStream stream = new IsolatedStorageFileStream(name, FileMode.Create, store);
+                using IsolatedStorageFileStream stream = new IsolatedStorageFileStream(name, FileMode.Create, store);
                 if (stream == null)
                 {
                     return false;

@@ -446,10 +446,11 @@ namespace DraraRio.PhotoStudio
             TextBubbleDefinition t = textBubbleDefinition[Type];
 
             // The balloon picture is loaded from a resource in this assembly, named by the chosen
-            // definition, each time a bubble is drawn.
+            // definition, each time a bubble is drawn, and its stream closed once decoded.
             StreamResourceInfo sri = Application.GetResourceStream(new Uri(ApplicationEnvironment.AssemblyName + ";component/" + t.Name, UriKind.Relative));
             bitmapimageballon = new BitmapImage();
             bitmapimageballon.SetSource(sri.Stream);
+            sri.Stream.Close();
             Image imageballon = new Image();
             imageballon.Source = bitmapimageballon;
             // This is the width-to-height ratio of the area meant to hold the text. It is the

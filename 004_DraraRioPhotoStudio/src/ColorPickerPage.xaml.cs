@@ -69,11 +69,13 @@ namespace DraraRio.PhotoStudio
         }
 
         /// <summary>
-        /// The back key is not cancelled; NavigateBackToMain calls GoBack as well.
+        /// The back key goes back through NavigateBackToMain and is cancelled for the frame.
         /// </summary>
         private void PhoneApplicationPage_BackKeyPress(object sender, System.ComponentModel.CancelEventArgs e)
         {
             NavigateBackToMain();
+            // The page went back itself, so the frame must not go back once more.
+            e.Cancel = true;
         }
 
         private void colorPicker_ButtonOkClicked(object sender, RoutedEventArgs args)

@@ -71,6 +71,8 @@ namespace DraraRio.PhotoStudio
         private void PhoneApplicationPage_BackKeyPress(object sender, System.ComponentModel.CancelEventArgs e)
         {
             NavigateBackToMain();
+            // The page went back itself, so the frame must not go back once more.
+            e.Cancel = true;
         }
         private void UpdateImage()
         {

@@ -880,10 +880,15 @@ namespace DraraRio.PhotoStudio
                 MultiTouchImage_DisableMultiTouch();
                 MultiTouchImage_EnableSingleTouch();
             }
+            else if (bitmapQueue.operationMode == OperationMode.Selection)
+            {
+                MultiTouchImage_DisableMultiTouch();
+                MultiTouchImage_DisableSingleTouch();
+            }
             else
             {
                 MultiTouchImage_EnableMultiTouch();
-                MultiTouchImage_EnableSingleTouch();
+                MultiTouchImage_DisableSingleTouch();
             }
         }
 
@@ -2076,6 +2081,8 @@ namespace DraraRio.PhotoStudio
             }
             catch (Exception ex)
             {
+                // Handed on to RunWorkerCompleted as e.Error.
+                throw;
             }
 
             // The arguments are passed through as the result.
@@ -2089,6 +2096,9 @@ namespace DraraRio.PhotoStudio
         {
             // Hide progress indicator
             WorkingPopup.Visibility = Visibility.Collapsed;
+            // A failed save leaves the picture modified, so it is saved again later.
+            if (e.Error != null)
+                bitmapQueue.BitmapModified = true;
         }
 
         #endregion

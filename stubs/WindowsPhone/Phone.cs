@@ -212,15 +212,16 @@ namespace Microsoft.Phone.Controls
         }
 
         /// <summary>
-        /// The back key: the page's BackKeyPress first; unless it cancels or navigates itself, the
-        /// frame goes back. Returns false when there is no page to go back to (the phone closes the app).
+        /// The back key: the page's BackKeyPress first; unless it cancels, the frame goes back, as
+        /// the phone does even when the handler went back itself. Returns false when there is no
+        /// page to go back to (the phone closes the app).
         /// </summary>
         internal bool PressBack()
         {
             PhoneApplicationPage page = Content as PhoneApplicationPage;
             CancelEventArgs e = new CancelEventArgs();
             if (page != null) page.RaiseBackKeyPress(e);
-            if (e.Cancel || Content != page) return true;
+            if (e.Cancel) return true;
             if (!CanGoBack) return false;
             GoBack();
             return true;
