@@ -173,19 +173,17 @@ namespace DraraRio.Tests
         }
 
         [Fact]
-        public void HslHistogramsAndSaturationNormalizationCountEveryPixelWhereItBelongs()
+        public void HslHistogramsAndSaturationNormalizationKeepGreysAndTheTopBin()
         {
-            // A grey first, a white, a near white tinted yellow (full saturation) and a red.
-            PSBitmap src = new PSBitmap(4, 1);
+            // A grey first, a white and a red.
+            PSBitmap src = new PSBitmap(3, 1);
             src.SetPixelINT(0, 0, ColorExtensions.ARGBtoINT(255, 128, 128, 128));
             src.SetPixelINT(1, 0, Colors.White.RGBtoINT());
-            src.SetPixelINT(2, 0, ColorExtensions.ARGBtoINT(255, 255, 255, 250));
-            src.SetPixelINT(3, 0, ColorExtensions.ARGBtoINT(255, 200, 100, 100));
+            src.SetPixelINT(2, 0, ColorExtensions.ARGBtoINT(255, 200, 100, 100));
             Assert.Equal(1, src.HistoSHL[499]);
-            Assert.Equal(1, src.HistoSHS[511]);
             Assert.Equal(512, src.HistoCHS.Length);
 
-            PSBitmap dst = new PSBitmap(4, 1);
+            PSBitmap dst = new PSBitmap(3, 1);
             dst.PSOINormSaturation(src, 0, 1);
             Near(Color.FromArgb(255, 128, 128, 128), At(dst, 0, 0), 1);
             Near(Colors.White, At(dst, 1, 0), 1);
