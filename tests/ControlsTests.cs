@@ -33,7 +33,7 @@ namespace DraraRio.Tests
         {
             UIThread.Install();
             HSlider slider = new HSlider { Width = 448 };
-            slider.Type = HSliderType.Range;
+            slider.Type = HSliderType.Double;
             slider.Range = new HSliderRange(0d, 100d);
             slider.InitValue = new HSliderItem(50d);
             object notified = null, shared = null;
@@ -81,7 +81,7 @@ namespace DraraRio.Tests
             UIThread.Install();
             List<HSliderDiscreteItem> items = new List<HSliderDiscreteItem> { new HSliderDiscreteItem(1, "one"), new HSliderDiscreteItem(2, "two"), new HSliderDiscreteItem(3, "three") };
             HSlider slider = new HSlider { Width = 448 };
-            slider.Type = HSliderType.ListBox;
+            slider.Type = HSliderType.Discrete;
             slider.Range = new HSliderRange(items);
             slider.InitValue = new HSliderItem(items[2]);
             TextBlock label = (TextBlock)slider.FindName("tbDiscreteValue");

@@ -10,9 +10,5 @@ namespace DraraRio.Phone.Controls
     /// <summary>
     /// Kinds of slider; each goes with an HSliderItem constructor and the field it fills.
     /// </summary>
-    public enum HSliderType {Disabled, Text, Discrete, Double, Hue, Histo2, Color, Info,
-        // The app's names for the same kinds.
-        None = Disabled, Void = Disabled, Range = Double, IntegerSpin = Double, IntegerUpDown = Double, Continuous = Double, SingleWithImage = Double,
-        SingleWithColorHue = Hue, Circular = Hue, ListBox = Discrete, MultipleWithoutText = Discrete, TitledDiscreteRow = Discrete,
-        TextBox = Text, PopupColorPicker = Color, BidoubleInterval = Histo2};
+    public enum HSliderType {Disabled, Text, Discrete, Double, Hue, Histo2, Color, Info};
 }

@@ -334,7 +334,7 @@ namespace DraraRio.PhotoStudio
 
         private static void OPDSlider1Def_AddOvaleVignetting(ref HSlider slider1, BitmapQueue bq)
         {
-            slider1.Type = HSliderType.SingleWithImage;
+            slider1.Type = HSliderType.Double;
             slider1.Title = AppResources.SlidersVignetteSizeTitle; ;
             slider1.Range = new HSliderRange(0, 100);
             slider1.InitValue = new HSliderItem(50);
@@ -342,7 +342,7 @@ namespace DraraRio.PhotoStudio
 
         private static void OPDSlider2Def_AddOvaleVignetting(ref HSlider slider2, Object slider1value, BitmapQueue bq)
         {
-            slider2.Type = HSliderType.SingleWithImage;
+            slider2.Type = HSliderType.Double;
             slider2.Title = AppResources.SlidersVignetteQTitle;
             slider2.Range = new HSliderRange(0, 100);
             slider2.InitValue = new HSliderItem(100);
@@ -355,7 +355,7 @@ namespace DraraRio.PhotoStudio
             if (slider3.Uid != 304)
             {
                 slider3.Uid = 304;
-                slider3.Type = HSliderType.PopupColorPicker;
+                slider3.Type = HSliderType.Color;
                 slider3.Title = AppResources.SlidersColorTitle;
                 slider3.TextChange = AppResources.SlidersColorTextChange;
                 slider3.InitValue = new HSliderItem(Colors.Black);
@@ -533,7 +533,7 @@ namespace DraraRio.PhotoStudio
 
         private static void OPDSlider1Def_BrightnessContrast(ref HSlider slider1, BitmapQueue bq)
         {
-            slider1.Type = HSliderType.SingleWithImage;
+            slider1.Type = HSliderType.Double;
             slider1.Title = AppResources.SlidersBrightnessTitle;
             slider1.Range = new HSliderRange(-100, 100);
             slider1.InitValue = new HSliderItem(0);
@@ -541,7 +541,7 @@ namespace DraraRio.PhotoStudio
 
         private static void OPDSlider2Def_BrightnessContrast(ref HSlider slider2, Object slider1value, BitmapQueue bq)
         {
-            slider2.Type = HSliderType.SingleWithImage;
+            slider2.Type = HSliderType.Double;
             slider2.Title = AppResources.SlidersContrastTitle;
             slider2.Range = new HSliderRange(-100, 100);
             slider2.InitValue = new HSliderItem(0);
@@ -565,7 +565,7 @@ namespace DraraRio.PhotoStudio
 
         private static void OPDSlider1Def_Posterize(ref HSlider slider1, BitmapQueue bq)
         {
-            slider1.Type = HSliderType.SingleWithImage;
+            slider1.Type = HSliderType.Double;
             slider1.Title = AppResources.SlidersPosterizeLevelTitle; ;
             slider1.Range = new HSliderRange(0, 128);
             slider1.InitValue = new HSliderItem(50);
@@ -586,7 +586,7 @@ namespace DraraRio.PhotoStudio
 
         private static void OPDSlider1Def_Colorize(ref HSlider slider1, BitmapQueue bq)
         {
-            slider1.Type = HSliderType.SingleWithColorHue;
+            slider1.Type = HSliderType.Hue;
             slider1.Title = AppResources.SlidersColorizeHueTitle;
             slider1.Range = new HSliderRange(0, 360);
             slider1.InitValue = new HSliderItem(180);
@@ -594,7 +594,7 @@ namespace DraraRio.PhotoStudio
 
         private static void OPDSlider2Def_Colorize(ref HSlider slider2, Object slider1value, BitmapQueue bq)
         {
-            slider2.Type = HSliderType.SingleWithImage;
+            slider2.Type = HSliderType.Double;
             slider2.Title = AppResources.SlidersColorizeSaturationTitle;
             slider2.Range = new HSliderRange(0, 100);
             slider2.InitValue = new HSliderItem(70);
@@ -697,7 +697,7 @@ namespace DraraRio.PhotoStudio
         private static void OPDSlider1Def_AddPenDrawing(ref HSlider slider1, BitmapQueue bq)
         {
             slider1.Uid = 110;
-            slider1.Type = HSliderType.MultipleWithoutText;
+            slider1.Type = HSliderType.Discrete;
             slider1.Title = AppResources.SlidersDirectDrawingActionTitle;
             slider1.Range = new HSliderRange(SlidersRangeAddPenDrawingAction);
             slider1.InitValue = new HSliderItem(SlidersRangeAddPenDrawingAction[0]);
@@ -713,7 +713,7 @@ namespace DraraRio.PhotoStudio
 
             if (level == 1)
             {
-                slider2.Type = HSliderType.SingleWithImage;
+                slider2.Type = HSliderType.Double;
                 if (slider2.Uid != 212)
                 {
                     slider2.Uid = 212;
@@ -724,7 +724,7 @@ namespace DraraRio.PhotoStudio
             }
             else
             {
-                slider2.Type = HSliderType.None;
+                slider2.Type = HSliderType.Disabled;
 
             }
         }
@@ -739,7 +739,7 @@ namespace DraraRio.PhotoStudio
 
             if (level == 1)
             {
-                slider3.Type = HSliderType.PopupColorPicker;
+                slider3.Type = HSliderType.Color;
                 if (slider3.Uid != 310)
                 {
                     slider3.Uid = 310;
@@ -750,7 +750,7 @@ namespace DraraRio.PhotoStudio
             }
             else
             {
-                slider3.Type = HSliderType.None;
+                slider3.Type = HSliderType.Disabled;
             }
         }
 

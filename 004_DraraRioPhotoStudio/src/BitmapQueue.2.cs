@@ -590,7 +590,7 @@ namespace DraraRio.PhotoStudio
             }
             else
             {
-                slider2.Type = HSliderType.None;
+                slider2.Type = HSliderType.Disabled;
             }
         }
 
@@ -823,7 +823,7 @@ namespace DraraRio.PhotoStudio
         /// </summary>
         private static void OPDSlider1Def_AddColorGradient(ref HSlider slider1, BitmapQueue bq)
         {
-            slider1.Type = HSliderType.Continuous;
+            slider1.Type = HSliderType.Double;
             slider1.Title = AppResources.SlidersPlainColorDensityTitle;
             slider1.Range = new HSliderRange(0d, 100d);
             slider1.InitValue = new HSliderItem(50d);

@@ -123,7 +123,7 @@ namespace DraraRio.PhotoStudio
         /// 
         private static void OPDSlider1Def_AddPlainColor(ref HSlider slider1, BitmapQueue bq)
         {
-            slider1.Type = HSliderType.Range;
+            slider1.Type = HSliderType.Double;
             slider1.Title = AppResources.SlidersPlainColorDensityTitle;
             slider1.Range = new HSliderRange(0.0, 100.0);
             slider1.InitValue = new HSliderItem(50.0);
@@ -167,7 +167,7 @@ namespace DraraRio.PhotoStudio
                 // Clearing the Uid makes the picker set itself up again with white the next time a
                 // custom type is chosen.
                 slider3.Uid = 0;
-                slider3.Type = HSliderType.None;
+                slider3.Type = HSliderType.Disabled;
             }
         }
 
@@ -334,7 +334,7 @@ namespace DraraRio.PhotoStudio
         /// 
         private static void OPDSlider1Def_Threshold(ref HSlider slider1, BitmapQueue bq)
         {
-            slider1.Type = HSliderType.Range;
+            slider1.Type = HSliderType.Double;
             slider1.Title = AppResources.SlidersThresholdLevelTitle;
             slider1.Range = new HSliderRange(0.0, 255.0);
             slider1.InitValue = new HSliderItem(128.0);
@@ -424,7 +424,7 @@ namespace DraraRio.PhotoStudio
         /// 
          private static void OPDSlider1Def_Sigmasharpen(ref HSlider slider1, BitmapQueue bq)
         {
-            slider1.Type = HSliderType.Range;
+            slider1.Type = HSliderType.Double;
             slider1.Title = "sharpness";
             slider1.Range = new HSliderRange(0.0, 3.0);
             slider1.InitValue = new HSliderItem(1.0);
@@ -527,7 +527,7 @@ namespace DraraRio.PhotoStudio
         /// 
         private static void OPDSlider1Def_Boxblur(ref HSlider slider1, BitmapQueue bq)
         {
-            slider1.Type = HSliderType.Range;
+            slider1.Type = HSliderType.Double;
             slider1.Title = AppResources.SlidersBoxblurLevelTitle;
             slider1.Range = new HSliderRange(0.0, 40.0);
             slider1.InitValue = new HSliderItem(8.0);
@@ -615,7 +615,7 @@ namespace DraraRio.PhotoStudio
         /// 
         private static void OPDSlider1Def_TestCurves(ref HSlider slider1, BitmapQueue bq)
         {
-            slider1.Type = HSliderType.Range;
+            slider1.Type = HSliderType.Double;
             slider1.Title = "red Q";
             slider1.Range = new HSliderRange(0.0, 100.0);
             slider1.InitValue = new HSliderItem(50.0);
@@ -740,7 +740,7 @@ namespace DraraRio.PhotoStudio
         /// 
         private static void OPDSlider1Def_MultiplicativeTinted(ref HSlider slider1, BitmapQueue bq)
         {
-            slider1.Type = HSliderType.Circular;
+            slider1.Type = HSliderType.Hue;
             slider1.Title = AppResources.SlidersColorizeHueTitle;
             slider1.Range = new HSliderRange(0.0, 360.0);
             slider1.InitValue = new HSliderItem(36.0);
@@ -970,7 +970,7 @@ namespace DraraRio.PhotoStudio
         /// 
         private static void OPDSlider1Def_AddRGB(ref HSlider slider1, BitmapQueue bq)
         {
-            slider1.Type = HSliderType.Range;
+            slider1.Type = HSliderType.Double;
             slider1.Title = AppResources.SlidersRGBRedTitle;
             slider1.Range = new HSliderRange(-100.0, 100.0);
             slider1.InitValue = new HSliderItem(0.0);
@@ -979,7 +979,7 @@ namespace DraraRio.PhotoStudio
 
         private static void OPDSlider2Def_AddRGB(ref HSlider slider2, object slider1value, BitmapQueue bq)
         {
-            slider2.Type = HSliderType.Range;
+            slider2.Type = HSliderType.Double;
             slider2.Title = AppResources.SlidersRGBGreenTitle;
             slider2.Range = new HSliderRange(-100.0, 100.0);
             slider2.InitValue = new HSliderItem(0.0);
@@ -991,7 +991,7 @@ namespace DraraRio.PhotoStudio
             if (slider3.Uid != 303)
             {
                 slider3.Uid = 303;
-                slider3.Type = HSliderType.Range;
+                slider3.Type = HSliderType.Double;
                 slider3.Title = AppResources.SlidersRGBBlueTitle;
                 slider3.Range = new HSliderRange(-100.0, 100.0);
                 slider3.InitValue = new HSliderItem(0.0);

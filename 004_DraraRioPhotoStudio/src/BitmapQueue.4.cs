@@ -59,7 +59,7 @@ namespace DraraRio.PhotoStudio
             else
             {
                 slider2.Uid = 0;
-                slider2.Type = HSliderType.None;
+                slider2.Type = HSliderType.Disabled;
             }
         }
         private static IntSize OPSFixRedEyes(PSBitmap srcbmp, EngineArgs engine, OperationArgs args)
@@ -110,7 +110,7 @@ namespace DraraRio.PhotoStudio
             else
             {
                 slider2.Uid = 0;
-                slider2.Type = HSliderType.None;
+                slider2.Type = HSliderType.Disabled;
             }
         }
         private static void OPDSlider3Def_AddFrame(ref HSlider slider3, object slider1value, object slider2value, BitmapQueue bq)
@@ -132,7 +132,7 @@ namespace DraraRio.PhotoStudio
             else
             {
                 slider3.Uid = 0;
-                slider3.Type = HSliderType.None;
+                slider3.Type = HSliderType.Disabled;
             }
         }
         private static IntSize OPSAddFrame(PSBitmap srcbmp, EngineArgs engine, OperationArgs args)
@@ -523,7 +523,7 @@ namespace DraraRio.PhotoStudio
 
         private static void OPDSlider1Def_ShiftRGB(ref HSlider slider1, BitmapQueue bq)
         {
-            slider1.Type = HSliderType.BidoubleInterval;
+            slider1.Type = HSliderType.Histo2;
             slider1.Title = AppResources.SlidersRGBRedTitle;
             slider1.Range = new HSliderRange(0.0, 255.0);
             slider1.InitValue = new HSliderItem(new Bidouble((double)0, (double)255));
@@ -531,7 +531,7 @@ namespace DraraRio.PhotoStudio
         }
         private static void OPDSlider2Def_ShiftRGB(ref HSlider slider2, object slider1value, BitmapQueue bq)
         {
-            slider2.Type = HSliderType.BidoubleInterval;
+            slider2.Type = HSliderType.Histo2;
             slider2.Title = AppResources.SlidersRGBGreenTitle;
             slider2.Range = new HSliderRange(0.0, 255.0);
             slider2.InitValue = new HSliderItem(new Bidouble((double)0, (double)255));
@@ -544,7 +544,7 @@ namespace DraraRio.PhotoStudio
             if (slider3.Uid != 306)
             {
                 slider3.Uid = 306;
-                slider3.Type = HSliderType.BidoubleInterval;
+                slider3.Type = HSliderType.Histo2;
                 slider3.Title = AppResources.SlidersRGBBlueTitle;
                 slider3.Range = new HSliderRange(0.0, 255.0);
                 slider3.InitValue = new HSliderItem(new Bidouble((double)0, (double)255));
@@ -567,14 +567,14 @@ namespace DraraRio.PhotoStudio
         }
         private static void OPDSlider1Def_Bulge(ref HSlider slider1, BitmapQueue bq)
         {
-            slider1.Type = HSliderType.IntegerUpDown;
+            slider1.Type = HSliderType.Double;
             slider1.Title = AppResources.SlidersDistortionRadiusTitle;
             slider1.Range = new HSliderRange(0.0, 50.0);
             slider1.InitValue = new HSliderItem(10.0);
         }
         private static void OPDSlider2Def_Bulge(ref HSlider slider2, object slider1value, BitmapQueue bq)
         {
-            slider2.Type = HSliderType.IntegerUpDown;
+            slider2.Type = HSliderType.Double;
             slider2.Title = AppResources.SlidersDistortionQTitle;
             slider2.Range = new HSliderRange(0.0, 40.0);
             slider2.InitValue = new HSliderItem(10.0);
@@ -612,14 +612,14 @@ namespace DraraRio.PhotoStudio
         }
         private static void OPDSlider1Def_Pinch(ref HSlider slider1, BitmapQueue bq)
         {
-            slider1.Type = HSliderType.IntegerUpDown;
+            slider1.Type = HSliderType.Double;
             slider1.Title = AppResources.SlidersDistortionRadiusTitle;
             slider1.Range = new HSliderRange(0.0, 50.0);
             slider1.InitValue = new HSliderItem(10.0);
         }
         private static void OPDSlider2Def_Pinch(ref HSlider slider2, object slider1value, BitmapQueue bq)
         {
-            slider2.Type = HSliderType.IntegerUpDown;
+            slider2.Type = HSliderType.Double;
             slider2.Title = AppResources.SlidersDistortionQTitle;
             slider2.Range = new HSliderRange(0.0, 40.0);
             slider2.InitValue = new HSliderItem(10.0);
@@ -656,14 +656,14 @@ namespace DraraRio.PhotoStudio
         }
         private static void OPDSlider1Def_TestSCurves(ref HSlider slider1, BitmapQueue bq)
         {
-            slider1.Type = HSliderType.IntegerUpDown;
+            slider1.Type = HSliderType.Double;
             slider1.Title = AppResources.SlidersRGBRedTitle;
             slider1.Range = new HSliderRange(0.0, 100.0);
             slider1.InitValue = new HSliderItem(0.0);
         }
         private static void OPDSlider2Def_TestSCurves(ref HSlider slider2, object slider1value, BitmapQueue bq)
         {
-            slider2.Type = HSliderType.IntegerUpDown;
+            slider2.Type = HSliderType.Double;
             slider2.Title = AppResources.SlidersRGBGreenTitle;
             slider2.Range = new HSliderRange(0.0, 100.0);
             slider2.InitValue = new HSliderItem(0.0);
@@ -674,7 +674,7 @@ namespace DraraRio.PhotoStudio
             if (slider3.Uid != 305)
             {
                 slider3.Uid = 305;
-                slider3.Type = HSliderType.IntegerUpDown;
+                slider3.Type = HSliderType.Double;
                 slider3.Title = AppResources.SlidersRGBBlueTitle;
                 slider3.Range = new HSliderRange(0.0, 100.0);
                 slider3.InitValue = new HSliderItem(0.0);

@@ -292,7 +292,7 @@ namespace DraraRio.PhotoStudio
         #region default value (STD)
         private static void OPDSlider1Def_AddNoise(ref HSlider slider1, BitmapQueue bq)
         {
-            slider1.Type = HSliderType.IntegerSpin;
+            slider1.Type = HSliderType.Double;
             slider1.Title = AppResources.SlidersAddNoiseLevelTitle;
             slider1.Range = new HSliderRange(0d, 100d);
             slider1.InitValue = new HSliderItem(5d);
@@ -302,7 +302,7 @@ namespace DraraRio.PhotoStudio
         #region default value (STD)
         private static void OPDSlider2Def_AddNoise(ref HSlider slider2, object slider1value, BitmapQueue bq)
         {
-            slider2.Type = HSliderType.ListBox;
+            slider2.Type = HSliderType.Discrete;
             slider2.Title = AppResources.SlidersAddNoiseColorTitle;
             slider2.Range = new HSliderRange(SlidersRangeAddNoiseColor);
             slider2.InitValue = new HSliderItem(SlidersRangeAddNoiseColor[0]);
@@ -338,7 +338,7 @@ namespace DraraRio.PhotoStudio
         #region default value (STD)
         private static void OPDSlider1Def_AddTextBubble(ref HSlider slider1, BitmapQueue bq)
         {
-            slider1.Type = HSliderType.ListBox;
+            slider1.Type = HSliderType.Discrete;
             slider1.Title = AppResources.SlidersBubbleTypeTitle;
             slider1.Range = new HSliderRange(SlidersRangeAddTextBubbleType);
             slider1.InitValue = new HSliderItem(SlidersRangeAddTextBubbleType[0]);
@@ -348,7 +348,7 @@ namespace DraraRio.PhotoStudio
         #region default value (STD)
         private static void OPDSlider2Def_AddTextBubble(ref HSlider slider2, object slider1value, BitmapQueue bq)
         {
-            slider2.Type = HSliderType.TextBox;
+            slider2.Type = HSliderType.Text;
             slider2.Title = AppResources.SlidersBubbleTextTitle;
             slider2.Range = null;
             slider2.InitValue = new HSliderItem(AppResources.SlidersBubbleTextSample);
@@ -568,7 +568,7 @@ namespace DraraRio.PhotoStudio
         #region default value (STD)
         private static void OPDSlider1Def_AddHSL(ref HSlider slider1, BitmapQueue bq)
         {
-            slider1.Type = HSliderType.IntegerSpin;
+            slider1.Type = HSliderType.Double;
             slider1.Title = AppResources.SlidersHSLHueTitle;
             slider1.Range = new HSliderRange(-180d, 180d);
             slider1.InitValue = new HSliderItem(0d);
@@ -578,7 +578,7 @@ namespace DraraRio.PhotoStudio
         #region default value (STD)
         private static void OPDSlider2Def_AddHSL(ref HSlider slider2, object slider1value, BitmapQueue bq)
         {
-            slider2.Type = HSliderType.IntegerSpin;
+            slider2.Type = HSliderType.Double;
             slider2.Title = AppResources.SlidersHSLSaturationTitle;
             slider2.Range = new HSliderRange(-100d, 100d);
             slider2.InitValue = new HSliderItem(0d);
@@ -593,7 +593,7 @@ namespace DraraRio.PhotoStudio
             if (slider3.Uid != 302)
             {
                 slider3.Uid = 302;
-                slider3.Type = HSliderType.IntegerSpin;
+                slider3.Type = HSliderType.Double;
                 slider3.Title = AppResources.SlidersHSLLightnessTitle;
                 slider3.Range = new HSliderRange(-100d, 100d);
                 slider3.InitValue = new HSliderItem(0d);
@@ -704,7 +704,7 @@ namespace DraraRio.PhotoStudio
         #region default value (STD)
         private static void OPDSlider1Def_SimpleColorEffects(ref HSlider slider1, BitmapQueue bq)
         {
-            slider1.Type = HSliderType.ListBox;
+            slider1.Type = HSliderType.Discrete;
             slider1.Title = AppResources.SlidersTypeTitle;
             slider1.Range = new HSliderRange(SlidersRangeSimpleColorEffectsType);
             slider1.InitValue = new HSliderItem(SlidersRangeSimpleColorEffectsType[0]);
@@ -720,7 +720,7 @@ namespace DraraRio.PhotoStudio
             switch (_type)
             {
                 case 4: // Threshold
-                    slider2.Type = HSliderType.IntegerSpin;
+                    slider2.Type = HSliderType.Double;
                     slider2.Title = AppResources.SlidersThresholdLevelTitle;
                     slider2.Range = new HSliderRange(0d, 255d);
                     slider2.InitValue = new HSliderItem(128d);

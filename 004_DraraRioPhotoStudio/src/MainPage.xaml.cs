@@ -261,10 +261,10 @@ namespace DraraRio.PhotoStudio
             else
             {
                 hSlider1.Uid = 0;
-                hSlider1.Type = HSliderType.Void;
+                hSlider1.Type = HSliderType.Disabled;
             }
 
-            if (hSlider1.Type != HSliderType.Void)
+            if (hSlider1.Type != HSliderType.Disabled)
             {
                 hSlider1.Visibility = Visibility.Visible;
             }
@@ -286,10 +286,10 @@ namespace DraraRio.PhotoStudio
             else
             {
                 hSlider2.Uid = 0;
-                hSlider2.Type = HSliderType.Void;
+                hSlider2.Type = HSliderType.Disabled;
             }
 
-            if (hSlider2.Type != HSliderType.Void)
+            if (hSlider2.Type != HSliderType.Disabled)
             {
                 hSlider2.Visibility = Visibility.Visible;
             }
@@ -311,10 +311,10 @@ namespace DraraRio.PhotoStudio
             else
             {
                 hSlider3.Uid = 0;
-                hSlider3.Type = HSliderType.Void;
+                hSlider3.Type = HSliderType.Disabled;
             }
 
-            if (hSlider3.Type != HSliderType.Void)
+            if (hSlider3.Type != HSliderType.Disabled)
             {
                 hSlider3.Visibility = Visibility.Visible;
             }
@@ -1374,7 +1374,7 @@ namespace DraraRio.PhotoStudio
             BottomBar.Visibility = Visibility.Collapsed;
             btt1.Visibility = btt2.Visibility = Visibility.Collapsed;
             hSlider1.Uid = 0;
-            hSlider1.Type = HSliderType.TitledDiscreteRow;
+            hSlider1.Type = HSliderType.Discrete;
             hSlider1.Title = AppResources.SlidersCropSizeTitle;
             hSlider1.Range = new HSliderRange(SlidersCropSizeType);
             // Starts on item 2, "same as image", rather than free.
