@@ -283,8 +283,8 @@ namespace DraraRio.Phone.Controls
 			// color (as determined by the rectHMonitor)
 			if (!double.IsNaN(rectSBMonitor.ActualHeight) && rectSBMonitor.ActualHeight != 0)
 			{
-				selectedBrite = 1.0d - ((double)yPos / rectSBMonitor.ActualHeight);
-				selectedSat = (double)xPos / rectSBMonitor.ActualWidth;
+				selectedBrite = 1.0d - (yPos / rectSBMonitor.ActualHeight);
+				selectedSat = xPos / rectSBMonitor.ActualWidth;
 			}
 			if (selectedSat < 0)
 			{
