@@ -491,10 +491,10 @@ namespace DraraRio.Phone.Controls {
 
             }
             int c, r;
-            int white = ColorExtensions.ARGBtoINT(themeColor.A, themeColor.R, themeColor.G, themeColor.B);
+            int accent = ColorExtensions.ARGBtoINT(themeColor.A, themeColor.R, themeColor.G, themeColor.B);
             for(r = 0; r < 100; r++) {
                 for(c = 0; c < 256; c++) {
-                    bmp.SetPixelINT(c, r, white);
+                    bmp.SetPixelINT(c, r, accent);
                 }
             }
             int i;
@@ -510,7 +510,7 @@ namespace DraraRio.Phone.Controls {
 
             int h = 100;
             int hh = h - 5;
-            int black = (-1);
+            int white = (-1);
             // Bars run from px down to row 95, leaving 5 rows free at top and bottom. With a
             // largest count of 99, a bin of 9 is log 10 / log 100 = 0.5 of 90 rows, i.e. 45 rows
             // high, starting at row 50.
@@ -518,7 +518,7 @@ namespace DraraRio.Phone.Controls {
                 c = i;
                 int px = h - 5 - Convert.ToInt32((System.Math.Log(histo[i] + 1) / vh) * Convert.ToDouble(h - 10));
                 for(r = px; r < hh; r++) {
-                    bmp.SetPixelINT(c, r, black);
+                    bmp.SetPixelINT(c, r, white);
                 }
             }
             rectHisto2ValueFootPrint.Source = bmp;
