@@ -7,7 +7,7 @@ using Xunit;
 
 namespace DraraRio.Tests
 {
-    /// <summary>J6 crop, J7 undo and redo, J10 direct effects, J16 back, J18 zoom, from the device.</summary>
+    /// <summary>Crop, undo and redo, direct effects, back, zoom, from the device.</summary>
     public class EditJobsTests
     {
         // Red top-left, blue bottom-right, grey elsewhere. A 400 x 300 picture is shown at its pixel

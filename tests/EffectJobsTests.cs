@@ -6,7 +6,7 @@ using Xunit;
 
 namespace DraraRio.Tests
 {
-    /// <summary>J8 auto level and sharpen, J9 the preview effects, from the device.</summary>
+    /// <summary>Auto level and sharpen, the preview effects, from the device.</summary>
     public class EffectJobsTests
     {
         // The curves operation plots its spline over x 100..355, y 45..300: the picture is at least that big.

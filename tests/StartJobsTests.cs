@@ -8,7 +8,7 @@ using Xunit;
 
 namespace DraraRio.Tests
 {
-    /// <summary>J1 start, J2 open, J3 take a photo, J4 open from a token, J5 save, J19 lifecycle.</summary>
+    /// <summary>Start, open, take a photo, open from a token, save, lifecycle.</summary>
     public class StartJobsTests
     {
         /// <summary>A dull picture, grey levels 100 to 150 only: auto level stretches it.</summary>

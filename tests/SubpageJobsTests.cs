@@ -10,7 +10,7 @@ using Xunit;
 
 namespace DraraRio.Tests
 {
-    /// <summary>J11 colour picker, J12 presets, J13 settings, J14 info, J15 about, J16 back, J17 orientation.</summary>
+    /// <summary>Colour picker, presets, settings, info, about, back, orientation.</summary>
     public class SubpageJobsTests
     {
         private static int Gradient(int x, int y) { return (x * 255 / 159) << 16 | (y * 255 / 99) << 8 | 0x40; }
