@@ -148,7 +148,7 @@ namespace DraraRio.PhotoStudio
             using IsolatedStorageFile isoStoreFile = IsolatedStorageFile.GetUserStoreForApplication();
             long isoFreeBytesAvailable = isoStoreFile.AvailableFreeSpace;
             // Determine of the available space is large enough.
-            if (((long)App.IsolatedStorageMinSize) > (long)(isoFreeBytesAvailable))
+            if (App.IsolatedStorageMinSize > isoFreeBytesAvailable)
             {
                 // Can more space be allocated?   
                 if (!isoStoreFile.IncreaseQuotaTo((isoStoreFile.Quota + App.IsolatedStorageMinSize)))

@@ -56,7 +56,7 @@ namespace DraraRio.PhotoStudio
             set
             {
                 // The delay is turned into an absolute time when set, not when touches arrive.
-                _multitouchenabletime = DateTime.Now.AddMilliseconds((double)value);
+                _multitouchenabletime = DateTime.Now.AddMilliseconds(value);
                 _multiTouchBehavior.TouchEnableTime = _multitouchenabletime;
             }
         }
