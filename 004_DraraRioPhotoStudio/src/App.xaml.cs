@@ -143,7 +143,6 @@ namespace DraraRio.PhotoStudio
             // Check to see if the minimum storage size has been reached
             if (CheckActualIsolatedStorageSpace())// No need to increase the available space, just return.
                 return true;
-            bool retval = false;
             // Obtain the virtual store for the application.
             using IsolatedStorageFile isoStoreFile = IsolatedStorageFile.GetUserStoreForApplication();
             long isoFreeBytesAvailable = isoStoreFile.AvailableFreeSpace;
@@ -153,13 +152,11 @@ namespace DraraRio.PhotoStudio
                 // Can more space be allocated?   
                 if (!isoStoreFile.IncreaseQuotaTo((isoStoreFile.Quota + App.IsolatedStorageMinSize)))
                 {
-                    retval = false;
-                    return retval;// The user has disallowed increasing the available storage space.
+                    return false;// The user has disallowed increasing the available storage space.
                 }
-                retval = true;
-                return retval;// IncreasQuotaTo returned true, user allowed to increase storage space.
+                return true;// IncreasQuotaTo returned true, user allowed to increase storage space.
             }
-            return retval;
+            return false;
         }
         #endregion
     }

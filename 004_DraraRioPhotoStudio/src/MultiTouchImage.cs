@@ -232,8 +232,6 @@ namespace DraraRio.PhotoStudio
 
         public Point LRPtoBMP(Point lrp)
         {
-            Point bmp;
-
             CompositeTransform ct = _multiTouchBehavior.GetTransform();
 
             var c = new Rect(0, 0, _control_width, _control_height);
@@ -250,15 +248,11 @@ namespace DraraRio.PhotoStudio
             double ix = ((b.Width) * (lrp.X - q.Left)) / q.Width;
             double iy = ((b.Height) * (lrp.Y - q.Top)) / q.Height;
 
-            bmp = new Point(ix, iy);
-
-            return (bmp);
+            return (new Point(ix, iy));
         }
 
         public Point PIPtoBMP(Point pip)
         {
-            Point bmp;
-
             CompositeTransform ct = _multiTouchBehavior.GetTransform();
 
             var c = new Rect(0, 0, _control_width, _control_height);
@@ -292,9 +286,7 @@ namespace DraraRio.PhotoStudio
                 iy = ((b.Height) * (pip.Y - q.Top)) / q.Height;
             }
 
-            bmp = new Point(ix, iy);
-
-            return (bmp);
+            return (new Point(ix, iy));
         }
 
         private bool _preview_mode = false;
@@ -349,23 +341,19 @@ namespace DraraRio.PhotoStudio
 
         public double GetZoomLevel()
         {
-            double zl;
-
             if (_preview_mode)
             {
                 CompositeTransform ct = _multiTouchBehavior.GetTransform();
                 double z = _multiTouchBehavior.MaximumScale;
                 // Reported zoom is scale over MaximumScale times MaximumUserZoom, which is 1 at
                 // normal scale and 10 at maximum.
-                zl = ((ct.ScaleX / z) * MaximumUserZoom);
-                return (zl);
+                return ((ct.ScaleX / z) * MaximumUserZoom);
             }
             if (_direct_mode)
             {
                 CompositeTransform ct = _multiTouchBehavior.GetTransform();
                 double z = _multiTouchBehavior.MaximumScale;
-                zl = ((ct.ScaleX / z) * MaximumUserZoom);
-                return (zl);
+                return ((ct.ScaleX / z) * MaximumUserZoom);
             }
             else
                 return (1.0);
