@@ -17,6 +17,14 @@ namespace System.Windows.Controls
         protected override void InsertItem(int index, UIElement item) { item.VisualParent = owner; base.InsertItem(index, item); }
     }
 
+    /// <summary>An items control's items (a context menu's); each knows the control as its parent, so it inherits the DataContext.</summary>
+    public sealed partial class ItemCollection : Collection<object>
+    {
+        private readonly UIElement owner;
+        internal ItemCollection(UIElement owner) { this.owner = owner; }
+        protected override void InsertItem(int index, object item) { UIElement e = item as UIElement; if (e != null) e.VisualParent = owner; base.InsertItem(index, item); }
+    }
+
     public partial class Panel : FrameworkElement
     {
         public Brush Background { get; set; }

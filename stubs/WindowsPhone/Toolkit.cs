@@ -3,7 +3,6 @@
 // Command) and the gesture listener (GestureService, GestureListener and its gesture events).
 // The device holds, taps and drags through the internal members; nothing is drawn.
 using System;
-using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -25,23 +24,15 @@ namespace Microsoft.Phone.Controls
         }
     }
 
-    /// <summary>The menu's items; each knows the menu as its parent, so it inherits the DataContext.</summary>
-    public partial class MenuItemCollection : Collection<object>
-    {
-        private readonly ContextMenu owner;
-        internal MenuItemCollection(ContextMenu owner) { this.owner = owner; }
-        protected override void InsertItem(int index, object item) { UIElement e = item as UIElement; if (e != null) e.VisualParent = owner; base.InsertItem(index, item); }
-    }
-
     public partial class ContextMenu : Control
     {
         private bool isOpen;
-        public MenuItemCollection Items { get; private set; }
+        public ItemCollection Items { get; private set; }
 
         public event RoutedEventHandler Opened;
         public event RoutedEventHandler Closed;
 
-        public ContextMenu() { Items = new MenuItemCollection(this); }
+        public ContextMenu() { Items = new ItemCollection(this); }
 
         /// <summary>Opening raises Opened, closing Closed.</summary>
         public bool IsOpen
