@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Windows.Interop;
 using System.Windows.Resources;
 
 namespace System.Windows
@@ -26,7 +27,10 @@ namespace System.Windows
     }
 
     public partial class ApplicationUnhandledExceptionEventArgs : EventArgs { }
+}
 
+namespace System.Windows.Interop
+{
     public partial class SilverlightHost
     {
         public Settings Settings { get; private set; } = new Settings();

@@ -4,6 +4,5 @@ namespace System.Windows.Ink { internal static class ImportedNamespace { } }
 namespace System.Windows.Media.Animation { internal static class ImportedNamespace { } }
 namespace System.Windows.Media.Effects { internal static class ImportedNamespace { } }
 namespace System.Windows.Documents { internal static class ImportedNamespace { } }
-namespace System.Windows.Interop { internal static class ImportedNamespace { } }
 namespace System.Windows.Graphics { internal static class ImportedNamespace { } }
 namespace Microsoft.Phone.Info { internal static class ImportedNamespace { } }
