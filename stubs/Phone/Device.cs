@@ -29,8 +29,6 @@ namespace Phone
             this.output = output;
         }
 
-        public PhoneApplicationFrame Frame { get { return app.RootFrame; } }
-
         public PhoneApplicationPage Page { get { return (PhoneApplicationPage)app.RootFrame.Content; } }
 
         /// <summary>Plays the script; returns 0, or 1 when an action failed.</summary>

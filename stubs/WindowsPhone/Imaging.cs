@@ -19,10 +19,7 @@ namespace System.Windows.Media.Imaging
             pixels = ImageCodec.Decode(streamSource, out w, out h);
             PixelWidth = w;
             PixelHeight = h;
-            OnSourceSet();
         }
-
-        internal virtual void OnSourceSet() { }
     }
 
     public partial class BitmapImage : BitmapSource
