@@ -12,7 +12,7 @@
 // - Output: where the phone prints what it shows or opens (Console.Out unless set).
 // Other device-facing raisers sit with their types: PhoneApplicationService.Raise*,
 // PhoneApplicationFrame.PressBack / Rotate / RaiseShown, GestureListener.Raise*,
-// MultiTouchBehavior.Pinch / Drag / Reset, MenuItem.Tap, ContextMenu.IsOpen,
+// MultiTouchBehavior.Pinch / Drag, MenuItem.Tap, ContextMenu.IsOpen,
 // IsolatedStorageSettings.Forget. LicenseInformation's answer is not a hook of the device: only a
 // test's own call may change it (LicenseInformation.Trial).
 using System;
