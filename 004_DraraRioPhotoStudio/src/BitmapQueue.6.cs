@@ -203,11 +203,11 @@ namespace DraraRio.PhotoStudio
 
 
 	 
-		public event WorkerOperationCompletedFoundHandler WorkerOperationCompleted;
+		public event WorkerOperationCompletedHandler WorkerOperationCompleted;
 
-		public event QueueChangedFoundHandler QueueChanged;
+		public event QueueChangedHandler QueueChanged;
 
-		public event CurrentBitmapChangedFoundHandler CurrentBitmapChanged;
+		public event CurrentBitmapChangedHandler CurrentBitmapChanged;
 	}
  
 }

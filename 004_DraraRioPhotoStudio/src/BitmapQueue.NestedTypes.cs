@@ -18,8 +18,8 @@ namespace DraraRio.PhotoStudio
         /// All three handler delegates share the same (sender, RoutedEventArgs) signature, so one
         /// handler method can serve any of these events.
         /// </summary>
-        public delegate void CurrentBitmapChangedFoundHandler(object sender, RoutedEventArgs args);
-        public delegate void QueueChangedFoundHandler(object sender, RoutedEventArgs args);
-        public delegate void WorkerOperationCompletedFoundHandler(object sender, RoutedEventArgs args);
+        public delegate void CurrentBitmapChangedHandler(object sender, RoutedEventArgs args);
+        public delegate void QueueChangedHandler(object sender, RoutedEventArgs args);
+        public delegate void WorkerOperationCompletedHandler(object sender, RoutedEventArgs args);
 	}
 }

@@ -127,9 +127,9 @@ namespace DraraRio.PhotoStudio
         private int iwbmpp;
         private int iwbmpb;
         private int iwbmpu;
-        private WorkerOperationCompletedFoundHandler workerOperationCompletedHandler;
-        private QueueChangedFoundHandler queueChangedHandler;
-        private CurrentBitmapChangedFoundHandler currentBitmapChangedHandler;
+        private WorkerOperationCompletedHandler workerOperationCompletedHandler;
+        private QueueChangedHandler queueChangedHandler;
+        private CurrentBitmapChangedHandler currentBitmapChangedHandler;
 
         #region identity (structwithoutname)
 

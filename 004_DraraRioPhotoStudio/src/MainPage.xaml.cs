@@ -807,9 +807,9 @@ namespace DraraRio.PhotoStudio
             // Public methods 
             // - Access to Private BitmapQueue 
             // - as service locator
-            bitmapQueue.WorkerOperationCompleted += new BitmapQueue.WorkerOperationCompletedFoundHandler(bitmapQueue_WorkerOperationCompleted);
-            bitmapQueue.QueueChanged += new BitmapQueue.QueueChangedFoundHandler(bitmapQueue_QueueChanged);
-            bitmapQueue.CurrentBitmapChanged += new BitmapQueue.CurrentBitmapChangedFoundHandler(bitmapQueue_CurrentBitmapChanged);
+            bitmapQueue.WorkerOperationCompleted += new BitmapQueue.WorkerOperationCompletedHandler(bitmapQueue_WorkerOperationCompleted);
+            bitmapQueue.QueueChanged += new BitmapQueue.QueueChangedHandler(bitmapQueue_QueueChanged);
+            bitmapQueue.CurrentBitmapChanged += new BitmapQueue.CurrentBitmapChangedHandler(bitmapQueue_CurrentBitmapChanged);
 
             // Preview Operation
             multiTouchImage.PreviewCursorChanged += new MultiTouchImage.PreviewCursorChangedHandler(multiTouchImage_PreviewCursorChanged);
