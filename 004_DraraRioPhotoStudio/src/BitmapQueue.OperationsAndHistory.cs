@@ -106,7 +106,7 @@ namespace DraraRio.PhotoStudio
         /// the previous slot, iwbmpb the oldest slot that can still be reached and iwbmpu the
         /// newest slot that can be redone.
         /// </summary>
-        private PSBitmap[] wbmps = new PSBitmap[4];
+        private PSBitmap[] wbmps = new PSBitmap[npsbmps];
  
         public BitmapQueue()
         {
@@ -130,7 +130,7 @@ namespace DraraRio.PhotoStudio
         /// </summary>
         private void iwbmp_increment(ref int i)
         {
-            if ((i = i + 1) >= 4)
+            if ((i = i + 1) >= npsbmps)
                 i = 0;
         }
 
