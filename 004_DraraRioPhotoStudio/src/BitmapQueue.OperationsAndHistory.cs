@@ -308,7 +308,7 @@ namespace DraraRio.PhotoStudio
             int bwidth = b;
             int btop = b;
             // Builds an opaque Color from the RGB bytes of the int, ignoring its alpha byte.
-            Color combo = Color.FromArgb((byte)0xFF, (byte)(Convert.ToByte((color >> 16) & 0xFF)), (byte)(Convert.ToByte((color >> 8) & 0xFF)), (byte)(Convert.ToByte(color & 0xFF)));
+            Color combo = Color.FromArgb(0xFF, Convert.ToByte((color >> 16) & 0xFF), Convert.ToByte((color >> 8) & 0xFF), Convert.ToByte(color & 0xFF));
             Color textcolor = (ColorExtensions.RGBtoI(combo) < 0.5) ? Colors.White : Colors.Black;
             Rectangle background = new Rectangle();
             background.Width = dstbmp.PixelWidth;
