@@ -270,8 +270,6 @@ namespace DraraRio.PhotoStudio
             int btop = b;
             int w2 = w1 + 2 * b;
             int h2 = h1 + btop + bwidth;
-            int[] src = srcbmp.wbmp.Pixels;
-            int[] dst = dstbmp.wbmp.Pixels;
             int x;
             int y;
             int j;
@@ -391,7 +389,6 @@ namespace DraraRio.PhotoStudio
 
         private static IntSize OPSAnalogBlue1(PSBitmap srcbmp, EngineArgs engine, OperationArgs args)
         {
-            int step = engine.step;
             return OPSIdentity(srcbmp, engine, args);
         }
         
@@ -477,17 +474,12 @@ namespace DraraRio.PhotoStudio
             int btop = b;
             int w2 = w1;
             int h2 = h1;
-            int[] src = srcbmp.wbmp.Pixels;
-            int[] dst = dstbmp.wbmp.Pixels;
-            int color = ColorExtensions.ARGBtoINT(0xFF, 0x00, 0x00, 0x00);
             int noise;
             int x;
             int y;
             int j;
-            int k;
             int a, r, g, b2;
             Double d;       /* distance from closest border */
-            Double v;
             ColorHSL hsl;   /* color from source */
             Color rgb;      /* color from destination */
             int j2;
@@ -621,7 +613,6 @@ namespace DraraRio.PhotoStudio
 
         private static IntSize OPSOverexpose(PSBitmap srcbmp, EngineArgs engine, OperationArgs args)
         {
-        	int step = engine.step;
             return OPSIdentity(srcbmp, engine, args);
         }
 
@@ -646,7 +637,6 @@ namespace DraraRio.PhotoStudio
  
         private static IntSize OPSAnalogGreen3(PSBitmap srcbmp, EngineArgs engine, OperationArgs args)
         {
-            int step = engine.step;
             return OPSIdentity(srcbmp, engine, args);
         }
         
