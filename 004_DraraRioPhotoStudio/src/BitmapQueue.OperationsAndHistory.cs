@@ -106,7 +106,7 @@ namespace DraraRio.PhotoStudio
         /// the previous slot, iwbmpb the oldest slot that can still be reached and iwbmpu the
         /// newest slot that can be redone.
         /// </summary>
-        private PSBitmap[] wbmps = new PSBitmap[4];
+        private PSBitmap[] wbmps = new PSBitmap[npsbmps];
  
         public BitmapQueue()
         {
@@ -130,7 +130,7 @@ namespace DraraRio.PhotoStudio
         /// </summary>
         private void iwbmp_increment(ref int i)
         {
-            if ((i = i + 1) >= 4)
+            if ((i = i + 1) >= npsbmps)
                 i = 0;
         }
 
@@ -270,8 +270,6 @@ namespace DraraRio.PhotoStudio
             int btop = b;
             int w2 = w1 + 2 * b;
             int h2 = h1 + btop + bwidth;
-            int[] src = srcbmp.wbmp.Pixels;
-            int[] dst = dstbmp.wbmp.Pixels;
             int x;
             int y;
             int j;
@@ -308,7 +306,7 @@ namespace DraraRio.PhotoStudio
             int bwidth = b;
             int btop = b;
             // Builds an opaque Color from the RGB bytes of the int, ignoring its alpha byte.
-            Color combo = Color.FromArgb((byte)0xFF, (byte)(Convert.ToByte((color >> 16) & 0xFF)), (byte)(Convert.ToByte((color >> 8) & 0xFF)), (byte)(Convert.ToByte(color & 0xFF)));
+            Color combo = Color.FromArgb(0xFF, Convert.ToByte((color >> 16) & 0xFF), Convert.ToByte((color >> 8) & 0xFF), Convert.ToByte(color & 0xFF));
             Color textcolor = (ColorExtensions.RGBtoI(combo) < 0.5) ? Colors.White : Colors.Black;
             Rectangle background = new Rectangle();
             background.Width = dstbmp.PixelWidth;
@@ -323,11 +321,11 @@ namespace DraraRio.PhotoStudio
             textblock.Foreground = new SolidColorBrush(textcolor);
             textblock.Text = title;
 
-            Image image4 = new Image();
-            image4.Source = srcbmp.wbmp;
+            Image image = new Image();
+            image.Source = srcbmp.wbmp;
 
             dstbmp.wbmp.Render(background, null);
-            dstbmp.wbmp.Render(image4, new System.Windows.Media.TranslateTransform() { X = bwidth, Y = btop });
+            dstbmp.wbmp.Render(image, new System.Windows.Media.TranslateTransform() { X = bwidth, Y = btop });
             dstbmp.wbmp.Render(textblock, new System.Windows.Media.TranslateTransform() { X = (dstbmp.PixelWidth - textblock.ActualWidth) / 2, Y = dstbmp.PixelHeight - (bwidth / 2) - textblock.ActualHeight / 2 });
             dstbmp.wbmp.Invalidate();
         }
@@ -391,7 +389,6 @@ namespace DraraRio.PhotoStudio
 
         private static IntSize OPSAnalogBlue1(PSBitmap srcbmp, EngineArgs engine, OperationArgs args)
         {
-            int step = engine.step;
             return OPSIdentity(srcbmp, engine, args);
         }
         
@@ -477,17 +474,12 @@ namespace DraraRio.PhotoStudio
             int btop = b;
             int w2 = w1;
             int h2 = h1;
-            int[] src = srcbmp.wbmp.Pixels;
-            int[] dst = dstbmp.wbmp.Pixels;
-            int color = ColorExtensions.ARGBtoINT(0xFF, 0x00, 0x00, 0x00);
             int noise;
             int x;
             int y;
             int j;
-            int k;
             int a, r, g, b2;
             Double d;       /* distance from closest border */
-            Double v;
             ColorHSL hsl;   /* color from source */
             Color rgb;      /* color from destination */
             int j2;
@@ -621,7 +613,6 @@ namespace DraraRio.PhotoStudio
 
         private static IntSize OPSOverexpose(PSBitmap srcbmp, EngineArgs engine, OperationArgs args)
         {
-        	int step = engine.step;
             return OPSIdentity(srcbmp, engine, args);
         }
 
@@ -646,7 +637,6 @@ namespace DraraRio.PhotoStudio
  
         private static IntSize OPSAnalogGreen3(PSBitmap srcbmp, EngineArgs engine, OperationArgs args)
         {
-            int step = engine.step;
             return OPSIdentity(srcbmp, engine, args);
         }
         
