@@ -240,8 +240,8 @@ namespace DraraRio.Phone.Controls
 			ValueIndex = v;
 		}
 
-        public delegate void ValueChangedFoundHandler(object sender, SettingControlValueChangedEventArgs args);
-        public event ValueChangedFoundHandler ValueChanged;
+        public delegate void ValueChangedHandler(object sender, SettingControlValueChangedEventArgs args);
+        public event ValueChangedHandler ValueChanged;
 
         protected void NotifyValueChanged()
         {

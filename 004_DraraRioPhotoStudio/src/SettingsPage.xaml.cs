@@ -107,7 +107,7 @@ namespace DraraRio.PhotoStudio
         private void InitsettingControlAutoLevel(bool value)
         {
             // The handler is attached before InitValue is set.
-            this.settingControlAutoLevel.ValueChanged += new SettingControl.ValueChangedFoundHandler(settingControlAutoLevel_ValueChanged);
+            this.settingControlAutoLevel.ValueChanged += new SettingControl.ValueChangedHandler(settingControlAutoLevel_ValueChanged);
             this.settingControlAutoLevel.ItemsSource = this.settingControlItemsAutoLevel;
             
             // Rotating and InitValue are set after ItemsSource, so the items exist when the
@@ -126,7 +126,7 @@ namespace DraraRio.PhotoStudio
         #region AutoSave
         private void InitsettingControlAutoSave(bool value)
         {
-            this.settingControlAutoSave.ValueChanged += new SettingControl.ValueChangedFoundHandler(settingControlAutoSave_ValueChanged);
+            this.settingControlAutoSave.ValueChanged += new SettingControl.ValueChangedHandler(settingControlAutoSave_ValueChanged);
             this.settingControlAutoSave.ItemsSource = this.settingControlItemsAutoSave;
 
             this.settingControlAutoSave.Rotating = true;
