@@ -199,7 +199,7 @@ namespace DraraRio.PhotoStudio
                     // is complete when transformImage returns.
                     using (AutoResetEvent autoResetEvent = new AutoResetEvent(false))
                     {
-                        ((DependencyObject)Deployment.Current).Dispatcher.BeginInvoke(delegate
+                        Deployment.Current.Dispatcher.BeginInvoke(delegate
                         {
                             TransformImage_RectangleBorderEx(dstbmp, srcbmp, 0.075, colorargb, title);
                             autoResetEvent.Set();
@@ -526,7 +526,7 @@ namespace DraraRio.PhotoStudio
             slider1.Type = HSliderType.Histo2;
             slider1.Title = AppResources.SlidersRGBRedTitle;
             slider1.Range = new HSliderRange(0.0, 255.0);
-            slider1.InitValue = new HSliderItem(new Bidouble((double)0, (double)255));
+            slider1.InitValue = new HSliderItem(new Bidouble(0.0, 255.0));
             slider1.SetHisto2Histo(bq.CurrentBitmap.HistoSHR);
         }
         private static void OPDSlider2Def_ShiftRGB(ref HSlider slider2, object slider1value, BitmapQueue bq)
@@ -534,7 +534,7 @@ namespace DraraRio.PhotoStudio
             slider2.Type = HSliderType.Histo2;
             slider2.Title = AppResources.SlidersRGBGreenTitle;
             slider2.Range = new HSliderRange(0.0, 255.0);
-            slider2.InitValue = new HSliderItem(new Bidouble((double)0, (double)255));
+            slider2.InitValue = new HSliderItem(new Bidouble(0.0, 255.0));
             slider2.SetHisto2Histo(bq.CurrentBitmap.HistoSHG);
         }
         private static void OPDSlider3Def_ShiftRGB(ref HSlider slider3, object slider1value, object slider2value, BitmapQueue bq)
@@ -547,7 +547,7 @@ namespace DraraRio.PhotoStudio
                 slider3.Type = HSliderType.Histo2;
                 slider3.Title = AppResources.SlidersRGBBlueTitle;
                 slider3.Range = new HSliderRange(0.0, 255.0);
-                slider3.InitValue = new HSliderItem(new Bidouble((double)0, (double)255));
+                slider3.InitValue = new HSliderItem(new Bidouble(0.0, 255.0));
                 slider3.SetHisto2Histo(bq.CurrentBitmap.HistoSHB);
             }
         }
@@ -562,7 +562,7 @@ namespace DraraRio.PhotoStudio
             Bidouble slider3value = (Bidouble)args.slider3;
             // Interval ends on 0 to 255 are normalised to 0 to 1 per channel. A full interval of 0
             // to 255 becomes 0 to 1.
-            dstbmp.PSOIShiftRGB(srcbmp, (double)slider1value.value1 / 255.0, (double)slider1value.value2 / 255.0, (double)slider2value.value1 / 255.0, (double)slider2value.value2 / 255.0, (double)slider3value.value1 / 255.0, (double)slider3value.value2 / 255.0);
+            dstbmp.PSOIShiftRGB(srcbmp, slider1value.value1 / 255.0, slider1value.value2 / 255.0, slider2value.value1 / 255.0, slider2value.value2 / 255.0, slider3value.value1 / 255.0, slider3value.value2 / 255.0);
             return true;
         }
         private static void OPDSlider1Def_Bulge(ref HSlider slider1, BitmapQueue bq)

@@ -175,7 +175,7 @@ namespace DraraRio.PhotoStudio
 			}
 			 else if (step == 4)
 			{
-				OPIBoxblur(dstbmp, srcbmp, engine, new OperationArgs((double)2, null, null));
+				OPIBoxblur(dstbmp, srcbmp, engine, new OperationArgs(2d, null, null));
 				return false;
 			}
 			 else if (step == 5)
