@@ -91,7 +91,6 @@ namespace DraraRio.PhotoStudio
         /// 
         private static IntSize OPSTest2(PSBitmap srcbmp, EngineArgs engine, OperationArgs args)
         {
-            int step = engine.step;
             return OPSIdentity(srcbmp, engine, args);
         }
 
@@ -263,7 +262,6 @@ namespace DraraRio.PhotoStudio
         /// 
         private static IntSize OPSTest1(PSBitmap srcbmp, EngineArgs engine, OperationArgs args)
         {
-            int step = engine.step;
             return OPSIdentity(srcbmp, engine, args);
         }
 

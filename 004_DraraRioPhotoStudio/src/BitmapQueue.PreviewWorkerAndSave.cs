@@ -275,7 +275,6 @@ namespace DraraRio.PhotoStudio
         }
         private static IntSize OPSAnalogBlue3(PSBitmap srcbmp, EngineArgs engine, OperationArgs args)
         {
-            int step = engine.step;
             return OPSIdentity(srcbmp, engine, args);
         }
         private static bool OPIAnalogBlue3(PSBitmap dstbmp, PSBitmap srcbmp, EngineArgs engine, OperationArgs args)
@@ -714,7 +713,6 @@ namespace DraraRio.PhotoStudio
 
         private static IntSize OPSAnalogBlue2(PSBitmap srcbmp, EngineArgs engine, OperationArgs args)
         {
-            int step = engine.step;
             return OPSIdentity(srcbmp, engine, args);
         }
         private static bool OPIAnalogBlue2(PSBitmap dstbmp, PSBitmap srcbmp, EngineArgs engine, OperationArgs args)
