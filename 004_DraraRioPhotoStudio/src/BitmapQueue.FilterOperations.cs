@@ -771,12 +771,12 @@ namespace DraraRio.PhotoStudio
             int[] srcpixels = srcbmp.wbmp.Pixels;
             int[] dstpixels = dstbmp.wbmp.Pixels;
 
-            double fact1 = -58.0;
-            double fact2 = 100.0;
+            double brightness = -58.0;
+            double contrast = 100.0;
             byte[] lut = new byte[256];
             // The table gets 100 / 220 ≈ 0.4545 for both of its first two arguments and -58 / 200
             // = -0.29 for the third.
-            lut = dstbmp.GetLinearContrastLevels(fact2 / (2.0 * 110.0), fact2 / (2.0 * 110.0), fact1 / 200.0);
+            lut = dstbmp.GetLinearContrastLevels(contrast / (2.0 * 110.0), contrast / (2.0 * 110.0), brightness / 200.0);
 
             Color notint;
             ColorHSL notinthsl;
@@ -815,8 +815,8 @@ namespace DraraRio.PhotoStudio
 
                     // Each product is divided by 256 rather than 255 so it never passes a byte:
                     // 255 * 255 / 256 = 254.0, which Convert.ToByte accepts.
-                    ti_r = 255; ti_g = Convert.ToByte(Convert.ToDouble(notint.R) * Convert.ToDouble(tintrgb.R) / 256); ti_b = Convert.ToByte(Convert.ToDouble(notint.G) * Convert.ToDouble(tintrgb.G) / 256); ti_a = Convert.ToByte(Convert.ToDouble(notint.B) * Convert.ToDouble(tintrgb.B) / 256);
-                    dstbmp.SetPixelARGB(k, ti_r, ti_g, ti_b, ti_a);
+                    ti_a = 255; ti_r = Convert.ToByte(Convert.ToDouble(notint.R) * Convert.ToDouble(tintrgb.R) / 256); ti_g = Convert.ToByte(Convert.ToDouble(notint.G) * Convert.ToDouble(tintrgb.G) / 256); ti_b = Convert.ToByte(Convert.ToDouble(notint.B) * Convert.ToDouble(tintrgb.B) / 256);
+                    dstbmp.SetPixelARGB(k, ti_a, ti_r, ti_g, ti_b);
 
                     k++;
                 }

@@ -103,11 +103,11 @@ namespace DraraRio.PhotoStudio
             textblock.Foreground = new SolidColorBrush(Colors.Black);
             textblock.Text = title;
 
-            Image image4 = new Image();
-            image4.Source = srcbmp.wbmp;
+            Image image = new Image();
+            image.Source = srcbmp.wbmp;
 
             dstbmp.wbmp.Render(background, null);
-            dstbmp.wbmp.Render(image4, new System.Windows.Media.TranslateTransform() { X = bwidth, Y = btop });
+            dstbmp.wbmp.Render(image, new System.Windows.Media.TranslateTransform() { X = bwidth, Y = btop });
             // Text is centred horizontally and on the vertical middle of the bottom strip, using
             // the block's measured ActualWidth and ActualHeight.
             dstbmp.wbmp.Render(textblock, new System.Windows.Media.TranslateTransform() { X = (dstbmp.PixelWidth - textblock.ActualWidth) / 2, Y = dstbmp.PixelHeight - (bbottom / 2) - textblock.ActualHeight / 2 });
