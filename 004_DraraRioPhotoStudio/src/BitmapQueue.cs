@@ -136,7 +136,6 @@ namespace DraraRio.PhotoStudio
         private static IntSize OPSSepia3(PSBitmap srcbmp, EngineArgs engine, OperationArgs args)
         {
             // The step has no effect on the size, because every step keeps the source dimensions.
-            int _step = engine.step;
             return OPSIdentity(srcbmp, engine, args);
         }
 
@@ -172,7 +171,6 @@ namespace DraraRio.PhotoStudio
 
         private static IntSize OPSAnalogGreen1(PSBitmap srcbmp, EngineArgs engine, OperationArgs args)
         {
-            int _step = engine.step;
             return OPSIdentity(srcbmp, engine, args);
         }
 
@@ -516,7 +514,6 @@ namespace DraraRio.PhotoStudio
         #region operation size (structwithoutname)
         private static IntSize OPSSepia2(PSBitmap srcbmp, EngineArgs engine, OperationArgs args)
         {
-            int _step = engine.step;
             return OPSIdentity(srcbmp, engine, args);
         }
         #endregion
@@ -634,7 +631,6 @@ namespace DraraRio.PhotoStudio
         #region operation size (structwithoutname)
         private static IntSize OPSSepia1(PSBitmap srcbmp, EngineArgs engine, OperationArgs args)
         {
-            int _step = engine.step;
             return OPSIdentity(srcbmp, engine, args);
         }
         #endregion
@@ -661,7 +657,6 @@ namespace DraraRio.PhotoStudio
         #region operation size (structwithoutname)
         private static IntSize OPSAnalogRed3(PSBitmap srcbmp, EngineArgs engine, OperationArgs args)
         {
-            int _step = engine.step;
             return OPSIdentity(srcbmp, engine, args);
         }
         #endregion
