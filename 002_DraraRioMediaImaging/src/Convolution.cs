@@ -384,95 +384,95 @@ namespace DraraRio.Media.Imaging
                 var c34 = src[(y + 4) * w + 3];
                 var c44 = src[(y + 4) * w + 4];
 
-                int c00r = (int)((c00 & 0x00ff0000) >> 16), 
-                    c10r = (int)((c10 & 0x00ff0000) >> 16),
-                    c20r = (int)((c20 & 0x00ff0000) >> 16),
-                    c30r = (int)((c30 & 0x00ff0000) >> 16),
-                    c40r = (int)((c40 & 0x00ff0000) >> 16),
+                int c00r = (c00 & 0x00ff0000) >> 16, 
+                    c10r = (c10 & 0x00ff0000) >> 16,
+                    c20r = (c20 & 0x00ff0000) >> 16,
+                    c30r = (c30 & 0x00ff0000) >> 16,
+                    c40r = (c40 & 0x00ff0000) >> 16,
 
-                    c01r = (int)((c01 & 0x00ff0000) >> 16), 
-                    c11r = (int)((c11 & 0x00ff0000) >> 16),
-                    c21r = (int)((c21 & 0x00ff0000) >> 16), 
-                    c31r = (int)((c31 & 0x00ff0000) >> 16),
-                    c41r = (int)((c41 & 0x00ff0000) >> 16),
+                    c01r = (c01 & 0x00ff0000) >> 16, 
+                    c11r = (c11 & 0x00ff0000) >> 16,
+                    c21r = (c21 & 0x00ff0000) >> 16, 
+                    c31r = (c31 & 0x00ff0000) >> 16,
+                    c41r = (c41 & 0x00ff0000) >> 16,
                     
-                    c02r = (int)((c02 & 0x00ff0000) >> 16), 
-                    c12r = (int)((c12 & 0x00ff0000) >> 16), 
-                    c22r = (int)((c22 & 0x00ff0000) >> 16), 
-                    c32r = (int)((c32 & 0x00ff0000) >> 16),
-                    c42r = (int)((c42 & 0x00ff0000) >> 16),
+                    c02r = (c02 & 0x00ff0000) >> 16, 
+                    c12r = (c12 & 0x00ff0000) >> 16, 
+                    c22r = (c22 & 0x00ff0000) >> 16, 
+                    c32r = (c32 & 0x00ff0000) >> 16,
+                    c42r = (c42 & 0x00ff0000) >> 16,
                     
-                    c03r = (int)((c03 & 0x00ff0000) >> 16), 
-                    c13r = (int)((c13 & 0x00ff0000) >> 16), 
-                    c23r = (int)((c23 & 0x00ff0000) >> 16), 
-                    c33r = (int)((c33 & 0x00ff0000) >> 16),
-                    c43r = (int)((c43 & 0x00ff0000) >> 16),
+                    c03r = (c03 & 0x00ff0000) >> 16, 
+                    c13r = (c13 & 0x00ff0000) >> 16, 
+                    c23r = (c23 & 0x00ff0000) >> 16, 
+                    c33r = (c33 & 0x00ff0000) >> 16,
+                    c43r = (c43 & 0x00ff0000) >> 16,
 
-                    c04r = (int)((c04 & 0x00ff0000) >> 16), 
-                    c14r = (int)((c14 & 0x00ff0000) >> 16), 
-                    c24r = (int)((c24 & 0x00ff0000) >> 16), 
-                    c34r = (int)((c34 & 0x00ff0000) >> 16),
-                    c44r = (int)((c44 & 0x00ff0000) >> 16);
+                    c04r = (c04 & 0x00ff0000) >> 16, 
+                    c14r = (c14 & 0x00ff0000) >> 16, 
+                    c24r = (c24 & 0x00ff0000) >> 16, 
+                    c34r = (c34 & 0x00ff0000) >> 16,
+                    c44r = (c44 & 0x00ff0000) >> 16;
 
-                int c00g = (int)((c00 & 0x0000ff00) >> 8),
-                    c10g = (int)((c10 & 0x0000ff00) >> 8),
-                    c20g = (int)((c20 & 0x0000ff00) >> 8),
-                    c30g = (int)((c30 & 0x0000ff00) >> 8),
-                    c40g = (int)((c40 & 0x0000ff00) >> 8),
+                int c00g = (c00 & 0x0000ff00) >> 8,
+                    c10g = (c10 & 0x0000ff00) >> 8,
+                    c20g = (c20 & 0x0000ff00) >> 8,
+                    c30g = (c30 & 0x0000ff00) >> 8,
+                    c40g = (c40 & 0x0000ff00) >> 8,
 
-                    c01g = (int)((c01 & 0x0000ff00) >> 8),
-                    c11g = (int)((c11 & 0x0000ff00) >> 8),
-                    c21g = (int)((c21 & 0x0000ff00) >> 8),
-                    c31g = (int)((c31 & 0x0000ff00) >> 8),
-                    c41g = (int)((c41 & 0x0000ff00) >> 8),
+                    c01g = (c01 & 0x0000ff00) >> 8,
+                    c11g = (c11 & 0x0000ff00) >> 8,
+                    c21g = (c21 & 0x0000ff00) >> 8,
+                    c31g = (c31 & 0x0000ff00) >> 8,
+                    c41g = (c41 & 0x0000ff00) >> 8,
 
-                    c02g = (int)((c02 & 0x0000ff00) >> 8),
-                    c12g = (int)((c12 & 0x0000ff00) >> 8),
-                    c22g = (int)((c22 & 0x0000ff00) >> 8),
-                    c32g = (int)((c32 & 0x0000ff00) >> 8),
-                    c42g = (int)((c42 & 0x0000ff00) >> 8),
+                    c02g = (c02 & 0x0000ff00) >> 8,
+                    c12g = (c12 & 0x0000ff00) >> 8,
+                    c22g = (c22 & 0x0000ff00) >> 8,
+                    c32g = (c32 & 0x0000ff00) >> 8,
+                    c42g = (c42 & 0x0000ff00) >> 8,
 
-                    c03g = (int)((c03 & 0x0000ff00) >> 8),
-                    c13g = (int)((c13 & 0x0000ff00) >> 8),
-                    c23g = (int)((c23 & 0x0000ff00) >> 8),
-                    c33g = (int)((c33 & 0x0000ff00) >> 8),
-                    c43g = (int)((c43 & 0x0000ff00) >> 8),
+                    c03g = (c03 & 0x0000ff00) >> 8,
+                    c13g = (c13 & 0x0000ff00) >> 8,
+                    c23g = (c23 & 0x0000ff00) >> 8,
+                    c33g = (c33 & 0x0000ff00) >> 8,
+                    c43g = (c43 & 0x0000ff00) >> 8,
 
-                    c04g = (int)((c04 & 0x0000ff00) >> 8),
-                    c14g = (int)((c14 & 0x0000ff00) >> 8),
-                    c24g = (int)((c24 & 0x0000ff00) >> 8),
-                    c34g = (int)((c34 & 0x0000ff00) >> 8),
-                    c44g = (int)((c44 & 0x0000ff00) >> 8);
+                    c04g = (c04 & 0x0000ff00) >> 8,
+                    c14g = (c14 & 0x0000ff00) >> 8,
+                    c24g = (c24 & 0x0000ff00) >> 8,
+                    c34g = (c34 & 0x0000ff00) >> 8,
+                    c44g = (c44 & 0x0000ff00) >> 8;
 
-                int c00b = (int)(c00 & 0x000000ff),
-                    c10b = (int)(c10 & 0x000000ff),
-                    c20b = (int)(c20 & 0x000000ff),
-                    c30b = (int)(c30 & 0x000000ff),
-                    c40b = (int)(c40 & 0x000000ff),
+                int c00b = (c00 & 0x000000ff),
+                    c10b = (c10 & 0x000000ff),
+                    c20b = (c20 & 0x000000ff),
+                    c30b = (c30 & 0x000000ff),
+                    c40b = (c40 & 0x000000ff),
 
-                    c01b = (int)(c01 & 0x000000ff),
-                    c11b = (int)(c11 & 0x000000ff),
-                    c21b = (int)(c21 & 0x000000ff),
-                    c31b = (int)(c31 & 0x000000ff),
-                    c41b = (int)(c41 & 0x000000ff),
+                    c01b = (c01 & 0x000000ff),
+                    c11b = (c11 & 0x000000ff),
+                    c21b = (c21 & 0x000000ff),
+                    c31b = (c31 & 0x000000ff),
+                    c41b = (c41 & 0x000000ff),
 
-                    c02b = (int)(c02 & 0x000000ff),
-                    c12b = (int)(c12 & 0x000000ff),
-                    c22b = (int)(c22 & 0x000000ff),
-                    c32b = (int)(c32 & 0x000000ff),
-                    c42b = (int)(c42 & 0x000000ff),
+                    c02b = (c02 & 0x000000ff),
+                    c12b = (c12 & 0x000000ff),
+                    c22b = (c22 & 0x000000ff),
+                    c32b = (c32 & 0x000000ff),
+                    c42b = (c42 & 0x000000ff),
 
-                    c03b = (int)(c03 & 0x000000ff),
-                    c13b = (int)(c13 & 0x000000ff),
-                    c23b = (int)(c23 & 0x000000ff),
-                    c33b = (int)(c33 & 0x000000ff),
-                    c43b = (int)(c43 & 0x000000ff),
+                    c03b = (c03 & 0x000000ff),
+                    c13b = (c13 & 0x000000ff),
+                    c23b = (c23 & 0x000000ff),
+                    c33b = (c33 & 0x000000ff),
+                    c43b = (c43 & 0x000000ff),
 
-                    c04b = (int)(c04 & 0x000000ff),
-                    c14b = (int)(c14 & 0x000000ff),
-                    c24b = (int)(c24 & 0x000000ff),
-                    c34b = (int)(c34 & 0x000000ff),
-                    c44b = (int)(c44 & 0x000000ff);
+                    c04b = (c04 & 0x000000ff),
+                    c14b = (c14 & 0x000000ff),
+                    c24b = (c24 & 0x000000ff),
+                    c34b = (c34 & 0x000000ff),
+                    c44b = (c44 & 0x000000ff);
 
                 for (var x = 0; x < (w - this.diameter); x++)
                 {
@@ -504,23 +504,23 @@ namespace DraraRio.Media.Imaging
 
                     // Four values per row move one place left; the fifth, the new right-hand sample
                     // (column x + 5), is read from src.
-                    c00r = c10r; c10r = c20r; c20r = c30r; c30r = c40r; c40r = (int)((src[(y + 0) * w + x + 5] & 0x00ff0000) >> 16);
-                    c01r = c11r; c11r = c21r; c21r = c31r; c31r = c41r; c41r = (int)((src[(y + 1) * w + x + 5] & 0x00ff0000) >> 16);
-                    c02r = c12r; c12r = c22r; c22r = c32r; c32r = c42r; c42r = (int)((src[(y + 2) * w + x + 5] & 0x00ff0000) >> 16);
-                    c03r = c13r; c13r = c23r; c23r = c33r; c33r = c43r; c43r = (int)((src[(y + 3) * w + x + 5] & 0x00ff0000) >> 16);
-                    c04r = c14r; c14r = c24r; c24r = c34r; c34r = c44r; c44r = (int)((src[(y + 4) * w + x + 5] & 0x00ff0000) >> 16);
+                    c00r = c10r; c10r = c20r; c20r = c30r; c30r = c40r; c40r = (src[(y + 0) * w + x + 5] & 0x00ff0000) >> 16;
+                    c01r = c11r; c11r = c21r; c21r = c31r; c31r = c41r; c41r = (src[(y + 1) * w + x + 5] & 0x00ff0000) >> 16;
+                    c02r = c12r; c12r = c22r; c22r = c32r; c32r = c42r; c42r = (src[(y + 2) * w + x + 5] & 0x00ff0000) >> 16;
+                    c03r = c13r; c13r = c23r; c23r = c33r; c33r = c43r; c43r = (src[(y + 3) * w + x + 5] & 0x00ff0000) >> 16;
+                    c04r = c14r; c14r = c24r; c24r = c34r; c34r = c44r; c44r = (src[(y + 4) * w + x + 5] & 0x00ff0000) >> 16;
 
-                    c00g = c10g; c10g = c20g; c20g = c30g; c30g = c40g; c40g = (int)((src[(y + 0) * w + x + 5] & 0x0000ff00) >> 8);
-                    c01g = c11g; c11g = c21g; c21g = c31g; c31g = c41g; c41g = (int)((src[(y + 1) * w + x + 5] & 0x0000ff00) >> 8);
-                    c02g = c12g; c12g = c22g; c22g = c32g; c32g = c42g; c42g = (int)((src[(y + 2) * w + x + 5] & 0x0000ff00) >> 8);
-                    c03g = c13g; c13g = c23g; c23g = c33g; c33g = c43g; c43g = (int)((src[(y + 3) * w + x + 5] & 0x0000ff00) >> 8);
-                    c04g = c14g; c14g = c24g; c24g = c34g; c34g = c44g; c44g = (int)((src[(y + 4) * w + x + 5] & 0x0000ff00) >> 8);
+                    c00g = c10g; c10g = c20g; c20g = c30g; c30g = c40g; c40g = (src[(y + 0) * w + x + 5] & 0x0000ff00) >> 8;
+                    c01g = c11g; c11g = c21g; c21g = c31g; c31g = c41g; c41g = (src[(y + 1) * w + x + 5] & 0x0000ff00) >> 8;
+                    c02g = c12g; c12g = c22g; c22g = c32g; c32g = c42g; c42g = (src[(y + 2) * w + x + 5] & 0x0000ff00) >> 8;
+                    c03g = c13g; c13g = c23g; c23g = c33g; c33g = c43g; c43g = (src[(y + 3) * w + x + 5] & 0x0000ff00) >> 8;
+                    c04g = c14g; c14g = c24g; c24g = c34g; c34g = c44g; c44g = (src[(y + 4) * w + x + 5] & 0x0000ff00) >> 8;
 
-                    c00b = c10b; c10b = c20b; c20b = c30b; c30b = c40b; c40b = (int)((src[(y + 0) * w + x + 5] & 0x000000ff));
-                    c01b = c11b; c11b = c21b; c21b = c31b; c31b = c41b; c41b = (int)((src[(y + 1) * w + x + 5] & 0x000000ff));
-                    c02b = c12b; c12b = c22b; c22b = c32b; c32b = c42b; c42b = (int)((src[(y + 2) * w + x + 5] & 0x000000ff));
-                    c03b = c13b; c13b = c23b; c23b = c33b; c33b = c43b; c43b = (int)((src[(y + 3) * w + x + 5] & 0x000000ff));
-                    c04b = c14b; c14b = c24b; c24b = c34b; c34b = c44b; c44b = (int)((src[(y + 4) * w + x + 5] & 0x000000ff));
+                    c00b = c10b; c10b = c20b; c20b = c30b; c30b = c40b; c40b = (src[(y + 0) * w + x + 5] & 0x000000ff);
+                    c01b = c11b; c11b = c21b; c21b = c31b; c31b = c41b; c41b = (src[(y + 1) * w + x + 5] & 0x000000ff);
+                    c02b = c12b; c12b = c22b; c22b = c32b; c32b = c42b; c42b = (src[(y + 2) * w + x + 5] & 0x000000ff);
+                    c03b = c13b; c13b = c23b; c23b = c33b; c33b = c43b; c43b = (src[(y + 3) * w + x + 5] & 0x000000ff);
+                    c04b = c14b; c14b = c24b; c24b = c34b; c34b = c44b; c44b = (src[(y + 4) * w + x + 5] & 0x000000ff);
                 }
             }
 

@@ -4084,7 +4084,7 @@ public class PSBitmap
                 byte a6 = Convert.ToByte((a3 / j).Bound(0, 255));
 
                 // The alpha of the blurred result is always 255.
-                SetPixelARGB(f, h, 255, (int)((uint)a4), (int)((uint)a5), (int)((uint)a6));
+                SetPixelARGB(f, h, 255, a4, a5, a6);
                 d++;
                 h++;
             }
@@ -4102,7 +4102,7 @@ public class PSBitmap
                 byte a5 = Convert.ToByte((a2 / j).Bound(0, 255));
                 byte a6 = Convert.ToByte((a3 / j).Bound(0, 255));
 
-                SetPixelARGB(f, h, 255, (int)((uint)a4), (int)((uint)a5), (int)((uint)a6));
+                SetPixelARGB(f, h, 255, a4, a5, a6);
                 d++;
                 h++;
             }
@@ -4119,7 +4119,7 @@ public class PSBitmap
                 byte a5 = Convert.ToByte((a2 / j).Bound(0, 255));
                 byte a6 = Convert.ToByte((a3 / j).Bound(0, 255));
 
-                SetPixelARGB(f, h, 255, (int)((uint)a4), (int)((uint)a5), (int)((uint)a6));
+                SetPixelARGB(f, h, 255, a4, a5, a6);
                 d++;
                 h++;
             }
