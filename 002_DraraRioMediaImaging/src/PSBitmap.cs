@@ -1037,7 +1037,7 @@ public class PSBitmap
                 // Determine if the current pixel lies in the stroke
                 if (di2 <= sqr)
                 {
-                    int w = Convert.ToInt32(src[i * width + x]);
+                    int w = src[i * width + x];
 
                     double sr = Convert.ToDouble((w >> 16) & 255);
                     double sg = Convert.ToDouble((w >> 8) & 255);
@@ -1110,7 +1110,7 @@ public class PSBitmap
                 // Determine if the current pixel lies in the stroke
                 if (di2 <= sqr)
                 {
-                    int w = Convert.ToInt32(src[i * width + x]);
+                    int w = src[i * width + x];
 
                     int wr = ((w >> 16) & 255) * f + r;
                     int wg = ((w >> 8) & 255) * f + g;
@@ -2092,8 +2092,8 @@ public class PSBitmap
                 g = Convert.ToDouble((w >> 8) & 255) / 255;
                 b = Convert.ToDouble((w) & 255) / 255;
 
-                max = Convert.ToDouble(Math.Max(Math.Max(r, g), b));
-                min = Convert.ToDouble(Math.Min(Math.Min(r, g), b));
+                max = Math.Max(Math.Max(r, g), b);
+                min = Math.Min(Math.Min(r, g), b);
                 diff = max - min;
 
                 sum = 0.5 * (max + min);
@@ -2312,7 +2312,7 @@ public class PSBitmap
         int[] norm = new int[n];
 
         for (i = 0; i < n; i++)
-            norm[i] = Convert.ToInt32(i);
+            norm[i] = i;
 
         return norm;
     }
@@ -3120,7 +3120,7 @@ public class PSBitmap
         double[] norm = new double[Enumerable.Count(normt) + 1];
         int i;
         for (i = 0; i < Enumerable.Count(normt); i++)
-            norm[i] = Convert.ToDouble(normt[i] / 512.0);
+            norm[i] = normt[i] / 512.0;
         // The duplicated tail entry makes norm[512] equal norm[511], so H * 512 with H = 1.0 stays
         // inside the array.
         norm[Enumerable.Count(normt)] = norm[Enumerable.Count(normt) - 1];
@@ -3393,7 +3393,7 @@ public class PSBitmap
         double[] norm = new double[Enumerable.Count(normt) + 1];
         int i;
         for (i = 0; i < Enumerable.Count(normt); i++)
-            norm[i] = Convert.ToDouble(normt[i] / 512.0);
+            norm[i] = normt[i] / 512.0;
         norm[Enumerable.Count(normt)] = norm[Enumerable.Count(normt) - 1];
 
         int width = srcbmp.wbmp.PixelWidth;
@@ -3686,7 +3686,7 @@ public class PSBitmap
                 cc = ColorExtensions.INTtoHSL(src[j]);
                 // The saturation is mapped through the stretch table. The Math.Min keeps a
                 // saturation of 1.0 (index 512) inside the 512-entry table.
-                cc.S = Convert.ToDouble(normt[Math.Min(511, Convert.ToInt32(cc.S * 512.0))] / 512.0);
+                cc.S = normt[Math.Min(511, Convert.ToInt32(cc.S * 512.0))] / 512.0;
                 dst[j] = ColorExtensions.HSLtoINT(cc);
             }
     }
@@ -4471,7 +4471,7 @@ public class PSBitmap
             for (w = 0; w < width; ++w, ++j)
             {
                 cc = ColorExtensions.INTtoHSL(src[j]);
-                cc.S = Convert.ToDouble(normt[Math.Min(511, Convert.ToInt32(cc.S * 512.0))] / 512.0);
+                cc.S = normt[Math.Min(511, Convert.ToInt32(cc.S * 512.0))] / 512.0;
                 cc.H += shiftHue;
                 // Only a single wrap is applied, so shiftHue must be below 360.
                 if (cc.H >= 360.0) cc.H -= 360.0;
