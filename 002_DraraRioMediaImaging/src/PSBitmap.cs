@@ -3975,11 +3975,11 @@ public class PSBitmap
                 wb += argb.B - output.B;
                 // The sum is divided by the window size d with integer division, so averages are
                 // truncated. Example: radius 1 and window values 10, 11, 11 give 32 / 3 = 10.
-                byte a1 = Convert.ToByte((wr / scale).Bound(0, 255));
-                byte a2 = Convert.ToByte((wg / scale).Bound(0, 255));
-                byte a3 = Convert.ToByte((wb / scale).Bound(0, 255));
+                byte xr = Convert.ToByte((wr / scale).Bound(0, 255));
+                byte xg = Convert.ToByte((wg / scale).Bound(0, 255));
+                byte xb = Convert.ToByte((wb / scale).Bound(0, 255));
 
-                SetPixelARGB(j, y, 255, a1, a2, a3);
+                SetPixelARGB(j, y, 255, xr, xg, xb);
             }
             // Steady state: the pixel leaving the window is read back from the ring buffer rather
             // than from the source. Reads at column x are always ahead of the write at column x -
@@ -3994,11 +3994,11 @@ public class PSBitmap
                 wr += argb.R - output.R;
                 wg += argb.G - output.G;
                 wb += argb.B - output.B;
-                byte a1 = Convert.ToByte((wr / scale).Bound(0, 255));
-                byte a2 = Convert.ToByte((wg / scale).Bound(0, 255));
-                byte a3 = Convert.ToByte((wb / scale).Bound(0, 255));
+                byte xr = Convert.ToByte((wr / scale).Bound(0, 255));
+                byte xg = Convert.ToByte((wg / scale).Bound(0, 255));
+                byte xb = Convert.ToByte((wb / scale).Bound(0, 255));
 
-                SetPixelARGB(j, y, 255, a1, a2, a3);
+                SetPixelARGB(j, y, 255, xr, xg, xb);
             }
             // Past the right edge, argb still holds the last pixel of the row, so the window is
             // padded with repeats of it while the oldest entries drain out.
@@ -4009,11 +4009,11 @@ public class PSBitmap
                 wr += argb.R - output.R;
                 wg += argb.G - output.G;
                 wb += argb.B - output.B;
-                byte a1 = Convert.ToByte((wr / scale).Bound(0, 255));
-                byte a2 = Convert.ToByte((wg / scale).Bound(0, 255));
-                byte a3 = Convert.ToByte((wb / scale).Bound(0, 255));
+                byte xr = Convert.ToByte((wr / scale).Bound(0, 255));
+                byte xg = Convert.ToByte((wg / scale).Bound(0, 255));
+                byte xb = Convert.ToByte((wb / scale).Bound(0, 255));
 
-                SetPixelARGB(j, y, 255, a1, a2, a3);
+                SetPixelARGB(j, y, 255, xr, xg, xb);
             }
             ++i;
             ++y;
@@ -4037,13 +4037,13 @@ public class PSBitmap
         int h;  // y destination row value
 
         // The vertical pass mirrors the horizontal one column by column. The first pixel of a
-        // column seeds q copies, and the last pixel pads the bottom.
-        int q = radius * 2 + 1;
-        int j = q;
-        int k = q + 1;
-        Color[] iBuffer = new Color[k];
-        int m = 0;
-        int n = 0;
+        // column seeds diameter copies, and the last pixel pads the bottom.
+        int diameter = radius * 2 + 1;
+        int scale = diameter;
+        int sumlength = diameter + 1;
+        Color[] iBuffer = new Color[sumlength];
+        int index = 0;
+        int sri = 0;
         c = 0;
         f = 0;
         while (c < width)
@@ -4051,58 +4051,58 @@ public class PSBitmap
             Color argb;
             Color input;
             input = argb = srcbmp.GetPixelRGB(c, 0);
-            int a1 = q * argb.R;
-            int a2 = q * argb.G;
-            int a3 = q * argb.B;
-            m = n = 0;
+            int wr = diameter * argb.R;
+            int wg = diameter * argb.G;
+            int wb = diameter * argb.B;
+            index = sri = 0;
             d = 0;
             h = -radius;
             while (h < 0)
             {
                 argb = srcbmp.GetPixelRGB(c, d);
-                iBuffer[m] = argb;
-                m = (m + 1) % k;
-                a1 += argb.R - input.R;
-                a2 += argb.G - input.G;
-                a3 += argb.B - input.B;
+                iBuffer[index] = argb;
+                index = (index + 1) % sumlength;
+                wr += argb.R - input.R;
+                wg += argb.G - input.G;
+                wb += argb.B - input.B;
                 d++;
                 h++;
             }
             // Reading row d while writing row h = d - radius keeps every read below every write.
             // The rows removed from the sum come from iBuffer, not from the bitmap, so running in
             // place on this bitmap is consistent.
-            while (d < q)
+            while (d < diameter)
             {
                 argb = srcbmp.GetPixelRGB(c, d);
-                iBuffer[m] = argb;
-                m = (m + 1) % k;
-                a1 += argb.R - input.R;
-                a2 += argb.G - input.G;
-                a3 += argb.B - input.B;
-                byte a4 = Convert.ToByte((a1 / j).Bound(0, 255));
-                byte a5 = Convert.ToByte((a2 / j).Bound(0, 255));
-                byte a6 = Convert.ToByte((a3 / j).Bound(0, 255));
+                iBuffer[index] = argb;
+                index = (index + 1) % sumlength;
+                wr += argb.R - input.R;
+                wg += argb.G - input.G;
+                wb += argb.B - input.B;
+                byte xr = Convert.ToByte((wr / scale).Bound(0, 255));
+                byte xg = Convert.ToByte((wg / scale).Bound(0, 255));
+                byte xb = Convert.ToByte((wb / scale).Bound(0, 255));
 
                 // The alpha of the blurred result is always 255.
-                SetPixelARGB(f, h, 255, a4, a5, a6);
+                SetPixelARGB(f, h, 255, xr, xg, xb);
                 d++;
                 h++;
             }
             while (d < height)
             {
                 argb = srcbmp.GetPixelRGB(c, d);
-                iBuffer[m] = argb;
-                m = (m + 1) % k;
-                input = iBuffer[n];
-                n = (n + 1) % k;
-                a1 += argb.R - input.R;
-                a2 += argb.G - input.G;
-                a3 += argb.B - input.B;
-                byte a4 = Convert.ToByte((a1 / j).Bound(0, 255));
-                byte a5 = Convert.ToByte((a2 / j).Bound(0, 255));
-                byte a6 = Convert.ToByte((a3 / j).Bound(0, 255));
+                iBuffer[index] = argb;
+                index = (index + 1) % sumlength;
+                input = iBuffer[sri];
+                sri = (sri + 1) % sumlength;
+                wr += argb.R - input.R;
+                wg += argb.G - input.G;
+                wb += argb.B - input.B;
+                byte xr = Convert.ToByte((wr / scale).Bound(0, 255));
+                byte xg = Convert.ToByte((wg / scale).Bound(0, 255));
+                byte xb = Convert.ToByte((wb / scale).Bound(0, 255));
 
-                SetPixelARGB(f, h, 255, a4, a5, a6);
+                SetPixelARGB(f, h, 255, xr, xg, xb);
                 d++;
                 h++;
             }
@@ -4110,16 +4110,16 @@ public class PSBitmap
             // buffered rows drain.
             while (h < height)
             {
-                input = iBuffer[n];
-                n = (n + 1) % k;
-                a1 += argb.R - input.R;
-                a2 += argb.G - input.G;
-                a3 += argb.B - input.B;
-                byte a4 = Convert.ToByte((a1 / j).Bound(0, 255));
-                byte a5 = Convert.ToByte((a2 / j).Bound(0, 255));
-                byte a6 = Convert.ToByte((a3 / j).Bound(0, 255));
+                input = iBuffer[sri];
+                sri = (sri + 1) % sumlength;
+                wr += argb.R - input.R;
+                wg += argb.G - input.G;
+                wb += argb.B - input.B;
+                byte xr = Convert.ToByte((wr / scale).Bound(0, 255));
+                byte xg = Convert.ToByte((wg / scale).Bound(0, 255));
+                byte xb = Convert.ToByte((wb / scale).Bound(0, 255));
 
-                SetPixelARGB(f, h, 255, a4, a5, a6);
+                SetPixelARGB(f, h, 255, xr, xg, xb);
                 d++;
                 h++;
             }
