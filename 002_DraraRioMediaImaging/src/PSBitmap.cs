@@ -3121,7 +3121,7 @@ public class PSBitmap
         int i;
         for (i = 0; i < Enumerable.Count(normt); i++)
             norm[i] = normt[i] / 512.0;
-        // The duplicated tail entry makes norm[512] equal norm[511], so H * 512 with H = 1.0 stays
+        // The duplicated tail entry makes norm[512] equal norm[511], so S * 512 with S = 1.0 stays
         // inside the array.
         norm[Enumerable.Count(normt)] = norm[Enumerable.Count(normt) - 1];
 
@@ -3133,8 +3133,8 @@ public class PSBitmap
         int w, h, j, r, g, b;
         int max, min, v;
         double delta = 0.0;
-        double H = 0.0;
         double S = 0.0;
+        double H = 0.0;
         double L = 0.0;
         double p, q, t;
         double fr, fg, fb;
@@ -3155,18 +3155,18 @@ public class PSBitmap
 
                 if (max == min)
                 {
-                    S = 0d;
-                    L = 0.5 * Convert.ToDouble(max + min) / 255.0;
                     H = 0d;
-                    H = norm[Convert.ToInt32(H * 512.0)];
+                    L = 0.5 * Convert.ToDouble(max + min) / 255.0;
+                    S = 0d;
+                    S = norm[Convert.ToInt32(S * 512.0)];
 
                     if (L <= 0.5)
                     {
-                        delta = 2.0 * L * H;
+                        delta = 2.0 * L * S;
                     }
                     else
                     {
-                        delta = (2.0 - 2.0 * L) * H;
+                        delta = (2.0 - 2.0 * L) * S;
                     }
 
                     q = L - 0.5 * delta;
@@ -3178,30 +3178,30 @@ public class PSBitmap
                 {
                     if (g >= b)
                     {
-                        S = Convert.ToDouble(g - b) / delta;
+                        H = Convert.ToDouble(g - b) / delta;
                         L = 0.5 * Convert.ToDouble(max + min) / 255.0;
 
                         if (L <= 0.5)
                         {
-                            H = (Convert.ToDouble(max - min) / 255) / (2 * L);
+                            S = (Convert.ToDouble(max - min) / 255) / (2 * L);
                         }
                         else if (L > 0.5)
                         {
-                            H = (Convert.ToDouble(max - min) / 255) / (2 - 2 * L);
+                            S = (Convert.ToDouble(max - min) / 255) / (2 - 2 * L);
                         }
 
-                        H = norm[Convert.ToInt32(H * 512.0)];
+                        S = norm[Convert.ToInt32(S * 512.0)];
 
                         if (L <= 0.5)
                         {
-                            delta = 2.0 * L * H;
+                            delta = 2.0 * L * S;
                         }
                         else
                         {
-                            delta = (2.0 - 2.0 * L) * H;
+                            delta = (2.0 - 2.0 * L) * S;
                         }
 
-                        p = delta * S;
+                        p = delta * H;
                         q = L - 0.5 * delta;
 
                         br = Convert.ToByte(255 * (q));
@@ -3212,29 +3212,29 @@ public class PSBitmap
                     }
                     else
                     {
-                        S = Convert.ToDouble(b - g) / delta;
+                        H = Convert.ToDouble(b - g) / delta;
                         L = 0.5 * Convert.ToDouble(max + min) / 255.0;
                         if (L <= 0.5)
                         {
-                            H = (Convert.ToDouble(max - min) / 255) / (2 * L);
+                            S = (Convert.ToDouble(max - min) / 255) / (2 * L);
                         }
                         else if (L > 0.5)
                         {
-                            H = (Convert.ToDouble(max - min) / 255) / (2 - 2 * L);
+                            S = (Convert.ToDouble(max - min) / 255) / (2 - 2 * L);
                         }
 
-                        H = norm[Convert.ToInt32(H * 512.0)];
+                        S = norm[Convert.ToInt32(S * 512.0)];
 
                         if (L <= 0.5)
                         {
-                            delta = 2.0 * L * H;
+                            delta = 2.0 * L * S;
                         }
                         else
                         {
-                            delta = (2.0 - 2.0 * L) * H;
+                            delta = (2.0 - 2.0 * L) * S;
                         }
 
-                        p = delta * S;
+                        p = delta * H;
                         q = L - 0.5 * delta;
 
                         br = Convert.ToByte(255 * (q));
@@ -3248,28 +3248,28 @@ public class PSBitmap
                 {
                     if (r >= b)
                     {
-                        S = Convert.ToDouble(r - b) / delta;
+                        H = Convert.ToDouble(r - b) / delta;
                         L = 0.5 * Convert.ToDouble(max + min) / 255.0;
                         if (L <= 0.5)
                         {
-                            H = (Convert.ToDouble(max - min) / 255) / (2 * L);
+                            S = (Convert.ToDouble(max - min) / 255) / (2 * L);
                         }
                         else if (L > 0.5)
                         {
-                            H = (Convert.ToDouble(max - min) / 255) / (2 - 2 * L);
+                            S = (Convert.ToDouble(max - min) / 255) / (2 - 2 * L);
                         }
 
-                        H = norm[Convert.ToInt32(H * 512.0)];
+                        S = norm[Convert.ToInt32(S * 512.0)];
                         if (L <= 0.5)
                         {
-                            delta = 2.0 * L * H;
+                            delta = 2.0 * L * S;
                         }
                         else
                         {
-                            delta = (2.0 - 2.0 * L) * H;
+                            delta = (2.0 - 2.0 * L) * S;
                         }
 
-                        p = delta * S;
+                        p = delta * H;
                         q = L - 0.5 * delta;
 
                         br = Convert.ToByte(255 * (q));
@@ -3280,28 +3280,28 @@ public class PSBitmap
                     }
                     else
                     {
-                        S = Convert.ToDouble(b - r) / delta;
+                        H = Convert.ToDouble(b - r) / delta;
                         L = 0.5 * Convert.ToDouble(max + min) / 255.0;
                         if (L <= 0.5)
                         {
-                            H = (Convert.ToDouble(max - min) / 255) / (2 * L);
+                            S = (Convert.ToDouble(max - min) / 255) / (2 * L);
                         }
                         else if (L > 0.5)
                         {
-                            H = (Convert.ToDouble(max - min) / 255) / (2 - 2 * L);
+                            S = (Convert.ToDouble(max - min) / 255) / (2 - 2 * L);
                         }
 
-                        H = norm[Convert.ToInt32(H * 512.0)];
+                        S = norm[Convert.ToInt32(S * 512.0)];
                         if (L <= 0.5)
                         {
-                            delta = 2.0 * L * H;
+                            delta = 2.0 * L * S;
                         }
                         else
                         {
-                            delta = (2.0 - 2.0 * L) * H;
+                            delta = (2.0 - 2.0 * L) * S;
                         }
 
-                        p = delta * S;
+                        p = delta * H;
                         q = L - 0.5 * delta;
 
                         br = Convert.ToByte(255 * (q));
@@ -3315,29 +3315,29 @@ public class PSBitmap
                 {
                     if (g >= r)
                     {
-                        S = Convert.ToDouble(g - r) / delta;
+                        H = Convert.ToDouble(g - r) / delta;
                         L = 0.5 * Convert.ToDouble(max + min) / 255.0;
                         if (L <= 0.5)
                         {
-                            H = (Convert.ToDouble(max - min) / 255) / (2 * L);
+                            S = (Convert.ToDouble(max - min) / 255) / (2 * L);
                         }
                         else if (L > 0.5)
                         {
-                            H = (Convert.ToDouble(max - min) / 255) / (2 - 2 * L);
+                            S = (Convert.ToDouble(max - min) / 255) / (2 - 2 * L);
                         }
 
-                        H = norm[Convert.ToInt32(H * 512.0)];
+                        S = norm[Convert.ToInt32(S * 512.0)];
 
                         if (L <= 0.5)
                         {
-                            delta = 2.0 * L * H;
+                            delta = 2.0 * L * S;
                         }
                         else
                         {
-                            delta = (2.0 - 2.0 * L) * H;
+                            delta = (2.0 - 2.0 * L) * S;
                         }
 
-                        p = delta * S;
+                        p = delta * H;
                         q = L - 0.5 * delta;
 
                         br = Convert.ToByte(255 * (q));
@@ -3348,28 +3348,28 @@ public class PSBitmap
                     }
                     else
                     {
-                        S = Convert.ToDouble(r - g) / delta;
+                        H = Convert.ToDouble(r - g) / delta;
                         L = 0.5 * Convert.ToDouble(max + min) / 255.0;
                         if (L <= 0.5)
                         {
-                            H = (Convert.ToDouble(max - min) / 255) / (2 * L);
+                            S = (Convert.ToDouble(max - min) / 255) / (2 * L);
                         }
                         else if (L > 0.5)
                         {
-                            H = (Convert.ToDouble(max - min) / 255) / (2 - 2 * L);
+                            S = (Convert.ToDouble(max - min) / 255) / (2 - 2 * L);
                         }
 
-                        H = norm[Convert.ToInt32(H * 512.0)];
+                        S = norm[Convert.ToInt32(S * 512.0)];
                         if (L <= 0.5)
                         {
-                            delta = 2.0 * L * H;
+                            delta = 2.0 * L * S;
                         }
                         else
                         {
-                            delta = (2.0 - 2.0 * L) * H;
+                            delta = (2.0 - 2.0 * L) * S;
                         }
 
-                        p = delta * S;
+                        p = delta * H;
                         q = L - 0.5 * delta;
 
                         br = Convert.ToByte(255 * (q));
@@ -3404,8 +3404,8 @@ public class PSBitmap
         int w, h, j, r, g, b;
         int max, min, v;
         double delta = 0.0;
-        double H = 0.0;
         double S = 0.0;
+        double H = 0.0;
         double L = 0.0;
         double fp, fq, ft;
         double fr, fg, fb;
@@ -3426,18 +3426,18 @@ public class PSBitmap
 
                 if (delta == 0.0)
                 {
-                    S = 0.0;
-                    L = 0.5 * Convert.ToDouble(max + min) / 255.0;
                     H = 0.0;
-                    H = norm[Convert.ToInt32(H * 512.0)];
+                    L = 0.5 * Convert.ToDouble(max + min) / 255.0;
+                    S = 0.0;
+                    S = norm[Convert.ToInt32(S * 512.0)];
 
                     if (L <= 0.5)
                     {
-                        delta = 2.0 * L * H;
+                        delta = 2.0 * L * S;
                     }
                     else
                     {
-                        delta = (2.0 - 2.0 * L) * H;
+                        delta = (2.0 - 2.0 * L) * S;
                     }
 
                     double q = L - 0.5 * delta;
@@ -3449,29 +3449,29 @@ public class PSBitmap
                 {
                     if (g >= b)
                     {
-                        S = Convert.ToDouble(g - b) / delta;
+                        H = Convert.ToDouble(g - b) / delta;
                         L = 0.5 * Convert.ToDouble(max + min) / 255.0;
                         if (L <= 0.5)
                         {
-                            H = (Convert.ToDouble(max - min) / 255) / (2 * L);
+                            S = (Convert.ToDouble(max - min) / 255) / (2 * L);
                         }
                         else if (L > 0.5)
                         {
-                            H = (Convert.ToDouble(max - min) / 255) / (2 - 2 * L);
+                            S = (Convert.ToDouble(max - min) / 255) / (2 - 2 * L);
                         }
 
-                        H = norm[Convert.ToInt32(H * 512.0)];
+                        S = norm[Convert.ToInt32(S * 512.0)];
 
                         if (L <= 0.5)
                         {
-                            delta = 2.0 * L * H;
+                            delta = 2.0 * L * S;
                         }
                         else
                         {
-                            delta = (2.0 - 2.0 * L) * H;
+                            delta = (2.0 - 2.0 * L) * S;
                         }
 
-                        double T = delta * (1.0 - Math.Abs(S % 2.0 - 1.0));
+                        double T = delta * (1.0 - Math.Abs(H % 2.0 - 1.0));
                         double q = L - 0.5 * delta;
 
                         br = Convert.ToByte(255 * (q));
@@ -3483,29 +3483,29 @@ public class PSBitmap
                     }
                     else
                     {
-                        S = 6.0 - Convert.ToDouble(b - g) / delta;
+                        H = 6.0 - Convert.ToDouble(b - g) / delta;
                         L = 0.5 * Convert.ToDouble(max + min) / 255.0;
                         if (L <= 0.5)
                         {
-                            H = (Convert.ToDouble(max - min) / 255) / (2 * L);
+                            S = (Convert.ToDouble(max - min) / 255) / (2 * L);
                         }
                         else if (L > 0.5)
                         {
-                            H = (Convert.ToDouble(max - min) / 255) / (2 - 2 * L);
+                            S = (Convert.ToDouble(max - min) / 255) / (2 - 2 * L);
                         }
 
-                        H = norm[Convert.ToInt32(H * 512.0)];
+                        S = norm[Convert.ToInt32(S * 512.0)];
 
                         if (L <= 0.5)
                         {
-                            delta = 2.0 * L * H;
+                            delta = 2.0 * L * S;
                         }
                         else
                         {
-                            delta = (2.0 - 2.0 * L) * H;
+                            delta = (2.0 - 2.0 * L) * S;
                         }
 
-                        double T = delta * (1.0 - Math.Abs(S % 2.0 - 1.0));
+                        double T = delta * (1.0 - Math.Abs(H % 2.0 - 1.0));
                         double q = L - 0.5 * delta;
 
                         br = Convert.ToByte(255 * (q));
@@ -3520,28 +3520,28 @@ public class PSBitmap
                 {
                     if (r >= b)
                     {
-                        S = Convert.ToDouble(b - r) / delta + 2.0;
+                        H = Convert.ToDouble(b - r) / delta + 2.0;
                         L = 0.5 * Convert.ToDouble(max + min) / 255.0;
                         if (L <= 0.5)
                         {
-                            H = (Convert.ToDouble(max - min) / 255) / (2 * L);
+                            S = (Convert.ToDouble(max - min) / 255) / (2 * L);
                         }
                         else if (L > 0.5)
                         {
-                            H = (Convert.ToDouble(max - min) / 255) / (2 - 2 * L);
+                            S = (Convert.ToDouble(max - min) / 255) / (2 - 2 * L);
                         }
 
-                        H = norm[Convert.ToInt32(H * 512.0)];
+                        S = norm[Convert.ToInt32(S * 512.0)];
                         if (L <= 0.5)
                         {
-                            delta = 2.0 * L * H;
+                            delta = 2.0 * L * S;
                         }
                         else
                         {
-                            delta = (2.0 - 2.0 * L) * H;
+                            delta = (2.0 - 2.0 * L) * S;
                         }
 
-                        double T = delta * (1.0 - Math.Abs(S % 2.0 - 1.0));
+                        double T = delta * (1.0 - Math.Abs(H % 2.0 - 1.0));
                         double q = L - 0.5 * delta;
 
                         br = Convert.ToByte(255 * (q));
@@ -3553,28 +3553,28 @@ public class PSBitmap
                     }
                     else
                     {
-                        S = Convert.ToDouble(b - r) / delta + 2.0;
+                        H = Convert.ToDouble(b - r) / delta + 2.0;
                         L = 0.5 * Convert.ToDouble(max + min) / 255.0;
                         if (L <= 0.5)
                         {
-                            H = (Convert.ToDouble(max - min) / 255) / (2 * L);
+                            S = (Convert.ToDouble(max - min) / 255) / (2 * L);
                         }
                         else if (L > 0.5)
                         {
-                            H = (Convert.ToDouble(max - min) / 255) / (2 - 2 * L);
+                            S = (Convert.ToDouble(max - min) / 255) / (2 - 2 * L);
                         }
 
-                        H = norm[Convert.ToInt32(H * 512.0)];
+                        S = norm[Convert.ToInt32(S * 512.0)];
                         if (L <= 0.5)
                         {
-                            delta = 2.0 * L * H;
+                            delta = 2.0 * L * S;
                         }
                         else
                         {
-                            delta = (2.0 - 2.0 * L) * H;
+                            delta = (2.0 - 2.0 * L) * S;
                         }
 
-                        double T = delta * (1.0 - Math.Abs(S % 2.0 - 1.0));
+                        double T = delta * (1.0 - Math.Abs(H % 2.0 - 1.0));
                         double q = L - 0.5 * delta;
 
                         br = Convert.ToByte(255 * (q));
@@ -3589,28 +3589,28 @@ public class PSBitmap
                 {
                     if (g >= r)
                     {
-                        S = Convert.ToDouble(r - g) / delta + 4.0;
+                        H = Convert.ToDouble(r - g) / delta + 4.0;
                         L = 0.5 * Convert.ToDouble(max + min) / 255.0;
                         if (L <= 0.5)
                         {
-                            H = (Convert.ToDouble(max - min) / 255) / (2 * L);
+                            S = (Convert.ToDouble(max - min) / 255) / (2 * L);
                         }
                         else if (L > 0.5)
                         {
-                            H = (Convert.ToDouble(max - min) / 255) / (2 - 2 * L);
+                            S = (Convert.ToDouble(max - min) / 255) / (2 - 2 * L);
                         }
 
-                        H = norm[Convert.ToInt32(H * 512.0)];
+                        S = norm[Convert.ToInt32(S * 512.0)];
                         if (L <= 0.5)
                         {
-                            delta = 2.0 * L * H;
+                            delta = 2.0 * L * S;
                         }
                         else
                         {
-                            delta = (2.0 - 2.0 * L) * H;
+                            delta = (2.0 - 2.0 * L) * S;
                         }
 
-                        double T = delta * (1.0 - Math.Abs(S % 2.0 - 1.0));
+                        double T = delta * (1.0 - Math.Abs(H % 2.0 - 1.0));
                         double q = L - 0.5 * delta;
 
                         br = Convert.ToByte(255 * (q));
@@ -3622,28 +3622,28 @@ public class PSBitmap
                     }
                     else
                     {
-                        S = Convert.ToDouble(r - g) / delta + 4.0;
+                        H = Convert.ToDouble(r - g) / delta + 4.0;
                         L = 0.5 * Convert.ToDouble(max + min) / 255.0;
                         if (L <= 0.5)
                         {
-                            H = (Convert.ToDouble(max - min) / 255) / (2 * L);
+                            S = (Convert.ToDouble(max - min) / 255) / (2 * L);
                         }
                         else if (L > 0.5)
                         {
-                            H = (Convert.ToDouble(max - min) / 255) / (2 - 2 * L);
+                            S = (Convert.ToDouble(max - min) / 255) / (2 - 2 * L);
                         }
 
-                        H = norm[Convert.ToInt32(H * 512.0)];
+                        S = norm[Convert.ToInt32(S * 512.0)];
                         if (L <= 0.5)
                         {
-                            delta = 2.0 * L * H;
+                            delta = 2.0 * L * S;
                         }
                         else
                         {
-                            delta = (2.0 - 2.0 * L) * H;
+                            delta = (2.0 - 2.0 * L) * S;
                         }
 
-                        double T = delta * (1.0 - Math.Abs(S % 2.0 - 1.0));
+                        double T = delta * (1.0 - Math.Abs(H % 2.0 - 1.0));
                         double q = L - 0.5 * delta;
 
                         br = Convert.ToByte(255 * (q));
