@@ -763,8 +763,7 @@ public class PSBitmap
     public void PSOIMatrixAddHSL(PSBitmap srcbmp, double sHue, double sSat, double sLit)
     {
         // Build the matrix !
-        double tetac = sHue;
-        MatrixRotateHKeepL mc = new MatrixRotateHKeepL(tetac);
+        MatrixRotateHKeepL mc = new MatrixRotateHKeepL(sHue);
 
         // Satturation matrix
         double c;
@@ -1310,16 +1309,13 @@ public class PSBitmap
     /// <returns></returns>
     private int applyALPHA(int srcargb, double alpha)
     {
-        int res = 0;
         // alpha must stay within [0, 1], or the product can leave the byte range and
         // Convert.ToByte throws. The vignettes only pass values in (0, 1].
         int r = Convert.ToByte((Convert.ToDouble((srcargb >> 16) & 255) * alpha));
         int g = Convert.ToByte((Convert.ToDouble((srcargb >> 8) & 255) * alpha));
         int b = Convert.ToByte((Convert.ToDouble((srcargb) & 255) * alpha));
 
-        res = (255 << 24) | (r << 16) | (g << 8) | b;
-
-        return res;
+        return (255 << 24) | (r << 16) | (g << 8) | b;
     }
 
     /// <summary>
@@ -1330,16 +1326,13 @@ public class PSBitmap
     /// <returns></returns>
     private int applyALPHAWhite(int srcargb, double alpha)
     {
-        int res = 0;
         // This blends the pixel toward white by 1 - alpha. The bound protects the byte conversion
         // from small rounding excursions.
         int r = Convert.ToByte(((Convert.ToDouble((srcargb >> 16) & 255) * alpha) + 255 * (1 - alpha)).Bound(0, 255));
         int g = Convert.ToByte(((Convert.ToDouble((srcargb >> 8) & 255) * alpha) + 255 * (1 - alpha)).Bound(0, 255));
         int b = Convert.ToByte(((Convert.ToDouble((srcargb) & 255) * alpha) + 255 * (1 - alpha)).Bound(0, 255));
 
-        res = (255 << 24) | (r << 16) | (g << 8) | b;
-
-        return res;
+        return (255 << 24) | (r << 16) | (g << 8) | b;
     }
 
     /// <summary>
