@@ -1120,11 +1120,11 @@ public class PSBitmap
                     // Shifting right by 8 removes the fixed-point scale. The & 255 keeps only the
                     // channel byte, so a rounding total slightly above 65535 would wrap instead of
                     // saturating.
-                    int i1 = ((wr >> 8) & 255);
-                    int i2 = ((wg >> 8) & 255);
-                    int i3 = ((wb >> 8) & 255);
+                    int nr = ((wr >> 8) & 255);
+                    int ng = ((wg >> 8) & 255);
+                    int nb = ((wb >> 8) & 255);
 
-                    wres = (255 << 24) | (i1 << 16) | (i2 << 8) | i3;
+                    wres = (255 << 24) | (nr << 16) | (ng << 8) | nb;
 
                     // Set the color
                     dst[i * width + x] = wres;
@@ -3697,13 +3697,13 @@ public class PSBitmap
         int stopy = Math.Min(height, yt + iz);
 
         // Determine pointer color
-        int l1 = ColorExtensions.ARGBtoINT(255, 255, 255, 255);
+        int color = ColorExtensions.ARGBtoINT(255, 255, 255, 255);
 
         for (i = starty; i < stopy; ++i)
-            SetPixelINT(xt, i, l1);
+            SetPixelINT(xt, i, color);
 
         for (x = startx; x < stopx; ++x)
-            SetPixelINT(x, yt, l1);
+            SetPixelINT(x, yt, color);
     }
 
     /// <summary>
