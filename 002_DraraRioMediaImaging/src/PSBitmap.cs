@@ -827,9 +827,9 @@ public class PSBitmap
         int x, w;
         double r, g, b, min, max, diff, xcomp;
 
-        double fR = 0;
-        double fG = 0;
-        double fB = 0;
+        double fH = 0;
+        double fS = 0;
+        double fL = 0;
 
         // Dividing by 60 turns degrees into hue sextants 0-6, the unit the conversion below uses.
         hueshift /= 60;
@@ -852,85 +852,85 @@ public class PSBitmap
                 // get hue
                 if (diff == 0)
                 {
-                    fR = 0;
+                    fH = 0;
                 }
                 else if (max == r)
                 {
                     // Red-dominant hues can come out negative, so 6 is added to keep the sextant
                     // in [0, 6).
-                    fR = (((g - b) / diff) % 6);
-                    fR = (fR < 0) ? fR + 6 : fR;
+                    fH = (((g - b) / diff) % 6);
+                    fH = (fH < 0) ? fH + 6 : fH;
                 }
                 else if (max == g)
                 {
-                    fR = ((b - r) / diff + 2);
+                    fH = ((b - r) / diff + 2);
                 }
                 else if (max == b)
                 {
-                    fR = ((r - g) / diff + 4);
+                    fH = ((r - g) / diff + 4);
                 }
 
                 // get lightness
-                fB = 0.5 * (max + min);
+                fL = 0.5 * (max + min);
 
                 // get saturation
                 if (diff == 0)
                 {
-                    fG = 0;
+                    fS = 0;
                 }
-                else if (fB <= 0.5)
+                else if (fL <= 0.5)
                 {
-                    fG = (diff / (2 * fB));
+                    fS = (diff / (2 * fL));
                 }
-                else if (fB > 0.5)
+                else if (fL > 0.5)
                 {
-                    fG = (diff / (2 - 2 * fB));
+                    fS = (diff / (2 - 2 * fL));
                 }
 
                 // get each HSL shift values
-                fR += hueshift;
+                fH += hueshift;
                 // The shifted hue is wrapped only once, so the hue shift must lie strictly between
-                // -360 and 360 degrees to keep fR in [0, 6).
-                if (fR < 0)
-                    fR += 6.0;
-                else if (fR >= 6)
-                    fR -= 6.0;
+                // -360 and 360 degrees to keep fH in [0, 6).
+                if (fH < 0)
+                    fH += 6.0;
+                else if (fH >= 6)
+                    fH -= 6.0;
 
                 // The saturation and lightness shifts, in [0; 100], are divided by 200 before being
                 // added. A shift of 100 therefore adds 0.5, and the bound keeps the result in [0, 1].
-                fG += (saturationshift / 200.0);
-                fG = fG.Bound(0, 1);
+                fS += (saturationshift / 200.0);
+                fS = fS.Bound(0, 1);
 
-                fB += (lightnessshift / 200.0);
-                fB = fB.Bound(0, 1);
+                fL += (lightnessshift / 200.0);
+                fL = fL.Bound(0, 1);
 
                 // convert the HSL space back to RGB
-                if (fB <= 0.5)
-                    diff = 2 * fB * fG;
+                if (fL <= 0.5)
+                    diff = 2 * fL * fS;
                 else
-                    diff = (2 - 2 * fB) * fG;
+                    diff = (2 - 2 * fL) * fS;
 
-                xcomp = diff * (1.0 - Math.Abs(fR % 2.0 - 1.0));
-                min = fB - 0.5 * diff;
+                xcomp = diff * (1.0 - Math.Abs(fH % 2.0 - 1.0));
+                min = fL - 0.5 * diff;
 
                 byte rgbx = Convert.ToByte(255.0 * (min));
                 byte rgbr = Convert.ToByte(255.0 * (diff + min));
                 byte rgbg = Convert.ToByte(255.0 * (xcomp + min));
 
-                // Each sextant assigns chroma + m, X + m and m to different channels. Example: fR
+                // Each sextant assigns chroma + m, X + m and m to different channels. Example: fH
                 // in [0, 1) gives R = C + m, G = X + m, B = m. Values at 6 or above fall to the
                 // grey branch.
-                if (fR < 1.0)
+                if (fH < 1.0)
                     dst[j] = (255 << 24) | (rgbr << 16) | (rgbg << 8) | rgbx;
-                else if (fR < 2.0)
+                else if (fH < 2.0)
                     dst[j] = (255 << 24) | (rgbg << 16) | (rgbr << 8) | rgbx;
-                else if (fR < 3.0)
+                else if (fH < 3.0)
                     dst[j] = (255 << 24) | (rgbx << 16) | (rgbr << 8) | rgbg;
-                else if (fR < 4.0)
+                else if (fH < 4.0)
                     dst[j] = (255 << 24) | (rgbx << 16) | (rgbg << 8) | rgbr;
-                else if (fR < 5.0)
+                else if (fH < 5.0)
                     dst[j] = (255 << 24) | (rgbg << 16) | (rgbx << 8) | rgbr;
-                else if (fR < 6.0)
+                else if (fH < 6.0)
                     dst[j] = (255 << 24) | (rgbr << 16) | (rgbx << 8) | rgbg;
                 else
                     dst[j] = (255 << 24) | (rgbx << 16) | (rgbx << 8) | rgbx;
