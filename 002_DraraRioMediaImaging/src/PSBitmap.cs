@@ -763,8 +763,7 @@ public class PSBitmap
     public void PSOIMatrixAddHSL(PSBitmap srcbmp, double sHue, double sSat, double sLit)
     {
         // Build the matrix !
-        double tetac = sHue;
-        MatrixRotateHKeepL mc = new MatrixRotateHKeepL(tetac);
+        MatrixRotateHKeepL mc = new MatrixRotateHKeepL(sHue);
 
         // Satturation matrix
         double c;
@@ -828,9 +827,9 @@ public class PSBitmap
         int x, w;
         double r, g, b, min, max, diff, xcomp;
 
-        double fR = 0;
-        double fG = 0;
-        double fB = 0;
+        double fH = 0;
+        double fS = 0;
+        double fL = 0;
 
         // Dividing by 60 turns degrees into hue sextants 0-6, the unit the conversion below uses.
         hueshift /= 60;
@@ -853,85 +852,85 @@ public class PSBitmap
                 // get hue
                 if (diff == 0)
                 {
-                    fR = 0;
+                    fH = 0;
                 }
                 else if (max == r)
                 {
                     // Red-dominant hues can come out negative, so 6 is added to keep the sextant
                     // in [0, 6).
-                    fR = (((g - b) / diff) % 6);
-                    fR = (fR < 0) ? fR + 6 : fR;
+                    fH = (((g - b) / diff) % 6);
+                    fH = (fH < 0) ? fH + 6 : fH;
                 }
                 else if (max == g)
                 {
-                    fR = ((b - r) / diff + 2);
+                    fH = ((b - r) / diff + 2);
                 }
                 else if (max == b)
                 {
-                    fR = ((r - g) / diff + 4);
+                    fH = ((r - g) / diff + 4);
                 }
 
                 // get lightness
-                fB = 0.5 * (max + min);
+                fL = 0.5 * (max + min);
 
                 // get saturation
                 if (diff == 0)
                 {
-                    fG = 0;
+                    fS = 0;
                 }
-                else if (fB <= 0.5)
+                else if (fL <= 0.5)
                 {
-                    fG = (diff / (2 * fB));
+                    fS = (diff / (2 * fL));
                 }
-                else if (fB > 0.5)
+                else if (fL > 0.5)
                 {
-                    fG = (diff / (2 - 2 * fB));
+                    fS = (diff / (2 - 2 * fL));
                 }
 
                 // get each HSL shift values
-                fR += hueshift;
+                fH += hueshift;
                 // The shifted hue is wrapped only once, so the hue shift must lie strictly between
-                // -360 and 360 degrees to keep fR in [0, 6).
-                if (fR < 0)
-                    fR += 6.0;
-                else if (fR >= 6)
-                    fR -= 6.0;
+                // -360 and 360 degrees to keep fH in [0, 6).
+                if (fH < 0)
+                    fH += 6.0;
+                else if (fH >= 6)
+                    fH -= 6.0;
 
                 // The saturation and lightness shifts, in [0; 100], are divided by 200 before being
                 // added. A shift of 100 therefore adds 0.5, and the bound keeps the result in [0, 1].
-                fG += (saturationshift / 200.0);
-                fG = fG.Bound(0, 1);
+                fS += (saturationshift / 200.0);
+                fS = fS.Bound(0, 1);
 
-                fB += (lightnessshift / 200.0);
-                fB = fB.Bound(0, 1);
+                fL += (lightnessshift / 200.0);
+                fL = fL.Bound(0, 1);
 
                 // convert the HSL space back to RGB
-                if (fB <= 0.5)
-                    diff = 2 * fB * fG;
+                if (fL <= 0.5)
+                    diff = 2 * fL * fS;
                 else
-                    diff = (2 - 2 * fB) * fG;
+                    diff = (2 - 2 * fL) * fS;
 
-                xcomp = diff * (1.0 - Math.Abs(fR % 2.0 - 1.0));
-                min = fB - 0.5 * diff;
+                xcomp = diff * (1.0 - Math.Abs(fH % 2.0 - 1.0));
+                min = fL - 0.5 * diff;
 
                 byte rgbx = Convert.ToByte(255.0 * (min));
                 byte rgbr = Convert.ToByte(255.0 * (diff + min));
                 byte rgbg = Convert.ToByte(255.0 * (xcomp + min));
 
-                // Each sextant assigns chroma + m, X + m and m to different channels. Example: fR
+                // Each sextant assigns chroma + m, X + m and m to different channels. Example: fH
                 // in [0, 1) gives R = C + m, G = X + m, B = m. Values at 6 or above fall to the
                 // grey branch.
-                if (fR < 1.0)
+                if (fH < 1.0)
                     dst[j] = (255 << 24) | (rgbr << 16) | (rgbg << 8) | rgbx;
-                else if (fR < 2.0)
+                else if (fH < 2.0)
                     dst[j] = (255 << 24) | (rgbg << 16) | (rgbr << 8) | rgbx;
-                else if (fR < 3.0)
+                else if (fH < 3.0)
                     dst[j] = (255 << 24) | (rgbx << 16) | (rgbr << 8) | rgbg;
-                else if (fR < 4.0)
+                else if (fH < 4.0)
                     dst[j] = (255 << 24) | (rgbx << 16) | (rgbg << 8) | rgbr;
-                else if (fR < 5.0)
+                else if (fH < 5.0)
                     dst[j] = (255 << 24) | (rgbg << 16) | (rgbx << 8) | rgbr;
-                else if (fR < 6.0)
+                else if (fH < 6.0)
                     dst[j] = (255 << 24) | (rgbr << 16) | (rgbx << 8) | rgbg;
                 else
                     dst[j] = (255 << 24) | (rgbx << 16) | (rgbx << 8) | rgbx;
@@ -1037,7 +1036,7 @@ public class PSBitmap
                 // Determine if the current pixel lies in the stroke
                 if (di2 <= sqr)
                 {
-                    int w = Convert.ToInt32(src[i * width + x]);
+                    int w = src[i * width + x];
 
                     double sr = Convert.ToDouble((w >> 16) & 255);
                     double sg = Convert.ToDouble((w >> 8) & 255);
@@ -1110,7 +1109,7 @@ public class PSBitmap
                 // Determine if the current pixel lies in the stroke
                 if (di2 <= sqr)
                 {
-                    int w = Convert.ToInt32(src[i * width + x]);
+                    int w = src[i * width + x];
 
                     int wr = ((w >> 16) & 255) * f + r;
                     int wg = ((w >> 8) & 255) * f + g;
@@ -1121,11 +1120,11 @@ public class PSBitmap
                     // Shifting right by 8 removes the fixed-point scale. The & 255 keeps only the
                     // channel byte, so a rounding total slightly above 65535 would wrap instead of
                     // saturating.
-                    int i1 = ((wr >> 8) & 255);
-                    int i2 = ((wg >> 8) & 255);
-                    int i3 = ((wb >> 8) & 255);
+                    int nr = ((wr >> 8) & 255);
+                    int ng = ((wg >> 8) & 255);
+                    int nb = ((wb >> 8) & 255);
 
-                    wres = (255 << 24) | (i1 << 16) | (i2 << 8) | i3;
+                    wres = (255 << 24) | (nr << 16) | (ng << 8) | nb;
 
                     // Set the color
                     dst[i * width + x] = wres;
@@ -1310,16 +1309,13 @@ public class PSBitmap
     /// <returns></returns>
     private int applyALPHA(int srcargb, double alpha)
     {
-        int res = 0;
         // alpha must stay within [0, 1], or the product can leave the byte range and
         // Convert.ToByte throws. The vignettes only pass values in (0, 1].
         int r = Convert.ToByte((Convert.ToDouble((srcargb >> 16) & 255) * alpha));
         int g = Convert.ToByte((Convert.ToDouble((srcargb >> 8) & 255) * alpha));
         int b = Convert.ToByte((Convert.ToDouble((srcargb) & 255) * alpha));
 
-        res = (255 << 24) | (r << 16) | (g << 8) | b;
-
-        return res;
+        return (255 << 24) | (r << 16) | (g << 8) | b;
     }
 
     /// <summary>
@@ -1330,16 +1326,13 @@ public class PSBitmap
     /// <returns></returns>
     private int applyALPHAWhite(int srcargb, double alpha)
     {
-        int res = 0;
         // This blends the pixel toward white by 1 - alpha. The bound protects the byte conversion
         // from small rounding excursions.
         int r = Convert.ToByte(((Convert.ToDouble((srcargb >> 16) & 255) * alpha) + 255 * (1 - alpha)).Bound(0, 255));
         int g = Convert.ToByte(((Convert.ToDouble((srcargb >> 8) & 255) * alpha) + 255 * (1 - alpha)).Bound(0, 255));
         int b = Convert.ToByte(((Convert.ToDouble((srcargb) & 255) * alpha) + 255 * (1 - alpha)).Bound(0, 255));
 
-        res = (255 << 24) | (r << 16) | (g << 8) | b;
-
-        return res;
+        return (255 << 24) | (r << 16) | (g << 8) | b;
     }
 
     /// <summary>
@@ -2092,8 +2085,8 @@ public class PSBitmap
                 g = Convert.ToDouble((w >> 8) & 255) / 255;
                 b = Convert.ToDouble((w) & 255) / 255;
 
-                max = Convert.ToDouble(Math.Max(Math.Max(r, g), b));
-                min = Convert.ToDouble(Math.Min(Math.Min(r, g), b));
+                max = Math.Max(Math.Max(r, g), b);
+                min = Math.Min(Math.Min(r, g), b);
                 diff = max - min;
 
                 sum = 0.5 * (max + min);
@@ -2312,7 +2305,7 @@ public class PSBitmap
         int[] norm = new int[n];
 
         for (i = 0; i < n; i++)
-            norm[i] = Convert.ToInt32(i);
+            norm[i] = i;
 
         return norm;
     }
@@ -3120,8 +3113,8 @@ public class PSBitmap
         double[] norm = new double[Enumerable.Count(normt) + 1];
         int i;
         for (i = 0; i < Enumerable.Count(normt); i++)
-            norm[i] = Convert.ToDouble(normt[i] / 512.0);
-        // The duplicated tail entry makes norm[512] equal norm[511], so H * 512 with H = 1.0 stays
+            norm[i] = normt[i] / 512.0;
+        // The duplicated tail entry makes norm[512] equal norm[511], so S * 512 with S = 1.0 stays
         // inside the array.
         norm[Enumerable.Count(normt)] = norm[Enumerable.Count(normt) - 1];
 
@@ -3133,8 +3126,8 @@ public class PSBitmap
         int w, h, j, r, g, b;
         int max, min, v;
         double delta = 0.0;
-        double H = 0.0;
         double S = 0.0;
+        double H = 0.0;
         double L = 0.0;
         double p, q, t;
         double fr, fg, fb;
@@ -3155,18 +3148,18 @@ public class PSBitmap
 
                 if (max == min)
                 {
-                    S = 0d;
-                    L = 0.5 * Convert.ToDouble(max + min) / 255.0;
                     H = 0d;
-                    H = norm[Convert.ToInt32(H * 512.0)];
+                    L = 0.5 * Convert.ToDouble(max + min) / 255.0;
+                    S = 0d;
+                    S = norm[Convert.ToInt32(S * 512.0)];
 
                     if (L <= 0.5)
                     {
-                        delta = 2.0 * L * H;
+                        delta = 2.0 * L * S;
                     }
                     else
                     {
-                        delta = (2.0 - 2.0 * L) * H;
+                        delta = (2.0 - 2.0 * L) * S;
                     }
 
                     q = L - 0.5 * delta;
@@ -3178,30 +3171,30 @@ public class PSBitmap
                 {
                     if (g >= b)
                     {
-                        S = Convert.ToDouble(g - b) / delta;
+                        H = Convert.ToDouble(g - b) / delta;
                         L = 0.5 * Convert.ToDouble(max + min) / 255.0;
 
                         if (L <= 0.5)
                         {
-                            H = (Convert.ToDouble(max - min) / 255) / (2 * L);
+                            S = (Convert.ToDouble(max - min) / 255) / (2 * L);
                         }
                         else if (L > 0.5)
                         {
-                            H = (Convert.ToDouble(max - min) / 255) / (2 - 2 * L);
+                            S = (Convert.ToDouble(max - min) / 255) / (2 - 2 * L);
                         }
 
-                        H = norm[Convert.ToInt32(H * 512.0)];
+                        S = norm[Convert.ToInt32(S * 512.0)];
 
                         if (L <= 0.5)
                         {
-                            delta = 2.0 * L * H;
+                            delta = 2.0 * L * S;
                         }
                         else
                         {
-                            delta = (2.0 - 2.0 * L) * H;
+                            delta = (2.0 - 2.0 * L) * S;
                         }
 
-                        p = delta * S;
+                        p = delta * H;
                         q = L - 0.5 * delta;
 
                         br = Convert.ToByte(255 * (q));
@@ -3212,29 +3205,29 @@ public class PSBitmap
                     }
                     else
                     {
-                        S = Convert.ToDouble(b - g) / delta;
+                        H = Convert.ToDouble(b - g) / delta;
                         L = 0.5 * Convert.ToDouble(max + min) / 255.0;
                         if (L <= 0.5)
                         {
-                            H = (Convert.ToDouble(max - min) / 255) / (2 * L);
+                            S = (Convert.ToDouble(max - min) / 255) / (2 * L);
                         }
                         else if (L > 0.5)
                         {
-                            H = (Convert.ToDouble(max - min) / 255) / (2 - 2 * L);
+                            S = (Convert.ToDouble(max - min) / 255) / (2 - 2 * L);
                         }
 
-                        H = norm[Convert.ToInt32(H * 512.0)];
+                        S = norm[Convert.ToInt32(S * 512.0)];
 
                         if (L <= 0.5)
                         {
-                            delta = 2.0 * L * H;
+                            delta = 2.0 * L * S;
                         }
                         else
                         {
-                            delta = (2.0 - 2.0 * L) * H;
+                            delta = (2.0 - 2.0 * L) * S;
                         }
 
-                        p = delta * S;
+                        p = delta * H;
                         q = L - 0.5 * delta;
 
                         br = Convert.ToByte(255 * (q));
@@ -3248,28 +3241,28 @@ public class PSBitmap
                 {
                     if (r >= b)
                     {
-                        S = Convert.ToDouble(r - b) / delta;
+                        H = Convert.ToDouble(r - b) / delta;
                         L = 0.5 * Convert.ToDouble(max + min) / 255.0;
                         if (L <= 0.5)
                         {
-                            H = (Convert.ToDouble(max - min) / 255) / (2 * L);
+                            S = (Convert.ToDouble(max - min) / 255) / (2 * L);
                         }
                         else if (L > 0.5)
                         {
-                            H = (Convert.ToDouble(max - min) / 255) / (2 - 2 * L);
+                            S = (Convert.ToDouble(max - min) / 255) / (2 - 2 * L);
                         }
 
-                        H = norm[Convert.ToInt32(H * 512.0)];
+                        S = norm[Convert.ToInt32(S * 512.0)];
                         if (L <= 0.5)
                         {
-                            delta = 2.0 * L * H;
+                            delta = 2.0 * L * S;
                         }
                         else
                         {
-                            delta = (2.0 - 2.0 * L) * H;
+                            delta = (2.0 - 2.0 * L) * S;
                         }
 
-                        p = delta * S;
+                        p = delta * H;
                         q = L - 0.5 * delta;
 
                         br = Convert.ToByte(255 * (q));
@@ -3280,28 +3273,28 @@ public class PSBitmap
                     }
                     else
                     {
-                        S = Convert.ToDouble(b - r) / delta;
+                        H = Convert.ToDouble(b - r) / delta;
                         L = 0.5 * Convert.ToDouble(max + min) / 255.0;
                         if (L <= 0.5)
                         {
-                            H = (Convert.ToDouble(max - min) / 255) / (2 * L);
+                            S = (Convert.ToDouble(max - min) / 255) / (2 * L);
                         }
                         else if (L > 0.5)
                         {
-                            H = (Convert.ToDouble(max - min) / 255) / (2 - 2 * L);
+                            S = (Convert.ToDouble(max - min) / 255) / (2 - 2 * L);
                         }
 
-                        H = norm[Convert.ToInt32(H * 512.0)];
+                        S = norm[Convert.ToInt32(S * 512.0)];
                         if (L <= 0.5)
                         {
-                            delta = 2.0 * L * H;
+                            delta = 2.0 * L * S;
                         }
                         else
                         {
-                            delta = (2.0 - 2.0 * L) * H;
+                            delta = (2.0 - 2.0 * L) * S;
                         }
 
-                        p = delta * S;
+                        p = delta * H;
                         q = L - 0.5 * delta;
 
                         br = Convert.ToByte(255 * (q));
@@ -3315,29 +3308,29 @@ public class PSBitmap
                 {
                     if (g >= r)
                     {
-                        S = Convert.ToDouble(g - r) / delta;
+                        H = Convert.ToDouble(g - r) / delta;
                         L = 0.5 * Convert.ToDouble(max + min) / 255.0;
                         if (L <= 0.5)
                         {
-                            H = (Convert.ToDouble(max - min) / 255) / (2 * L);
+                            S = (Convert.ToDouble(max - min) / 255) / (2 * L);
                         }
                         else if (L > 0.5)
                         {
-                            H = (Convert.ToDouble(max - min) / 255) / (2 - 2 * L);
+                            S = (Convert.ToDouble(max - min) / 255) / (2 - 2 * L);
                         }
 
-                        H = norm[Convert.ToInt32(H * 512.0)];
+                        S = norm[Convert.ToInt32(S * 512.0)];
 
                         if (L <= 0.5)
                         {
-                            delta = 2.0 * L * H;
+                            delta = 2.0 * L * S;
                         }
                         else
                         {
-                            delta = (2.0 - 2.0 * L) * H;
+                            delta = (2.0 - 2.0 * L) * S;
                         }
 
-                        p = delta * S;
+                        p = delta * H;
                         q = L - 0.5 * delta;
 
                         br = Convert.ToByte(255 * (q));
@@ -3348,28 +3341,28 @@ public class PSBitmap
                     }
                     else
                     {
-                        S = Convert.ToDouble(r - g) / delta;
+                        H = Convert.ToDouble(r - g) / delta;
                         L = 0.5 * Convert.ToDouble(max + min) / 255.0;
                         if (L <= 0.5)
                         {
-                            H = (Convert.ToDouble(max - min) / 255) / (2 * L);
+                            S = (Convert.ToDouble(max - min) / 255) / (2 * L);
                         }
                         else if (L > 0.5)
                         {
-                            H = (Convert.ToDouble(max - min) / 255) / (2 - 2 * L);
+                            S = (Convert.ToDouble(max - min) / 255) / (2 - 2 * L);
                         }
 
-                        H = norm[Convert.ToInt32(H * 512.0)];
+                        S = norm[Convert.ToInt32(S * 512.0)];
                         if (L <= 0.5)
                         {
-                            delta = 2.0 * L * H;
+                            delta = 2.0 * L * S;
                         }
                         else
                         {
-                            delta = (2.0 - 2.0 * L) * H;
+                            delta = (2.0 - 2.0 * L) * S;
                         }
 
-                        p = delta * S;
+                        p = delta * H;
                         q = L - 0.5 * delta;
 
                         br = Convert.ToByte(255 * (q));
@@ -3393,7 +3386,7 @@ public class PSBitmap
         double[] norm = new double[Enumerable.Count(normt) + 1];
         int i;
         for (i = 0; i < Enumerable.Count(normt); i++)
-            norm[i] = Convert.ToDouble(normt[i] / 512.0);
+            norm[i] = normt[i] / 512.0;
         norm[Enumerable.Count(normt)] = norm[Enumerable.Count(normt) - 1];
 
         int width = srcbmp.wbmp.PixelWidth;
@@ -3404,8 +3397,8 @@ public class PSBitmap
         int w, h, j, r, g, b;
         int max, min, v;
         double delta = 0.0;
-        double H = 0.0;
         double S = 0.0;
+        double H = 0.0;
         double L = 0.0;
         double fp, fq, ft;
         double fr, fg, fb;
@@ -3426,18 +3419,18 @@ public class PSBitmap
 
                 if (delta == 0.0)
                 {
-                    S = 0.0;
-                    L = 0.5 * Convert.ToDouble(max + min) / 255.0;
                     H = 0.0;
-                    H = norm[Convert.ToInt32(H * 512.0)];
+                    L = 0.5 * Convert.ToDouble(max + min) / 255.0;
+                    S = 0.0;
+                    S = norm[Convert.ToInt32(S * 512.0)];
 
                     if (L <= 0.5)
                     {
-                        delta = 2.0 * L * H;
+                        delta = 2.0 * L * S;
                     }
                     else
                     {
-                        delta = (2.0 - 2.0 * L) * H;
+                        delta = (2.0 - 2.0 * L) * S;
                     }
 
                     double q = L - 0.5 * delta;
@@ -3449,29 +3442,29 @@ public class PSBitmap
                 {
                     if (g >= b)
                     {
-                        S = Convert.ToDouble(g - b) / delta;
+                        H = Convert.ToDouble(g - b) / delta;
                         L = 0.5 * Convert.ToDouble(max + min) / 255.0;
                         if (L <= 0.5)
                         {
-                            H = (Convert.ToDouble(max - min) / 255) / (2 * L);
+                            S = (Convert.ToDouble(max - min) / 255) / (2 * L);
                         }
                         else if (L > 0.5)
                         {
-                            H = (Convert.ToDouble(max - min) / 255) / (2 - 2 * L);
+                            S = (Convert.ToDouble(max - min) / 255) / (2 - 2 * L);
                         }
 
-                        H = norm[Convert.ToInt32(H * 512.0)];
+                        S = norm[Convert.ToInt32(S * 512.0)];
 
                         if (L <= 0.5)
                         {
-                            delta = 2.0 * L * H;
+                            delta = 2.0 * L * S;
                         }
                         else
                         {
-                            delta = (2.0 - 2.0 * L) * H;
+                            delta = (2.0 - 2.0 * L) * S;
                         }
 
-                        double T = delta * (1.0 - Math.Abs(S % 2.0 - 1.0));
+                        double T = delta * (1.0 - Math.Abs(H % 2.0 - 1.0));
                         double q = L - 0.5 * delta;
 
                         br = Convert.ToByte(255 * (q));
@@ -3483,29 +3476,29 @@ public class PSBitmap
                     }
                     else
                     {
-                        S = 6.0 - Convert.ToDouble(b - g) / delta;
+                        H = 6.0 - Convert.ToDouble(b - g) / delta;
                         L = 0.5 * Convert.ToDouble(max + min) / 255.0;
                         if (L <= 0.5)
                         {
-                            H = (Convert.ToDouble(max - min) / 255) / (2 * L);
+                            S = (Convert.ToDouble(max - min) / 255) / (2 * L);
                         }
                         else if (L > 0.5)
                         {
-                            H = (Convert.ToDouble(max - min) / 255) / (2 - 2 * L);
+                            S = (Convert.ToDouble(max - min) / 255) / (2 - 2 * L);
                         }
 
-                        H = norm[Convert.ToInt32(H * 512.0)];
+                        S = norm[Convert.ToInt32(S * 512.0)];
 
                         if (L <= 0.5)
                         {
-                            delta = 2.0 * L * H;
+                            delta = 2.0 * L * S;
                         }
                         else
                         {
-                            delta = (2.0 - 2.0 * L) * H;
+                            delta = (2.0 - 2.0 * L) * S;
                         }
 
-                        double T = delta * (1.0 - Math.Abs(S % 2.0 - 1.0));
+                        double T = delta * (1.0 - Math.Abs(H % 2.0 - 1.0));
                         double q = L - 0.5 * delta;
 
                         br = Convert.ToByte(255 * (q));
@@ -3520,28 +3513,28 @@ public class PSBitmap
                 {
                     if (r >= b)
                     {
-                        S = Convert.ToDouble(b - r) / delta + 2.0;
+                        H = Convert.ToDouble(b - r) / delta + 2.0;
                         L = 0.5 * Convert.ToDouble(max + min) / 255.0;
                         if (L <= 0.5)
                         {
-                            H = (Convert.ToDouble(max - min) / 255) / (2 * L);
+                            S = (Convert.ToDouble(max - min) / 255) / (2 * L);
                         }
                         else if (L > 0.5)
                         {
-                            H = (Convert.ToDouble(max - min) / 255) / (2 - 2 * L);
+                            S = (Convert.ToDouble(max - min) / 255) / (2 - 2 * L);
                         }
 
-                        H = norm[Convert.ToInt32(H * 512.0)];
+                        S = norm[Convert.ToInt32(S * 512.0)];
                         if (L <= 0.5)
                         {
-                            delta = 2.0 * L * H;
+                            delta = 2.0 * L * S;
                         }
                         else
                         {
-                            delta = (2.0 - 2.0 * L) * H;
+                            delta = (2.0 - 2.0 * L) * S;
                         }
 
-                        double T = delta * (1.0 - Math.Abs(S % 2.0 - 1.0));
+                        double T = delta * (1.0 - Math.Abs(H % 2.0 - 1.0));
                         double q = L - 0.5 * delta;
 
                         br = Convert.ToByte(255 * (q));
@@ -3553,28 +3546,28 @@ public class PSBitmap
                     }
                     else
                     {
-                        S = Convert.ToDouble(b - r) / delta + 2.0;
+                        H = Convert.ToDouble(b - r) / delta + 2.0;
                         L = 0.5 * Convert.ToDouble(max + min) / 255.0;
                         if (L <= 0.5)
                         {
-                            H = (Convert.ToDouble(max - min) / 255) / (2 * L);
+                            S = (Convert.ToDouble(max - min) / 255) / (2 * L);
                         }
                         else if (L > 0.5)
                         {
-                            H = (Convert.ToDouble(max - min) / 255) / (2 - 2 * L);
+                            S = (Convert.ToDouble(max - min) / 255) / (2 - 2 * L);
                         }
 
-                        H = norm[Convert.ToInt32(H * 512.0)];
+                        S = norm[Convert.ToInt32(S * 512.0)];
                         if (L <= 0.5)
                         {
-                            delta = 2.0 * L * H;
+                            delta = 2.0 * L * S;
                         }
                         else
                         {
-                            delta = (2.0 - 2.0 * L) * H;
+                            delta = (2.0 - 2.0 * L) * S;
                         }
 
-                        double T = delta * (1.0 - Math.Abs(S % 2.0 - 1.0));
+                        double T = delta * (1.0 - Math.Abs(H % 2.0 - 1.0));
                         double q = L - 0.5 * delta;
 
                         br = Convert.ToByte(255 * (q));
@@ -3589,28 +3582,28 @@ public class PSBitmap
                 {
                     if (g >= r)
                     {
-                        S = Convert.ToDouble(r - g) / delta + 4.0;
+                        H = Convert.ToDouble(r - g) / delta + 4.0;
                         L = 0.5 * Convert.ToDouble(max + min) / 255.0;
                         if (L <= 0.5)
                         {
-                            H = (Convert.ToDouble(max - min) / 255) / (2 * L);
+                            S = (Convert.ToDouble(max - min) / 255) / (2 * L);
                         }
                         else if (L > 0.5)
                         {
-                            H = (Convert.ToDouble(max - min) / 255) / (2 - 2 * L);
+                            S = (Convert.ToDouble(max - min) / 255) / (2 - 2 * L);
                         }
 
-                        H = norm[Convert.ToInt32(H * 512.0)];
+                        S = norm[Convert.ToInt32(S * 512.0)];
                         if (L <= 0.5)
                         {
-                            delta = 2.0 * L * H;
+                            delta = 2.0 * L * S;
                         }
                         else
                         {
-                            delta = (2.0 - 2.0 * L) * H;
+                            delta = (2.0 - 2.0 * L) * S;
                         }
 
-                        double T = delta * (1.0 - Math.Abs(S % 2.0 - 1.0));
+                        double T = delta * (1.0 - Math.Abs(H % 2.0 - 1.0));
                         double q = L - 0.5 * delta;
 
                         br = Convert.ToByte(255 * (q));
@@ -3622,28 +3615,28 @@ public class PSBitmap
                     }
                     else
                     {
-                        S = Convert.ToDouble(r - g) / delta + 4.0;
+                        H = Convert.ToDouble(r - g) / delta + 4.0;
                         L = 0.5 * Convert.ToDouble(max + min) / 255.0;
                         if (L <= 0.5)
                         {
-                            H = (Convert.ToDouble(max - min) / 255) / (2 * L);
+                            S = (Convert.ToDouble(max - min) / 255) / (2 * L);
                         }
                         else if (L > 0.5)
                         {
-                            H = (Convert.ToDouble(max - min) / 255) / (2 - 2 * L);
+                            S = (Convert.ToDouble(max - min) / 255) / (2 - 2 * L);
                         }
 
-                        H = norm[Convert.ToInt32(H * 512.0)];
+                        S = norm[Convert.ToInt32(S * 512.0)];
                         if (L <= 0.5)
                         {
-                            delta = 2.0 * L * H;
+                            delta = 2.0 * L * S;
                         }
                         else
                         {
-                            delta = (2.0 - 2.0 * L) * H;
+                            delta = (2.0 - 2.0 * L) * S;
                         }
 
-                        double T = delta * (1.0 - Math.Abs(S % 2.0 - 1.0));
+                        double T = delta * (1.0 - Math.Abs(H % 2.0 - 1.0));
                         double q = L - 0.5 * delta;
 
                         br = Convert.ToByte(255 * (q));
@@ -3686,7 +3679,7 @@ public class PSBitmap
                 cc = ColorExtensions.INTtoHSL(src[j]);
                 // The saturation is mapped through the stretch table. The Math.Min keeps a
                 // saturation of 1.0 (index 512) inside the 512-entry table.
-                cc.S = Convert.ToDouble(normt[Math.Min(511, Convert.ToInt32(cc.S * 512.0))] / 512.0);
+                cc.S = normt[Math.Min(511, Convert.ToInt32(cc.S * 512.0))] / 512.0;
                 dst[j] = ColorExtensions.HSLtoINT(cc);
             }
     }
@@ -3704,13 +3697,13 @@ public class PSBitmap
         int stopy = Math.Min(height, yt + iz);
 
         // Determine pointer color
-        int l1 = ColorExtensions.ARGBtoINT(255, 255, 255, 255);
+        int color = ColorExtensions.ARGBtoINT(255, 255, 255, 255);
 
         for (i = starty; i < stopy; ++i)
-            SetPixelINT(xt, i, l1);
+            SetPixelINT(xt, i, color);
 
         for (x = startx; x < stopx; ++x)
-            SetPixelINT(x, yt, l1);
+            SetPixelINT(x, yt, color);
     }
 
     /// <summary>
@@ -3975,11 +3968,11 @@ public class PSBitmap
                 wb += argb.B - output.B;
                 // The sum is divided by the window size d with integer division, so averages are
                 // truncated. Example: radius 1 and window values 10, 11, 11 give 32 / 3 = 10.
-                byte a1 = Convert.ToByte((wr / scale).Bound(0, 255));
-                byte a2 = Convert.ToByte((wg / scale).Bound(0, 255));
-                byte a3 = Convert.ToByte((wb / scale).Bound(0, 255));
+                byte xr = Convert.ToByte((wr / scale).Bound(0, 255));
+                byte xg = Convert.ToByte((wg / scale).Bound(0, 255));
+                byte xb = Convert.ToByte((wb / scale).Bound(0, 255));
 
-                SetPixelARGB(j, y, 255, a1, a2, a3);
+                SetPixelARGB(j, y, 255, xr, xg, xb);
             }
             // Steady state: the pixel leaving the window is read back from the ring buffer rather
             // than from the source. Reads at column x are always ahead of the write at column x -
@@ -3994,11 +3987,11 @@ public class PSBitmap
                 wr += argb.R - output.R;
                 wg += argb.G - output.G;
                 wb += argb.B - output.B;
-                byte a1 = Convert.ToByte((wr / scale).Bound(0, 255));
-                byte a2 = Convert.ToByte((wg / scale).Bound(0, 255));
-                byte a3 = Convert.ToByte((wb / scale).Bound(0, 255));
+                byte xr = Convert.ToByte((wr / scale).Bound(0, 255));
+                byte xg = Convert.ToByte((wg / scale).Bound(0, 255));
+                byte xb = Convert.ToByte((wb / scale).Bound(0, 255));
 
-                SetPixelARGB(j, y, 255, a1, a2, a3);
+                SetPixelARGB(j, y, 255, xr, xg, xb);
             }
             // Past the right edge, argb still holds the last pixel of the row, so the window is
             // padded with repeats of it while the oldest entries drain out.
@@ -4009,11 +4002,11 @@ public class PSBitmap
                 wr += argb.R - output.R;
                 wg += argb.G - output.G;
                 wb += argb.B - output.B;
-                byte a1 = Convert.ToByte((wr / scale).Bound(0, 255));
-                byte a2 = Convert.ToByte((wg / scale).Bound(0, 255));
-                byte a3 = Convert.ToByte((wb / scale).Bound(0, 255));
+                byte xr = Convert.ToByte((wr / scale).Bound(0, 255));
+                byte xg = Convert.ToByte((wg / scale).Bound(0, 255));
+                byte xb = Convert.ToByte((wb / scale).Bound(0, 255));
 
-                SetPixelARGB(j, y, 255, a1, a2, a3);
+                SetPixelARGB(j, y, 255, xr, xg, xb);
             }
             ++i;
             ++y;
@@ -4037,13 +4030,13 @@ public class PSBitmap
         int h;  // y destination row value
 
         // The vertical pass mirrors the horizontal one column by column. The first pixel of a
-        // column seeds q copies, and the last pixel pads the bottom.
-        int q = radius * 2 + 1;
-        int j = q;
-        int k = q + 1;
-        Color[] iBuffer = new Color[k];
-        int m = 0;
-        int n = 0;
+        // column seeds diameter copies, and the last pixel pads the bottom.
+        int diameter = radius * 2 + 1;
+        int scale = diameter;
+        int sumlength = diameter + 1;
+        Color[] iBuffer = new Color[sumlength];
+        int index = 0;
+        int sri = 0;
         c = 0;
         f = 0;
         while (c < width)
@@ -4051,58 +4044,58 @@ public class PSBitmap
             Color argb;
             Color input;
             input = argb = srcbmp.GetPixelRGB(c, 0);
-            int a1 = q * argb.R;
-            int a2 = q * argb.G;
-            int a3 = q * argb.B;
-            m = n = 0;
+            int wr = diameter * argb.R;
+            int wg = diameter * argb.G;
+            int wb = diameter * argb.B;
+            index = sri = 0;
             d = 0;
             h = -radius;
             while (h < 0)
             {
                 argb = srcbmp.GetPixelRGB(c, d);
-                iBuffer[m] = argb;
-                m = (m + 1) % k;
-                a1 += argb.R - input.R;
-                a2 += argb.G - input.G;
-                a3 += argb.B - input.B;
+                iBuffer[index] = argb;
+                index = (index + 1) % sumlength;
+                wr += argb.R - input.R;
+                wg += argb.G - input.G;
+                wb += argb.B - input.B;
                 d++;
                 h++;
             }
             // Reading row d while writing row h = d - radius keeps every read below every write.
             // The rows removed from the sum come from iBuffer, not from the bitmap, so running in
             // place on this bitmap is consistent.
-            while (d < q)
+            while (d < diameter)
             {
                 argb = srcbmp.GetPixelRGB(c, d);
-                iBuffer[m] = argb;
-                m = (m + 1) % k;
-                a1 += argb.R - input.R;
-                a2 += argb.G - input.G;
-                a3 += argb.B - input.B;
-                byte a4 = Convert.ToByte((a1 / j).Bound(0, 255));
-                byte a5 = Convert.ToByte((a2 / j).Bound(0, 255));
-                byte a6 = Convert.ToByte((a3 / j).Bound(0, 255));
+                iBuffer[index] = argb;
+                index = (index + 1) % sumlength;
+                wr += argb.R - input.R;
+                wg += argb.G - input.G;
+                wb += argb.B - input.B;
+                byte xr = Convert.ToByte((wr / scale).Bound(0, 255));
+                byte xg = Convert.ToByte((wg / scale).Bound(0, 255));
+                byte xb = Convert.ToByte((wb / scale).Bound(0, 255));
 
                 // The alpha of the blurred result is always 255.
-                SetPixelARGB(f, h, 255, (int)((uint)a4), (int)((uint)a5), (int)((uint)a6));
+                SetPixelARGB(f, h, 255, xr, xg, xb);
                 d++;
                 h++;
             }
             while (d < height)
             {
                 argb = srcbmp.GetPixelRGB(c, d);
-                iBuffer[m] = argb;
-                m = (m + 1) % k;
-                input = iBuffer[n];
-                n = (n + 1) % k;
-                a1 += argb.R - input.R;
-                a2 += argb.G - input.G;
-                a3 += argb.B - input.B;
-                byte a4 = Convert.ToByte((a1 / j).Bound(0, 255));
-                byte a5 = Convert.ToByte((a2 / j).Bound(0, 255));
-                byte a6 = Convert.ToByte((a3 / j).Bound(0, 255));
+                iBuffer[index] = argb;
+                index = (index + 1) % sumlength;
+                input = iBuffer[sri];
+                sri = (sri + 1) % sumlength;
+                wr += argb.R - input.R;
+                wg += argb.G - input.G;
+                wb += argb.B - input.B;
+                byte xr = Convert.ToByte((wr / scale).Bound(0, 255));
+                byte xg = Convert.ToByte((wg / scale).Bound(0, 255));
+                byte xb = Convert.ToByte((wb / scale).Bound(0, 255));
 
-                SetPixelARGB(f, h, 255, (int)((uint)a4), (int)((uint)a5), (int)((uint)a6));
+                SetPixelARGB(f, h, 255, xr, xg, xb);
                 d++;
                 h++;
             }
@@ -4110,16 +4103,16 @@ public class PSBitmap
             // buffered rows drain.
             while (h < height)
             {
-                input = iBuffer[n];
-                n = (n + 1) % k;
-                a1 += argb.R - input.R;
-                a2 += argb.G - input.G;
-                a3 += argb.B - input.B;
-                byte a4 = Convert.ToByte((a1 / j).Bound(0, 255));
-                byte a5 = Convert.ToByte((a2 / j).Bound(0, 255));
-                byte a6 = Convert.ToByte((a3 / j).Bound(0, 255));
+                input = iBuffer[sri];
+                sri = (sri + 1) % sumlength;
+                wr += argb.R - input.R;
+                wg += argb.G - input.G;
+                wb += argb.B - input.B;
+                byte xr = Convert.ToByte((wr / scale).Bound(0, 255));
+                byte xg = Convert.ToByte((wg / scale).Bound(0, 255));
+                byte xb = Convert.ToByte((wb / scale).Bound(0, 255));
 
-                SetPixelARGB(f, h, 255, (int)((uint)a4), (int)((uint)a5), (int)((uint)a6));
+                SetPixelARGB(f, h, 255, xr, xg, xb);
                 d++;
                 h++;
             }
@@ -4471,7 +4464,7 @@ public class PSBitmap
             for (w = 0; w < width; ++w, ++j)
             {
                 cc = ColorExtensions.INTtoHSL(src[j]);
-                cc.S = Convert.ToDouble(normt[Math.Min(511, Convert.ToInt32(cc.S * 512.0))] / 512.0);
+                cc.S = normt[Math.Min(511, Convert.ToInt32(cc.S * 512.0))] / 512.0;
                 cc.H += shiftHue;
                 // Only a single wrap is applied, so shiftHue must be below 360.
                 if (cc.H >= 360.0) cc.H -= 360.0;
