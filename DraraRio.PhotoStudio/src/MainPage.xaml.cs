@@ -1827,9 +1827,9 @@ namespace DraraRio.PhotoStudio
                 bitmapQueue.BitmapLoaded = true;
 
                 // The EXIF orientation is read from the raw stream after decoding. The stream is
-                // rewound first because SetSource has consumed it. Read failures leave UNDEFINED
+                // rewound first because SetSource has consumed it. Read failures leave Undefined
                 // and no rotation.
-                ExifOrientation exifOrientation = ExifOrientation.UNDEFINED;
+                ExifOrientation exifOrientation = ExifOrientation.Undefined;
                 try
                 {
                     imageStream.Seek(0, SeekOrigin.Begin);
@@ -1840,15 +1840,15 @@ namespace DraraRio.PhotoStudio
                 {
                 }
 
-                if (exifOrientation == ExifOrientation.ROTATE_90_CW)
+                if (exifOrientation == ExifOrientation.TopRight)
                 {
                     StartOperation(OperationType.RotationMinus90);
                 }
-                else if (exifOrientation == ExifOrientation.ROTATE_270_CW)
+                else if (exifOrientation == ExifOrientation.BottomLeft)
                 {
                     StartOperation(OperationType.RotationPlus90);
                 }
-                else if (exifOrientation == ExifOrientation.ROTATE_180)
+                else if (exifOrientation == ExifOrientation.BottomRight)
                 {
                     StartOperation(OperationType.Rotation180);
                 }
